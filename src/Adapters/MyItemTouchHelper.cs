@@ -1,0 +1,68 @@
+using Android.App;
+using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+using Microsoft.Maui.ApplicationModel;
+using Wordpress.Helpers;
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+namespace Wordpress.Adapters;
+
+public class MyItemTouchHelper : ItemTouchHelper.Callback
+{
+    private readonly Activity _context;
+    private readonly Fragment? _f;
+
+    public MyItemTouchHelper(Fragment f, Activity context)
+    {
+        _f = f;
+        _context = context;
+    }
+
+    public override int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder)
+    {
+        int swipeFlags = ItemTouchHelper.Start;
+        return ItemTouchHelper.Callback.MakeMovementFlags(dragFlags: ItemTouchHelper.Up | ItemTouchHelper.Down, swipeFlags: swipeFlags);
+    }
+
+    public override bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target)
+    {
+        // Returning true accepts every drag target, but nothing is reordered.
+        return true;
+    }
+
+    /// <summary>
+    /// async void: exceptions not caught here would go unobserved by ItemTouchHelper.
+    /// </summary>
+    public override async void OnSwiped(RecyclerView.ViewHolder holder, int direction)
+    {
+        if (holder is DbAdapter.FavoritePost c)
+        {
+            try
+            {
+                // The row is found by its title text, so posts sharing a title resolve to one key.
+                await Database.DeleteOne(await Database.GetKeyByTitle(c.MTitle?.Text));
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    Toast.MakeText(Platform.AppContext ?? _context, Resource.String.toast, ToastLength.Long)
+                        ?.Show();
+                });
+            }
+            catch (System.Exception)
+            {
+                try
+                {
+                    // Any failure in the single lookup or delete clears every saved favourite; a
+                    // failure here is swallowed so the list still refreshes.
+                    await Database.DeleteAll();
+                }
+                catch (System.Exception)
+                {
+                }
+            }
+        }
+
+        // Calls the fragment's OnResume directly so the list reloads from the database; this runs
+        // on every swipe, even when the holder is not a FavoritePost or both deletes failed.
+        _f?.OnResume();
+    }
+}

@@ -1,0 +1,165 @@
+using System.Collections;
+using System.Net;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Fragment.App;
+using AndroidX.RecyclerView.Widget;
+using Com.Telerik.Widget.List;
+using Google.Android.Material.Card;
+using Google.Android.Material.TextView;
+using Microsoft.Maui.ApplicationModel;
+using Methods = Wordpress.Helpers.Function;
+using Wordpress.Models;
+using Task = System.Threading.Tasks.Task;
+
+namespace Wordpress.Fragments;
+
+/// <summary>
+/// Category list adapter. _background marks one position to highlight, and -1 means none.
+/// </summary>
+public class CategoryAdapter : ListViewAdapter
+{
+    private readonly int _background;
+    private readonly FragmentActivity? _context;
+
+    public CategoryAdapter(FragmentActivity? context, IList items, int background = -1) : base(items)
+    {
+        _context = context;
+        _background = background;
+    }
+
+    /// <summary>
+    /// A null list counts as empty rather than throwing.
+    /// </summary>
+    public override int ItemCount => Items?.Count ?? 0;
+
+    public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup? parent, int viewType)
+    {
+        var itemView = LayoutInflater.From(parent?.Context)?.Inflate(Resource.Layout.Item_Category, parent, false);
+        var vh = new MyView(itemView);
+        // The position is read at click time because holders are reused for other rows.
+        if (itemView is not null)
+            itemView.Click += (_, _) => ShowCategory(vh.AbsoluteAdapterPosition);
+
+        return vh;
+    }
+
+    /// <summary>
+    /// Items are changed only on the main thread, after this method has returned. Entries already
+    /// present are skipped, and then the whole list is redrawn.
+    /// </summary>
+    public async void AddItems(System.Collections.Generic.List<EmbeddedWpTerm> list)
+    {
+        await Task.Run(() =>
+        {
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                for (var i = 0; i < list.Count; i++)
+                {
+                    if (!Items.Contains(list[i]))
+                        Items.Add(list[i]);
+                }
+
+                NotifyDataSetChanged();
+            });
+        }).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Categories with no posts (Count 0) show an empty notice instead of opening the detail
+    /// screen.
+    /// </summary>
+    private void ShowCategory(int position)
+    {
+        var item = Items[position] as EmbeddedWpTerm;
+        if (item is { Count: > 0 })
+        {
+            try
+            {
+                var fr = new DetailProfile();
+                //order type                     
+                var b = new Bundle();
+                var ff = _context?.SupportFragmentManager;
+                var trans = ff?.BeginTransaction();
+
+                // DetailProfile receives these arguments: the category id, the source name
+                // "Categories" and the tapped position.
+                b.PutString("ProfileID", item.Id.ToString());
+                b.PutString("ProfileAdapter", "Categories");
+                b.PutInt("ProfilePosition", position);
+                try
+                {
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        fr.Arguments = b;
+                        // Add rather than Replace keeps the grid underneath, and the back stack
+                        // entry lets Back return to it.
+                        trans?.Add(2131361812, fr, "DetailProfileTag");
+                        trans?.AddToBackStack(null);
+                        trans?.Commit();
+                    });
+                }
+                catch (Exception)
+                {
+                    // ignored
+                }
+            }
+            catch (Exception ex)
+            {
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    Toast.MakeText(Platform.AppContext ?? _context, ex.Message, ToastLength.Long)?.Show();
+                });
+            }
+        }
+        else
+        {
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                Toast.MakeText(Platform.AppContext ?? _context, Resource.String.Lbl_Empty,
+                        ToastLength.Short)
+                    ?.Show();
+            });
+        }
+    }
+
+    public override void OnBindListViewHolder(ListViewHolder holder, int position)
+    {
+        if (holder is not MyView vh) return;
+
+        var item = Items[position] as EmbeddedWpTerm;
+        try
+        {
+            if (!string.IsNullOrWhiteSpace(item?.Name))
+            {
+                vh.MName?.SetTypeface(Methods.GetFont(_context, "Evsanor".AsMemory(), item.Name), TypefaceStyle.Bold);
+                // Names are HTML-decoded, so "Tips &amp; Tricks" shows as "Tips & Tricks".
+                vh.MName!.Text = WebUtility.HtmlDecode(item.Name);
+            }
+
+            // Only the row at _background gets the highlight colours.
+            if (_background != -1 && _background == position)
+            {
+                vh.MName?.SetTextColor(_context!.Resources!.GetColor(Resource.Color.trans_white));
+                vh.MName?.SetBackgroundColor(_context!.Resources!.GetColor(Resource.Color.primary));
+            }
+        }
+        catch (Exception)
+        {
+            // ignored
+        }
+    }
+
+    private class MyView : ListViewHolder
+    {
+        public MyView(View? view) : base(view!)
+        {
+            MName = view?.FindViewById<MaterialTextView>(Resource.Id.NameCat);
+        }
+
+        public MaterialTextView? MName { get; }
+    }
+}
