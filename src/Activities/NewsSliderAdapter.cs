@@ -18,7 +18,7 @@ using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.TextView;
 using Wordpress.Helpers;
 using Wordpress.Models;
-using Xamarin.Facebook.Shimmer;
+using Facebook.Shimmer;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -468,7 +468,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             _commentList = null!;
             if (isFirstLoad == 0)
             {
-                _commentList = await GetJson.GetVideoComments(this, pageToken).ConfigureAwait(false);
+                _commentList = await GetJson.GetVideoComments(this, _id.ToString(), pageToken).ConfigureAwait(false);
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     // An empty list shows the "no results" message with no retry button; a list
@@ -497,7 +497,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             }
             else
             {
-                _commentList = await GetJson.GetVideoComments(this, pageToken).ConfigureAwait(false);
+                _commentList = await GetJson.GetVideoComments(this, _id.ToString(), pageToken).ConfigureAwait(false);
                 _cAdapter = _mRecyclerView?.GetAdapter() as VidCommentsAdapter;
                 // Skips comments that are already shown, so overlapping pages do not create
                 // duplicates.

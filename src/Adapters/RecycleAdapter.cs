@@ -1358,7 +1358,7 @@ namespace Wordpress.Adapters
             {
                 YoutubeRoot videos;
                 ReadOnlyMemory<char>? directoryName =
-                    _context?.GetString(Resource.String.staticDb) + "/Videos";
+                    (_context?.GetString(Resource.String.staticDb) + "/Videos").AsMemory();
                 var _cachedResult = await CacheAdapter.Get<YoutubeRoot>($"{directoryName}")
                     .ConfigureAwait(false);
 

@@ -13,7 +13,6 @@ using Facebook.Shimmer;
 using Google.Android.Material.Button;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.TextView;
-using DE.HDodenhof.CircleImageViewLib;
 using Com.Telerik.Widget.List;
 using Wordpress.Adapters;
 using Wordpress.Helpers;
@@ -82,7 +81,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                     // Runs the download off the UI thread. The token only stops a task that has
                     // not started yet. Nothing awaits the result, so failures inside DownloadFeed
                     // never reach the catch below.
-                    Task.Run(() => GetJson.DownloadFeed(activity: _activity, typeData: 1, shimmerText: _shimmerText, mRecycler: _mRecyclerView, linerMessage: _cardMessage, page: PageIndex), _cancelManager.Token).ConfigureAwait(false);
+                    Task.Run(() => GetJson.DownloadFeed(context: _activity, isFirstLoad: 1, shimmerFrameLayout: _shimmerText, recycleview: _mRecyclerView, cardMessage: _cardMessage, pageIndex: PageIndex), _cancelManager.Token).ConfigureAwait(false);
                 });
 
             }

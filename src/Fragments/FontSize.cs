@@ -9,7 +9,7 @@ using Wordpress.Helpers;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextView;
 using Wordpress.Activities;
-using Wordpress.Activities.RssDetails;
+using static Wordpress.Activities.RssDetails;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 

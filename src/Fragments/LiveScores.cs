@@ -1,4 +1,14 @@
 using System.Threading.Tasks;
+using Android.Gms.Ads;
+using Android.Graphics;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Fragment.App;
+using AndroidX.RecyclerView.Widget;
+using Com.Telerik.Widget.List;
+using Facebook.Shimmer;
+using Google.Android.Material.TextView;
 using AndroidX.Core.View;
 using Google.Android.Material.Snackbar;
 using Microsoft.Maui.ApplicationModel;

@@ -19,7 +19,6 @@ using Microsoft.Maui.Networking;
 using Org.JsoupLib;
 using Org.JsoupLib.Nodes;
 using Wordpress.Helpers;
-using Wordpress.Xamarin.Network;
 using static Wordpress.Helpers.Function;
 using Exception = System.Exception;
 

@@ -13,7 +13,7 @@ using AndroidX.Core.View;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Com.Telerik.Widget.List;
-using Com.Telerik.Widget.List.LoadOnDemandBehavior;
+using static Com.Telerik.Widget.List.LoadOnDemandBehavior;
 using Facebook.Shimmer;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.TextView;
@@ -283,7 +283,7 @@ namespace Wordpress.Fragments
                             _userResult = await CacheAdapter.Get<List<EmbeddedAuthor>>($"{userData}");
 
                             GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
-                                _cardMessage, ViewStates.Gone, null, 1);
+                                _cardMessage, (int)ViewStates.Gone, null, 1);
                             return;
                         }
                         catch (Exception)
@@ -326,7 +326,7 @@ namespace Wordpress.Fragments
                                     break;
 
                                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
-                                    _cardMessage, ViewStates.Gone, null, 1);
+                                    _cardMessage, (int)ViewStates.Gone, null, 1);
 
                                 // Fewer than 10 cached items means there is no further page, so
                                 // paging stops.
@@ -399,7 +399,7 @@ namespace Wordpress.Fragments
                     .ConfigureAwait(false);
 
                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView, _cardMessage,
-                    ViewStates.Gone, null, 1);
+                    (int)ViewStates.Gone, null, 1);
 
                 try
                 {

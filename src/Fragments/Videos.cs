@@ -569,7 +569,7 @@ namespace Wordpress.Fragments
         /// </summary>
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
-            if (Connectivity.NetworkAccess is not NetworkAccess.Internet)
+            if (Connectivity.NetworkAccess is not Microsoft.Maui.Networking.NetworkAccess.Internet)
                 return;
 
             GetJson.RunTask(async () => await GetVideos(0), _mShimmerText, _mRecyclerView, _cardMessage);

@@ -28,6 +28,7 @@ using Wordpress.Adapters;
 using Wordpress.Fragments;
 using Application = Android.App.Application;
 using Activity = Android.App.Activity;
+using Context = Android.Content.Context;
 
 namespace Wordpress.Helpers;
 

@@ -26,6 +26,7 @@ using Polly;
 using Wordpress.Adapters;
 using Wordpress.Fragments;
 using Wordpress.Models;
+using Context = Android.Content.Context;
 
 namespace Wordpress.Helpers;
 
@@ -160,12 +161,16 @@ public static class GetJson
                             .ConfigureAwait(false);
                     await using var streamToReadFrom = await response.Content.ReadAsStreamAsync(CancellationToken.None)
                         .ConfigureAwait(false);
-                    // A success status is parsed as a JSON array of T. A single object or an empty
+                    // A success status is parsed as a JSON array of T; a single object (the
+                    // YouTube and translate answers) becomes a list of that one item. An empty
                     // body throws JsonException, and the catch-all in the public callers turns
                     // that into an empty list.
                     if (response.IsSuccessStatusCode)
-                        return await JsonSerializer.DeserializeAsync<List<T>>(streamToReadFrom,
+                    {
+                        var json = await JsonSerializer.DeserializeAsync<JsonElement>(streamToReadFrom,
                             JsonSerializerOptions.Default, CancellationToken.None);
+                        return json.ValueKind == JsonValueKind.Object ? [json.Deserialize<T>(JsonSerializerOptions.Default)] : json.Deserialize<List<T>>(JsonSerializerOptions.Default);
+                    }
             
                     // On a non-success status the body is read as text into ApiException, so the
                     // server's error payload travels with the status code.
@@ -790,13 +795,11 @@ public static async Task DownloadFeed(
             var postList =
                 await FetchJsonAsync<CommentsRoot>(RequestUriUtil.GetUriWithQueryString("https://www.googleapis.com" + ClientLinks.VideoComments, dictionary)).ConfigureAwait(false);
 
-            // When the response has no nextPageToken, the items are discarded and an empty list is
-            // returned. So the last or only page of comments is never shown, and CNextPage keeps
-            // its old value.
-            if (postList is {} && postList[0]?.NextPageToken is not null)
+            // The last page has no nextPageToken, so CNextPage becomes null there.
+            if (postList is {Count: > 0})
             {
-                CNextPage = postList != null ? postList[0]?.NextPageToken.AsMemory() : null;
-                return postList?[0]?.Items;
+                CNextPage = postList[0]?.NextPageToken?.AsMemory();
+                return postList[0]?.Items;
             }
 
             return Enumerable.Empty<CommentItem>().ToList();
@@ -815,7 +818,7 @@ public static async Task DownloadFeed(
             var dictionary = new Dictionary<string, string>
             {
                 {"key", context?.GetString(Resource.String.Youtube_Api_Key)},
-                {"parentID", parentId},
+                {"parentId", parentId},
                 {
                     "maxResults", $"{Function.Pref?.GetInt("PostLimits", 5)}"
                 },
@@ -959,11 +962,11 @@ public static async Task DownloadFeed(
                     "P" => new RecycleAdapter(context, postList, spaceBetweenAds),
                     "X" => new RecycleAdapter(context, postList, spaceBetweenAds, false),
                     "C" => new CategoryAdapter(context, postList as List<EmbeddedWpTerm>),
-                    "V" => new VideosAdapter(context, postList as List<CommentItem>),
+                    "V" => new VideosAdapter(context, postList as List<Entry>),
                     "U" => new UsersAdapter(context, postList as List<EmbeddedAuthor>),
                     "Pc" => new PostCommentsAdapter(context, postList as List<Reply>),
-                    "F" when frag is not null => new DbAdapter(frag, context, postList as List<RootObject>),
-                    "S" => new LiveScoreAdapter(context, postList as List<Match>),
+                    "F" when frag is not null => new DbAdapter(frag, context, postList as List<Database.Favorites>),
+                    "S" => new LiveScoreAdapter(context, postList as List<LiveScoreModel>),
                     _ => new RecycleAdapter(context, postList, spaceBetweenAds),
                 };
 

@@ -1,0 +1,24 @@
+// Stand-in for Google.Android.Material.AppBar of the Material binding: the app bar layouts (plain view groups) and MaterialToolbar.
+using Android.Content;
+
+namespace Google.Android.Material.AppBar
+{
+    public class AppBarLayout : global::Android.Widget.LinearLayout
+    {
+        public AppBarLayout(Context? context) : base(context) { }
+        public void SetExpanded(bool expanded) { }
+        public void SetExpanded(bool expanded, bool animate) { }
+    }
+
+    public class CollapsingToolbarLayout : global::Android.Widget.FrameLayout
+    {
+        public CollapsingToolbarLayout(Context? context) : base(context) { }
+        public string? Title { get; set; }
+        public bool TitleEnabled { get; set; } = true;
+    }
+
+    public class MaterialToolbar : AndroidX.AppCompat.Widget.Toolbar
+    {
+        public MaterialToolbar(Context? context) : base(context) { }
+    }
+}

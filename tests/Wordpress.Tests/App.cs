@@ -1,0 +1,23 @@
+using Device;
+using Servers;
+
+namespace Wordpress.Tests;
+
+/// <summary>The server stand-ins and one phone with the app installed, shared by the tests (the host is one per process).</summary>
+public sealed class App : IDisposable
+{
+    private readonly Running _servers;
+    public Phone Phone { get; }
+
+    public App()
+    {
+        _servers = StandInServers.Start();
+        _servers.UseInThisProcess();
+        Phone = new Phone(typeof(Resource).Assembly.Location, Path.Combine(Path.GetTempPath(), "wordpress-tests-" + Guid.NewGuid().ToString("N")));
+    }
+
+    public void Dispose() => _servers.Stop();
+}
+
+[CollectionDefinition("app")]
+public class AppCollection : ICollectionFixture<App>;
