@@ -393,9 +393,9 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 
         try
         {
-            // Without the view lifecycle owner, the provider stays registered with the activity
-            // after this fragment is gone. A new fragment adds another provider on top of it.
-            RequireActivity().AddMenuProvider(new ShowMenu());
+            // Tied to the view lifecycle, the provider only builds the menu while this page is the
+            // resumed one, so the favourites page's provider does not replace it.
+            RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, Lifecycle.State.Resumed);
         }
         catch (Exception)
         {

@@ -265,9 +265,9 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
 
         try
         {
-            // The menu provider is registered against the activity, not the view lifecycle, so it
-            // remains after this view goes away.
-            RequireActivity().AddMenuProvider(new ShowMenu());
+            // Tied to the view lifecycle, the provider only builds the menu while this page is the
+            // resumed one.
+            RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
         }
         catch (Exception e)
         {

@@ -107,7 +107,7 @@ public sealed class Phone
     private static void Back()
     {
         object? top;
-        lock (Host.Overlays) top = Host.Overlays.LastOrDefault(o => o is IOverlay { Content: not null });
+        lock (Host.Overlays) top = Host.Overlays.LastOrDefault(o => o is IOverlay { Transient: false });
         if (top is IOverlay overlay) overlay.Back();
         else Host.Current?.OnBackPressed();
     }
@@ -155,11 +155,7 @@ public sealed class Phone
                 yield return (item, () => m.Select(item));
         if (Host.Current is { OptionsMenu: { } options } activity)
             foreach (var item in Items(options))
-                yield return (item, () =>
-                {
-                    item.ExpandActionView();
-                    return activity.OnMenuItemSelected(0, item);
-                });
+                yield return (item, () => activity.OnMenuItemSelected(0, item));
     }
 
     private static IEnumerable<IMenuItem> Items(IMenu menu)
@@ -207,7 +203,7 @@ public sealed class Phone
             if (o.Content != null) Print(sb, o.Content, 1);
             if (o is IMenuView m) sb.AppendLine("  menu: " + string.Join(" | ", Items(m.Menu).Select(Describe)));
         }
-        lock (Host.Overlays) Host.Overlays.RemoveAll(o => o is IOverlay { Content: null } && o.GetType().Name.Contains("Toast"));
+        lock (Host.Overlays) Host.Overlays.RemoveAll(o => o is Toast);
         lock (Host.Records)
         {
             foreach (var r in Host.Records.Skip(_recordsShown)) sb.AppendLine(">> " + r);

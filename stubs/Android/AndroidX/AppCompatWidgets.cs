@@ -152,9 +152,8 @@ namespace AndroidX.AppCompat.Widget
             if (text != Query)
             {
                 Query = text;
-                var args = new QueryTextChangeEventArgs(false, text);
-                var handled = _listener?.OnQueryTextChange(text) ?? false;
-                QueryTextChange?.Invoke(this, args);
+                _listener?.OnQueryTextChange(text);
+                QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, text));
             }
             if (submit && text.Length > 0)
             {

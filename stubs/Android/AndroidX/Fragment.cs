@@ -12,7 +12,12 @@ namespace AndroidX.Activity
 {
     public class ComponentActivity : Android.App.Activity, ILifecycleOwner
     {
-        public ComponentActivity() => OnBackPressedDispatcher = new OnBackPressedDispatcher(this);
+        public ComponentActivity()
+        {
+            OnBackPressedDispatcher = new OnBackPressedDispatcher(this);
+            Lifecycle = new AndroidX.Lifecycle.Lifecycle(() => IsDestroyed ? AndroidX.Lifecycle.Lifecycle.State.Destroyed : IsResumed ? AndroidX.Lifecycle.Lifecycle.State.Resumed : AndroidX.Lifecycle.Lifecycle.State.Created);
+        }
+        public AndroidX.Lifecycle.Lifecycle Lifecycle { get; }
         public OnBackPressedDispatcher OnBackPressedDispatcher { get; }
 
         /// <summary>Back goes through the dispatcher: its enabled callbacks, then the fragment back stack, then Finish.</summary>
@@ -157,6 +162,13 @@ namespace AndroidX.Fragment.App
         public FragmentManager ChildFragmentManager => _childManager ??= new FragmentManager(null, this);
         internal FragmentManager? ChildManagerIfAny => _childManager;
         public ILifecycleOwner ViewLifecycleOwner => this;
+        public AndroidX.Lifecycle.Lifecycle Lifecycle => new(() => State switch
+        {
+            >= FragmentManager.Resumed => AndroidX.Lifecycle.Lifecycle.State.Resumed,
+            >= FragmentManager.Started => AndroidX.Lifecycle.Lifecycle.State.Started,
+            >= FragmentManager.Created => AndroidX.Lifecycle.Lifecycle.State.Created,
+            _ => Removing ? AndroidX.Lifecycle.Lifecycle.State.Destroyed : AndroidX.Lifecycle.Lifecycle.State.Initialized
+        });
         public Android.Content.Res.Resources Resources => RequireContext().Resources;
         public LayoutInflater LayoutInflater => LayoutInflater.From(RequireContext());
 
@@ -485,8 +497,10 @@ namespace AndroidX.Fragment.App
         {
             try
             {
+                var resumed = f.State >= Resumed;
                 while (f.State < target) Up(f);
                 while (f.State > target) Down(f);
+                if (resumed != f.State >= Resumed) Activity?.InvalidateOptionsMenu();
             }
             catch (Exception e)
             {

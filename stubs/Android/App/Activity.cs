@@ -49,7 +49,8 @@ namespace Android.App
 
     public class Activity : Android.Views.ContextThemeWrapper, IMenuHost
     {
-        private readonly List<IMenuProvider> _menuProviders = new();
+        private readonly List<(IMenuProvider provider, Func<bool> active)> _menuProviders = new();
+        private IEnumerable<IMenuProvider> ActiveMenuProviders => _menuProviders.Where(p => p.active()).Select(p => p.provider).ToList();
         private LayoutInflater? _inflater;
         public Intent? Intent { get; set; }
         public bool IsFinishing { get; internal set; }
@@ -179,9 +180,9 @@ namespace Android.App
                 if (IsDestroyed) return;
                 var menu = new Menu(this);
                 OnCreateOptionsMenu(menu);
-                foreach (var p in _menuProviders.ToList()) p.OnCreateMenu(menu, MenuInflater);
+                foreach (var p in ActiveMenuProviders) p.OnCreateMenu(menu, MenuInflater);
                 OnPrepareOptionsMenu(menu);
-                foreach (var p in _menuProviders.ToList()) p.OnPrepareMenu(menu);
+                foreach (var p in ActiveMenuProviders) p.OnPrepareMenu(menu);
                 OptionsMenu = menu;
             });
         }
@@ -190,22 +191,26 @@ namespace Android.App
         public virtual bool OnMenuItemSelected(int featureId, IMenuItem item)
         {
             if (OnOptionsItemSelected(item)) return true;
-            foreach (var p in _menuProviders.ToList())
+            foreach (var p in ActiveMenuProviders)
                 if (p.OnMenuItemSelected(item)) return true;
             return false;
         }
 
-        public void AddMenuProvider(IMenuProvider provider)
+        public void AddMenuProvider(IMenuProvider provider) => AddMenuProvider(provider, () => true);
+
+        /// <summary>A provider that takes part in the menu only while its owner is at least in the given state.</summary>
+        public void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner, AndroidX.Lifecycle.Lifecycle.State state) =>
+            AddMenuProvider(provider, () => owner.Lifecycle.CurrentState.IsAtLeast(state));
+
+        private void AddMenuProvider(IMenuProvider provider, Func<bool> active)
         {
-            _menuProviders.Add(provider);
+            _menuProviders.Add((provider, active));
             InvalidateOptionsMenu();
         }
 
-        public void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner) => AddMenuProvider(provider);
-
         public void RemoveMenuProvider(IMenuProvider provider)
         {
-            _menuProviders.Remove(provider);
+            _menuProviders.RemoveAll(p => p.provider == provider);
             InvalidateOptionsMenu();
         }
 

@@ -100,4 +100,6 @@ public interface IOverlay
     string Describe();
     /// <summary>Closes it as the back key would.</summary>
     void Back();
+    /// <summary>Gone by itself after a while (toast, snackbar): back goes past it.</summary>
+    bool Transient => false;
 }

@@ -48,5 +48,28 @@ namespace Android.Animation
 
 namespace AndroidX.Lifecycle
 {
-    public interface ILifecycleOwner { }
+    public interface ILifecycleOwner
+    {
+        Lifecycle Lifecycle { get; }
+    }
+
+    /// <summary>A lifecycle whose state is read from its owner.</summary>
+    public sealed class Lifecycle : Java.Lang.Object
+    {
+        private readonly Func<State> _state;
+        public Lifecycle(Func<State> state) => _state = state;
+        public State CurrentState => _state();
+
+        public sealed class State : Java.Lang.Object
+        {
+            private readonly int _value;
+            private State(int value) => _value = value;
+            public static State Destroyed { get; } = new(0);
+            public static State Initialized { get; } = new(1);
+            public static State Created { get; } = new(2);
+            public static State Started { get; } = new(3);
+            public static State Resumed { get; } = new(4);
+            public bool IsAtLeast(State state) => _value >= state._value;
+        }
+    }
 }
