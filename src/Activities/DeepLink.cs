@@ -68,9 +68,8 @@ public class DeepLink : AppCompatActivity
         WebSettings? settings = webView?.Settings;
         if (settings != null) settings.JavaScriptEnabled = true;
         webView?.SetWebViewClient(new DeepLinkClient());
-        // The link path is appended to the site_domaine string after a "/", so site_domaine must
-        // not end with a slash.
-        webView?.LoadUrl(GetString(Resource.String.site_domaine) + "/" + path);
+        // The link path starts with "/", so site_domaine must not end with a slash.
+        webView?.LoadUrl(GetString(Resource.String.site_domaine) + path);
     }
 
     // Back always returns to MainActivity with ClearTop instead of going back in the WebView or

@@ -76,7 +76,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             {
                 _cPastPage = GetJson.CNextPage;
                 // isFirstLoad 1 appends to the current adapter instead of replacing it.
-                Run(() => GetComments(1, GetJson.CNextPage.ToString())).ConfigureAwait(false);
+                Run(() => GetComments(1, _cPastPage.ToString())).ConfigureAwait(false);
                 // Cleared straight away so that a second scroll event before the request returns
                 // sees no token and ends loading instead of asking again.
                 GetJson.CNextPage = null;
@@ -498,13 +498,16 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             else
             {
                 _commentList = await GetJson.GetVideoComments(this, _id.ToString(), pageToken).ConfigureAwait(false);
-                _cAdapter = _mRecyclerView?.GetAdapter() as VidCommentsAdapter;
-                // Skips comments that are already shown, so overlapping pages do not create
-                // duplicates.
-                foreach (var item in _commentList.Where(v => !_cAdapter!.Items!.Contains(v))) _cAdapter?.Add(item);
-                // Tells the load-on-demand behavior this page is done, so the next scroll can ask
-                // again.
-                _cAdapter?.NotifyLoadingFinished();
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    _cAdapter = _mRecyclerView?.GetAdapter() as VidCommentsAdapter;
+                    // Skips comments that are already shown, so overlapping pages do not create
+                    // duplicates.
+                    foreach (var item in _commentList.Where(v => !_cAdapter!.Items!.Contains(v))) _cAdapter?.Add(item);
+                    // Tells the load-on-demand behavior this page is done, so the next scroll can ask
+                    // again.
+                    _cAdapter?.NotifyLoadingFinished();
+                });
             }
         }
     }

@@ -67,6 +67,7 @@ public static class CacheAdapter
             }
             else
             {
+                cont.Id = (await _database!.Table<CacheContent>().Where(d => d.Key == key).FirstAsync()).Id;
                 await _database?.UpdateAsync(cont)!;
             }
 

@@ -96,6 +96,9 @@ namespace Wordpress.Adapters
                 _ => new MyPost(v) { }
             };
 
+            // Subscribed once per holder, so a rebind does not add a second popup per tap.
+            vh.MOptions.Click += (_, _) => ShowOptions(vh.MOptions, Items[vh.AbsoluteAdapterPosition] as RootObject);
+
             if (viewType != 1)
             {
                 // Only the card types with a horizontal section have a "more" button and an inner
@@ -335,7 +338,6 @@ namespace Wordpress.Adapters
                         finally
                         {
                             vh.MCategory.Text = _category.ToString();
-                            vh.MOptions.Click += (_, _) => { ShowOptions(vh.MOptions, p); };
                         }
                     });
 

@@ -39,7 +39,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     private static CategoryAdapter? _cAdapter;
     private static LoadOnDemandBehavior? _loadMore;
     private static FragmentActivity? _context;
-    private static readonly CancellationTokenSource CancelManager = new();
+    private static CancellationTokenSource CancelManager = new();
     private LinearLayout? _cardMessage;
     /// <summary>
     /// Page number sent to GetCategories. It starts at 1, load-more raises it by one, and refresh
@@ -169,6 +169,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
 
     public override View OnCreateView(LayoutInflater? inflater, ViewGroup? container, Bundle? savedInstanceState)
     {
+        CancelManager = new CancellationTokenSource();
         // With a null root, the layout_* attributes on the layout's root element are not applied.
         var view = inflater?.Inflate(Resource.Layout.Fragment_Categories, null);
 
@@ -310,8 +311,10 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                         try
                         {
                             // The whole adapter list is cached, not just this page, so going
-                            // offline later shows every page loaded so far.
-                            await Methods.AddToCache($"{catData}", _cAdapter?.Items);
+                            // offline later shows every page loaded so far. The page is joined in
+                            // here on the main thread, where AddItems adds it later.
+                            await Methods.AddToCache($"{catData}", await MainThread.InvokeOnMainThreadAsync(() =>
+                                _cAdapter?.Items?.Cast<EmbeddedWpTerm>().UnionBy(_categoryList, t => t.Id).ToList()));
                         }
                         catch (Exception)
                         {
@@ -477,7 +480,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
 
     /// <summary>
     /// Cancelling the shared token stops every later OnLoadStarted, refresh and download from
-    /// running.
+    /// running, until a view made again makes a new token.
     /// </summary>
     public override void OnDestroy()
     {
@@ -563,7 +566,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
         try
         {
             //Set ActionBar
-            RequireActivity().AddMenuProvider(new ShowMenu());
+            RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
         }
         catch (Exception)
         {

@@ -59,7 +59,7 @@ public class CategoryAdapter : ListViewAdapter
             {
                 for (var i = 0; i < list.Count; i++)
                 {
-                    if (!Items.Contains(list[i]))
+                    if (!Items.Cast<EmbeddedWpTerm>().Any(t => t.Id == list[i].Id))
                         Items.Add(list[i]);
                 }
 

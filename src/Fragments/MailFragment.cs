@@ -199,10 +199,9 @@ public class MailFragment : Fragment
 
                 // Reached only when SendEmail returns without throwing. If it throws, the typed
                 // text is kept.
-                ClearAll();
-
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
+                    ClearAll();
                     _sendFab.Visibility = ViewStates.Visible;
                 });
             }

@@ -65,7 +65,7 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
 
                     // The page is fetched off the UI thread with isFirstLoad set to 1, so the
                     // results are appended to the current adapter rather than replacing it.
-                    Task.Run(async () => await GetSubComments(1, GetJson.SNextPage.ToString()), cancelManager.Token)
+                    Task.Run(async () => await GetSubComments(1, _sPastPage.ToString()), cancelManager.Token)
                         .ConfigureAwait(false);
 
                     // The token is cleared right after it is used; a new one is expected to be set
@@ -204,7 +204,9 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
         else
         {
             _sList = await GetJson.GetVideoSubComments(Activity, Arguments.GetString("ParentID"), pageToken);
-            _sAdapter = (VidSubCommentsAdapter)_mRecyclerView.GetAdapter();
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                _sAdapter = (VidSubCommentsAdapter)_mRecyclerView.GetAdapter();
                 // Replies the adapter already holds are skipped so overlapping pages add no
                 // duplicates; Contains depends on TopLevelComment equality.
                 foreach (var h in _sList.Where(v => !_sAdapter.Items.Contains(v)))
@@ -213,6 +215,7 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
                 }
 
                 _sAdapter.NotifyLoadingFinished();
+            });
         }
     }
 }

@@ -618,7 +618,7 @@ namespace Wordpress.Fragments
 
             try
             {
-                ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu());
+                ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
             }
             catch (Exception)
             {

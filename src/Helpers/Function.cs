@@ -19,7 +19,6 @@ using Microsoft.Maui.Networking;
 using Polly;
 using System.Globalization;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Text;
 using System.Text.RegularExpressions;
 using TimeAgo;
@@ -77,8 +76,9 @@ public static class Function{
     {
         try
         {
-            var ping = new Ping();
-            return ping.Send(website).Status == IPStatus.Success;
+            // Asks the site itself: a ping takes a host name, not this URL, and the site may not answer ICMP.
+            using var client = new HttpClient();
+            return client.SendAsync(new HttpRequestMessage(HttpMethod.Head, website)).Result.IsSuccessStatusCode;
         }
         catch (Exception)
         {

@@ -855,7 +855,7 @@ public static async Task DownloadFeed(
             };
 
             // Parameters are concatenated without URL encoding, so text with '&' or '#' is cut
-            // short. dj=1 asks for a JSON object, and the array deserializer may not accept that.
+            // short. dj=1 asks for a JSON object, which FetchJsonAsync reads as a one-item list.
             return await FetchJsonAsync<Sentence>(RequestUriUtil.GetUriWithQueryString("https://translate.googleapis.com/translate_a/single?client=gtx&sl=auto&format=html&dt=t&ie=UTF-8&oe=UTF-8&dj=1&source=icon"
         , dictionary)).ConfigureAwait(false);
         }

@@ -75,7 +75,8 @@ public sealed class Phone
             case "tap":
                 var view = Find(args[0], args.Length > 1 ? int.Parse(args[1]) : 1);
                 if (view == null) return "no view " + args[0];
-                view.PerformClick();
+                // A touch that the view does not take goes on to its parents, as on a phone.
+                for (View? v = view; v is { Enabled: true } && !v.PerformClick(); v = v.Parent) { }
                 return null;
             case "dialog":
                 var button = args[0] switch { "positive" => "button1", "negative" => "button2", _ => "button3" };
@@ -118,7 +119,7 @@ public sealed class Phone
         switch (target)
         {
             case ITypeable t: t.Type(text, submit); return null;
-            case TextView tv: tv.Text = text; return null;
+            case TextView tv: tv.Text = text; tv.Error = null; return null; // typing clears a field's error, as on a phone
             default: return "no field " + id;
         }
     }
@@ -210,7 +211,7 @@ public sealed class Phone
             _recordsShown = Host.Records.Count;
         }
         lock (Host.Notifications)
-            foreach (var n in Host.Notifications) sb.AppendLine("[notification] " + n);
+            foreach (var n in Host.Notifications) sb.AppendLine(n);
         return sb.ToString();
     });
 

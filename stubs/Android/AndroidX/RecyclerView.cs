@@ -13,7 +13,7 @@ namespace AndroidX.RecyclerView.Widget
         public const int NoPosition = -1;
         public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
 
-        private Adapter? _adapter;
+        private Adapter? _adapter, _bound;
         private LayoutManager? _layout;
         private ItemAnimator? _animator = new ItemAnimator();
         private readonly List<ViewHolder> _holders = new();
@@ -92,7 +92,10 @@ namespace AndroidX.RecyclerView.Widget
         {
             _pending = false;
             var adapter = _adapter;
-            var old = _holders.ToList();
+            // Android keeps no holder of an adapter that was swapped out (the view pool is cleared).
+            var old = adapter == _bound ? _holders.ToList() : [];
+            foreach (var h in _holders.Except(old)) h.Unbind();
+            _bound = adapter;
             _holders.Clear();
             RemoveAllViews();
             if (adapter == null || _layout == null)
@@ -161,7 +164,10 @@ namespace AndroidX.RecyclerView.Widget
                 : new LinearLayoutManager(Context, horizontal ? 0 : 1, false));
         }
 
-        public override string? Describe() => _adapter == null ? null : "items " + _adapter.ItemCount;
+        public override string? Describe() => _adapter == null ? null : "items " + _adapter.ItemCount + (_layout is GridLayoutManager { SpanCount: > 1 } g
+            ? $", {g.SpanCount} columns" + (g.GetSpanSizeLookup() is GridLayoutManager.DefaultSpanSizeLookup ? ""
+                : ", spans " + string.Join(" ", Enumerable.Range(0, _adapter.ItemCount).Select(g.GetSpanSizeLookup().GetSpanSize)))
+            : "");
 
         private sealed class Observer : AdapterDataObserver
         {

@@ -78,7 +78,7 @@ namespace Android.Graphics.Drawables
     {
         public Color Color { get; }
         public ColorDrawable(Color color) => Color = color;
-        public override string? Describe() => null;
+        public override string? Describe() => "background " + Color;
     }
 }
 
@@ -116,7 +116,7 @@ namespace Android.Net
         public string? Scheme => _value.Contains(':') ? _value[.._value.IndexOf(':')] : null;
         private System.Uri? Absolute => System.Uri.TryCreate(_value, UriKind.Absolute, out var u) ? u : null;
         public string? Host => Absolute?.Host is { Length: > 0 } h ? h : null;
-        public string? Path => Absolute?.AbsolutePath;
+        public string? Path => Absolute is not { } u ? null : u.AbsolutePath == "/" && !_value.Split('?', '#')[0].EndsWith('/') ? "" : u.AbsolutePath;
         public string? Query => Absolute?.Query is { Length: > 1 } q ? q[1..] : null;
         public string? LastPathSegment => Absolute?.Segments.LastOrDefault()?.Trim('/');
         public IList<string> PathSegments => Absolute?.Segments.Select(s => s.Trim('/')).Where(s => s.Length > 0).ToList() ?? new List<string>();

@@ -28,9 +28,6 @@ namespace Microsoft.Maui.ApplicationModel
 
         public static Task InvokeOnMainThreadAsync(Func<Task> func) => InvokeOnMainThreadAsync<Task>(func).Unwrap();
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> func) => InvokeOnMainThreadAsync<Task<T>>(func).Unwrap();
-
-        public static Task<SynchronizationContext> GetMainThreadSynchronizationContextAsync() =>
-            InvokeOnMainThreadAsync(() => SynchronizationContext.Current!);
     }
 
     public static class Platform
@@ -38,11 +35,8 @@ namespace Microsoft.Maui.ApplicationModel
         /// <summary>The application context, as MAUI gives it.</summary>
         public static Context AppContext => Host.Application;
         public static Android.App.Activity? CurrentActivity => Host.Current;
-        public static void Init(Android.App.Application application) { }
         public static void Init(Android.App.Activity activity, Android.OS.Bundle? bundle) { }
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
-        public static void OnResume(Android.App.Activity? activity = null) { }
-        public static void OnNewIntent(Intent? intent) { }
     }
 
     public static class AppInfo
@@ -52,7 +46,6 @@ namespace Microsoft.Maui.ApplicationModel
         public static string VersionString => StandIn.Manifest.VersionName;
         public static Version Version => Version.TryParse(StandIn.Manifest.VersionName, out var v) ? v : new Version(1, 0);
         public static string BuildString => StandIn.Manifest.VersionCode.ToString();
-        public static void ShowSettingsUI() => Host.Record("intent: android.settings.APPLICATION_DETAILS_SETTINGS package:" + PackageName);
     }
 
     public class FeatureNotSupportedException : NotSupportedException
@@ -147,7 +140,7 @@ namespace Microsoft.Maui.ApplicationModel.Communication
             var lines = new List<string> { "e-mail draft to " + string.Join(", ", message.To ?? new List<string>()) };
             if (message.Cc is { Count: > 0 }) lines.Add("cc: " + string.Join(", ", message.Cc));
             lines.Add("subject: " + message.Subject);
-            lines.Add("body: " + message.Body);
+            lines.Add("body: " + message.Body?.TrimEnd().Replace("\n", "\n   "));
             Host.Record(string.Join("\n   ", lines));
             return Task.CompletedTask;
         }

@@ -26,7 +26,9 @@ namespace Android.Views.InputMethods
 
     internal static class InputMethodService
     {
+#pragma warning disable CA2255 // registers the system service when the library loads, as the host would at boot
         [ModuleInitializer]
+#pragma warning restore CA2255
         internal static void Register() => Android.Content.SystemServices.Register(Android.Content.Context.InputMethodService, new InputMethodManager());
     }
 }

@@ -74,7 +74,9 @@ namespace Android.App
         private readonly List<(string? tag, int id, string line)> _shown = new();
         private string _dataDir = "";
 
+#pragma warning disable CA2255 // registers the system service when the library loads, as the host would at boot
         [ModuleInitializer]
+#pragma warning restore CA2255
         internal static void Register() => SystemServices.Register(Context.NotificationService, Instance);
 
         public static NotificationManager FromContext(Context? context) => Instance;

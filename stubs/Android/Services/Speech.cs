@@ -71,7 +71,7 @@ namespace Android.Speech.Tts
         public OperationResult Speak(Java.Lang.ICharSequence? text, QueueMode queueMode, Bundle? @params, string? utteranceId) =>
             Speak(text?.ToString(), queueMode, @params, utteranceId);
 
-        /// <summary>Records "speak: text", then posts the listener's OnStart and OnDone.</summary>
+        /// <summary>Records "speak: text", then posts the listener's OnStart, and OnDone once the text is read (60 ms a character).</summary>
         public OperationResult Speak(string? text, QueueMode queueMode, Bundle? @params, string? utteranceId)
         {
             if (_shutdown || text == null) return OperationResult.Error;
@@ -79,12 +79,12 @@ namespace Android.Speech.Tts
             IsSpeaking = true;
             var generation = ++_generation;
             Host.Post(() => { if (generation == _generation) _listener?.OnStart(utteranceId); });
-            Host.Post(() =>
+            Host.PostDelayed(() =>
             {
                 if (generation != _generation) return;
                 IsSpeaking = false;
                 _listener?.OnDone(utteranceId);
-            });
+            }, text.Length * 60L);
             return OperationResult.Success;
         }
 

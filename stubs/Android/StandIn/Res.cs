@@ -217,12 +217,13 @@ public static class Res
         foreach (var e in Xml("menu", menuId).Elements()) AddMenuItems(e, menu, 0);
     }
 
-    private static void AddMenuItems(XElement e, IMenu menu, int groupId)
+    private static void AddMenuItems(XElement e, IMenu menu, int groupId, bool single = false)
     {
         if (e.Name.LocalName == "group")
         {
             var gid = (string?)e.Attribute(AndroidNs + "id");
-            foreach (var c in e.Elements()) AddMenuItems(c, menu, gid != null ? Ref(gid) : 0);
+            var one = (string?)e.Attribute(AndroidNs + "checkableBehavior") == "single";
+            foreach (var c in e.Elements()) AddMenuItems(c, menu, gid != null ? Ref(gid) : 0, one);
             return;
         }
         if (e.Name.LocalName != "item") return;
@@ -231,7 +232,8 @@ public static class Res
         var item = menu.Add(groupId, idRef != null ? Ref(idRef) : 0, 0, title != null ? Resolve(title) : "");
         if (item == null) return;
         if ((string?)e.Attribute(AndroidNs + "visible") == "false") item.SetVisible(false);
-        if ((string?)e.Attribute(AndroidNs + "checkable") == "true") item.SetCheckable(true);
+        if ((string?)e.Attribute(AndroidNs + "checkable") == "true" || single) item.SetCheckable(true);
+        if (single && item is Android.Views.MenuItem choice) choice.Exclusive = true;
         if ((string?)e.Attribute(AndroidNs + "checked") == "true") item.SetChecked(true);
         var icon = (string?)e.Attribute(AndroidNs + "icon");
         if (icon != null && item is Android.Views.MenuItem mi) mi.IconName = icon;

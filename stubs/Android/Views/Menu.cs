@@ -146,7 +146,14 @@ namespace Android.Views
         }
 
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
-        public IMenuItem SetChecked(bool isChecked) { IsCheckedRaw = isChecked; return this; }
+        /// <summary>An item of a group with checkableBehavior "single": checking it unchecks the group's others.</summary>
+        internal bool Exclusive { get; set; }
+        public IMenuItem SetChecked(bool isChecked)
+        {
+            if (isChecked && Exclusive) foreach (var i in _menu.Items.Where(i => i.Exclusive && i.GroupId == GroupId)) i.IsCheckedRaw = false;
+            IsCheckedRaw = isChecked;
+            return this;
+        }
         public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
         public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
         public IMenuItem SetTitle(string? title) { Title = title; return this; }
@@ -216,6 +223,7 @@ namespace AndroidX.Core.View
     public interface IMenuHost
     {
         void AddMenuProvider(IMenuProvider provider);
+        void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner, AndroidX.Lifecycle.Lifecycle.State state);
         void RemoveMenuProvider(IMenuProvider provider);
         void InvalidateMenu();
     }

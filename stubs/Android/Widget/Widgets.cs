@@ -151,6 +151,7 @@ namespace Android.Widget
             if (_text.Length > 0) parts.Add("\"" + Flatten(_text) + "\"");
             else if (Hint != null) parts.Add("hint \"" + Hint + "\"");
             if (Error != null) parts.Add("error \"" + Error + "\"");
+            if (CurrentTextColor != 0) parts.Add("colour " + new Color(CurrentTextColor));
             return parts.Count == 0 ? null : string.Join(" ", parts);
         }
 

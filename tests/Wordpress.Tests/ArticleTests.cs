@@ -1,0 +1,77 @@
+using Wordpress.Helpers;
+
+namespace Wordpress.Tests;
+
+[Collection("app")]
+public class ArticleTests(App app)
+{
+    private const string Qualified = "\"المنتخب المغربي يفوز في التصفيات ويحجز بطاقة التأهل\"";
+
+    private string Open(string card, bool slider = false)
+    {
+        Function.Pref.Edit()!.PutBoolean("ISwipeRight", slider).Apply();
+        app.Phone.Start();
+        app.Phone.Do("tap home");
+        app.Phone.Do("tap radio_arabic");
+        return app.Phone.Do("tap " + card);
+    }
+
+    [Fact]
+    public void CardOpensTheArticleAndItsFavouriteShowsInTheFavouritesTab()
+    {
+        var article = Open("click 2");
+        Assert.StartsWith("== RssDetails", article);
+        Assert.Contains("tvPostTitle MaterialTextView " + Qualified, article);
+        Assert.Contains("tvAuthor MaterialTextView \"سارة بنعلي\"", article);
+        Assert.Contains("image https://news-portal.example/wp-content/uploads/2025/03/lions-victoire-qualif-768x512.jpg", article);
+        Assert.Contains("webView WebView page \"فاز المنتخب المغربي على النيجر", article);
+        Assert.Contains("tvComments MaterialTextView \"3\"", article);
+
+        if (article.Contains("ic_fab_star_on")) app.Phone.Do("tap fab_favorite");
+        Assert.Contains("ic_fab_star_on", app.Phone.Do("tap fab_favorite"));
+        app.Phone.Do("back");
+        Assert.Contains("title MaterialTextView " + Qualified, app.Phone.Do("pick slidingTabs 1"));
+        Assert.Contains("tvPostTitle MaterialTextView " + Qualified, app.Phone.Do("tap card 1"));
+        app.Phone.Do("tap fab_favorite");
+    }
+
+    [Fact]
+    public void ArticleToolsShowItsCommentsRelatedPostsFontSizeAndTranslation()
+    {
+        var article = Open("click 2");
+        Assert.Contains("related_list RadListView items 5", article);
+        Assert.DoesNotContain("postTitle MaterialTextView " + Qualified, article);
+        Assert.Contains("tvPostTitle MaterialTextView \"المنتخب المغربي يواجه البرازيل وديا في مراكش\"", app.Phone.Do("tap postTitle 1"));
+        app.Phone.Do("back");
+
+        var comments = app.Phone.Do("menu menu_comments");
+        Assert.Contains("recyler RadListView items 3", comments);
+        Assert.Contains("tv_content MaterialTextView \"مبروك التأهل للمونديال\"", comments);
+        app.Phone.Do("back");
+
+        app.Phone.Do("menu menu_font");
+        app.Phone.Do("seek size_bar 55");
+        Assert.Contains("\" font size 55", app.Phone.Do("tap save_size"));
+
+        app.Phone.Do("back");
+        app.Phone.Do("tap postTitle 1");
+        Assert.Contains("webView WebView page \"المنتخب féminine a terminé sa préparation في Saïdia", app.Phone.Do("menu menu_translate"));
+    }
+
+    [Fact]
+    public void SwipeModeOpensTheSliderAtTheTappedPostAndPagesToTheNext()
+    {
+        try
+        {
+            var slider = Open("click 2", slider: true);
+            Assert.StartsWith("== NewsSlider", slider);
+            Assert.Contains("news_pager ViewPager2 page 2 of", slider);
+            Assert.Contains("tvPostTitle MaterialTextView " + Qualified, slider);
+            Assert.Contains("tvPostTitle MaterialTextView \"حوار مع رئيس الرجاء حول مشروع الأكاديمية\"", app.Phone.Do("pick news_pager 3"));
+        }
+        finally
+        {
+            Function.Pref.Edit()!.PutBoolean("ISwipeRight", false).Apply();
+        }
+    }
+}

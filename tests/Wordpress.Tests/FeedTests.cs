@@ -1,0 +1,113 @@
+using System.Text.RegularExpressions;
+using StandIn;
+using Wordpress.Helpers;
+
+namespace Wordpress.Tests;
+
+[Collection("app")]
+public class FeedTests(App app)
+{
+    private static List<string> Titles(string screen, string id = "postTitle") =>
+        Regex.Matches(screen, id + " MaterialTextView \"(.*)\"").Select(m => m.Groups[1].Value).ToList();
+
+    private static string Text(int id) => Host.Invoke(() => Host.Application.GetString(id))!;
+
+    private void ClearFavourites()
+    {
+        var screen = app.Phone.Do("pick slidingTabs 1");
+        for (var i = 0; i < 30 && screen.Contains("item_overflow"); i++) screen = app.Phone.Do("swipe newsRecylerView 1 start");
+        app.Phone.Do("pick slidingTabs 0");
+    }
+
+    [Fact]
+    public void ScrollingToTheEndAppendsTheNextPage()
+    {
+        app.Phone.Start();
+        var first = Titles(app.Phone.Do("pull recycler"));
+        var all = Titles(app.Phone.Do("scroll recycler"));
+        Assert.True(all.Count > first.Count, string.Join("\n", all));
+        Assert.Equal(first, all.Take(first.Count));
+        Assert.DoesNotContain(all.Skip(first.Count), first.Contains);
+        Assert.Single(Regex.Matches(app.Phone.Do("tap bookmarkO 2"), "popup menu"));
+    }
+
+    [Fact]
+    public void SearchShowsOnlyThePostsWithTheWordOrSaysThereAreNone()
+    {
+        app.Phone.Start();
+        app.Phone.Do("menu action_search");
+        var screen = app.Phone.Do("search action_search Zerouali");
+        Assert.Contains("profileRecyler RadListView items 1", screen);
+        Assert.Contains("Brahim Zerouali nommé pour le Ballon d'or africain", screen);
+        Assert.Contains("action_search", app.Phone.Do("back"));
+        app.Phone.Do("menu action_search");
+        screen = app.Phone.Do("search action_search xyzzy");
+        Assert.Contains($"SecSubTitle MaterialTextView \"{Text(Resource.String.Lbl_NoDataFound)}\"", screen);
+        Assert.DoesNotContain("e-mail draft", screen);
+    }
+
+    [Fact]
+    public void PostOptionsShareTheLinkAndToggleTheBookmarkSeenInTheFavouritesTab()
+    {
+        var title = Titles(app.Phone.Start())[1];
+        ClearFavourites();
+        app.Phone.Do("tap bookmarkO 2");
+        Assert.Contains($"TEXT={title}\nhttps://news-portal.example/?p=", app.Phone.Do("menu share"));
+        app.Phone.Do("tap bookmarkO 2");
+        app.Phone.Do("menu unmark");
+        Assert.Equal([title], Titles(app.Phone.Do("pick slidingTabs 1"), "title"));
+        app.Phone.Do("pick slidingTabs 0");
+        app.Phone.Do("tap bookmarkO 2");
+        app.Phone.Do("menu unmark");
+        Assert.Contains("card_view_message", app.Phone.Do("pick slidingTabs 1"));
+    }
+
+    [Fact]
+    public void FavouritesFilterAsYouTypeAndDeleteByDialogAndBySwipe()
+    {
+        app.Phone.Start();
+        ClearFavourites();
+        foreach (var n in new[] { 2, 3 })
+        {
+            Assert.Contains("popup menu", app.Phone.Do($"tap bookmarkO {n}"));
+            app.Phone.Do("menu unmark");
+        }
+        var titles = Titles(app.Phone.Do("pick slidingTabs 1"), "title");
+        Assert.Equal(2, titles.Count);
+        app.Phone.Do("menu menu_search");
+        var screen = app.Phone.Do("type menu_search " + titles[0].Split(' ').First(w => !titles[1].Contains(w)));
+        Assert.Equal(titles[..1], Titles(screen, "title"));
+        Assert.Equal(titles, Titles(app.Phone.Do("type menu_search "), "title"));
+        Assert.Single(Regex.Matches(app.Phone.Do("tap item_overflow 1"), "-- dialog"));
+        Assert.Equal(titles[1..], Titles(app.Phone.Do("dialog positive"), "title"));
+        screen = app.Phone.Do("swipe newsRecylerView 1 start");
+        Assert.Empty(Titles(screen, "title"));
+        Assert.Contains($"SecSubTitle MaterialTextView \"{Text(Resource.String.Lbl_NoFav)}\"", screen);
+    }
+
+    [Fact]
+    public void ANewerPostThanTheLastSeenShowsTheReloadButton()
+    {
+        app.Phone.Start();
+        Host.Invoke(() => GetJson.LastArticle("1201"));
+        Assert.Contains("btnReload", app.Phone.Start());
+        var screen = app.Phone.Do("tap btnReload");
+        Assert.DoesNotContain("btnReload", screen);
+        Assert.NotEqual("1201", Host.Invoke(() => Function.Pref.GetString("ArticleID", null)));
+    }
+
+    [Fact]
+    public void OfflineTheFeedComesFromTheCache()
+    {
+        var online = Titles(app.Phone.Start());
+        app.Phone.Do("offline");
+        try
+        {
+            Assert.Equal(online, Titles(app.Phone.Start()));
+        }
+        finally
+        {
+            app.Phone.Do("online");
+        }
+    }
+}
