@@ -137,8 +137,6 @@ namespace AndroidX.AppCompat.Widget
         public int MaxWidth { get; set; }
         public event EventHandler<QueryTextChangeEventArgs>? QueryTextChange;
         public event EventHandler<QueryTextSubmitEventArgs>? QueryTextSubmit;
-        public event EventHandler? SearchClick;
-        public event EventHandler<CloseEventArgs>? Close;
 
         public void SetOnQueryTextListener(IOnQueryTextListener? listener) => _listener = listener;
         public void SetIconifiedByDefault(bool iconified) => IconifiedByDefault = iconified;
@@ -165,7 +163,6 @@ namespace AndroidX.AppCompat.Widget
         public void Type(string text, bool submit)
         {
             Iconified = false;
-            SearchClick?.Invoke(this, EventArgs.Empty);
             SetQuery(text, submit);
         }
 
@@ -192,10 +189,6 @@ namespace AndroidX.AppCompat.Widget
             public string NewText => Query;
         }
 
-        public class CloseEventArgs : EventArgs
-        {
-            public bool Handled { get; set; }
-        }
     }
 
     /// <summary>A popup menu anchored to a view, shown as an overlay whose items the device picks (IMenuView).</summary>

@@ -150,7 +150,6 @@ namespace Android.Gms.Ads.Interstitial
 
     public abstract class InterstitialAdLoadCallback : AdLoadCallback
     {
-        public virtual void OnAdLoaded(InterstitialAd interstitialAd) { }
     }
 }
 

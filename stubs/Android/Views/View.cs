@@ -67,7 +67,6 @@ namespace Android.Views
 
         public event EventHandler? Click;
         public event EventHandler<LongClickEventArgs>? LongClick;
-        public event EventHandler<TouchEventArgs>? Touch;
 
         public void SetOnClickListener(IOnClickListener? listener) => _clickListener = listener == null ? null : () => listener.OnClick(this);
         public void SetOnLongClickListener(IOnLongClickListener? listener) { }
@@ -169,7 +168,6 @@ namespace Android.Views
 
     public class ViewTreeObserver : Java.Lang.Object
     {
-        public event EventHandler? GlobalLayout;
         public bool IsAlive => true;
     }
 
