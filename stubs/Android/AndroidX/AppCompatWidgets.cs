@@ -10,15 +10,8 @@ namespace AndroidX.AppCompat.Widget
 {
     public class AppCompatTextView : TextView { public AppCompatTextView(Context? context) : base(context) { } }
     public class AppCompatButton : Button { public AppCompatButton(Context? context) : base(context) { } }
-    public class AppCompatImageView : ImageView { public AppCompatImageView(Context? context) : base(context) { } }
-    public class AppCompatImageButton : ImageButton { public AppCompatImageButton(Context? context) : base(context) { } }
-    public class AppCompatEditText : EditText { public AppCompatEditText(Context? context) : base(context) { } }
-    public class AppCompatAutoCompleteTextView : AutoCompleteTextView { public AppCompatAutoCompleteTextView(Context? context) : base(context) { } }
-    public class AppCompatCheckBox : CheckBox { public AppCompatCheckBox(Context? context) : base(context) { } }
-    public class AppCompatRadioButton : RadioButton { public AppCompatRadioButton(Context? context) : base(context) { } }
     public class SwitchCompat : CompoundButton { public SwitchCompat(Context? context) : base(context) { } }
     public class LinearLayoutCompat : LinearLayout { public LinearLayoutCompat(Context? context) : base(context) { } }
-    public class AppCompatSeekBar : SeekBar { public AppCompatSeekBar(Context? context) : base(context) { } }
 
     public class Toolbar : ViewGroup
     {
@@ -29,20 +22,11 @@ namespace AndroidX.AppCompat.Widget
         public Toolbar(Context? context) : base(context) { }
         public string? Title { get; set; }
         public string? Subtitle { get; set; }
-        public Java.Lang.ICharSequence? TitleFormatted { get => Title == null ? null : new Java.Lang.String(Title); set => Title = value?.ToString(); }
-        public Android.Graphics.Drawables.Drawable? NavigationIcon { get; private set; }
         public IMenu Menu => _menu ??= new Menu(Context);
         public event EventHandler<NavigationClickEventArgs>? NavigationClick;
-        public event EventHandler<MenuItemClickEventArgs>? MenuItemClick;
 
-        public void SetTitle(int resId) => Title = Res.GetString(resId);
-        public void SetSubtitle(int resId) => Subtitle = Res.GetString(resId);
-        public void SetTitleTextColor(Android.Graphics.Color color) { }
-        public void SetSubtitleTextColor(Android.Graphics.Color color) { }
         public void InflateMenu(int resId) => Res.InflateMenu(Context, resId, Menu);
         public void SetNavigationOnClickListener(View.IOnClickListener? listener) => _navigationListener = listener;
-        public void SetNavigationIcon(int resId) { NavigationIcon = new Android.Graphics.Drawables.Drawable(Res.GetString(resId)); ShowNavigation(true); }
-        public void SetNavigationIcon(Android.Graphics.Drawables.Drawable? icon) { NavigationIcon = icon; ShowNavigation(icon != null); }
 
         /// <summary>The navigation (home/drawer) button: an ImageButton with the framework id "home" that the device can tap.</summary>
         internal void ShowNavigation(bool show)
@@ -92,13 +76,6 @@ namespace AndroidX.AppCompat.Widget
 
         internal bool IsShowing(IMenuItem item) => _expanded == item && item.ActionView?.Parent == this;
 
-        public bool Select(IMenuItem item)
-        {
-            var args = new MenuItemClickEventArgs(true, item);
-            MenuItemClick?.Invoke(this, args);
-            return MenuItemClick != null && args.Handled;
-        }
-
         public override void Inflated(System.Xml.Linq.XElement e)
         {
             base.Inflated(e);
@@ -115,32 +92,18 @@ namespace AndroidX.AppCompat.Widget
             public NavigationClickEventArgs(View? view) => View = view;
             public View? View { get; }
         }
-
-        public class MenuItemClickEventArgs : EventArgs
-        {
-            public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
-            public bool Handled { get; set; }
-            public IMenuItem Item { get; }
-        }
     }
 
     /// <summary>A search field; the device types into it (ITypeable): the query is set (QueryTextChange) and, on submit, QueryTextSubmit is raised.</summary>
     public class SearchView : LinearLayoutCompat, ITypeable
     {
-        private IOnQueryTextListener? _listener;
         public SearchView(Context? context) : base(context) { }
         public string Query { get; private set; } = "";
         public string? QueryHint { get; set; }
         public bool Iconified { get; set; } = true;
-        public bool IconifiedByDefault { get; set; } = true;
-        public bool SubmitButtonEnabled { get; set; }
-        public int MaxWidth { get; set; }
         public event EventHandler<QueryTextChangeEventArgs>? QueryTextChange;
         public event EventHandler<QueryTextSubmitEventArgs>? QueryTextSubmit;
 
-        public void SetOnQueryTextListener(IOnQueryTextListener? listener) => _listener = listener;
-        public void SetIconifiedByDefault(bool iconified) => IconifiedByDefault = iconified;
-        public void SetQueryHint(string? hint) => QueryHint = hint;
         public void OnActionViewExpanded() => Iconified = false;
         public void OnActionViewCollapsed() { SetQuery("", false); Iconified = true; }
 
@@ -150,12 +113,10 @@ namespace AndroidX.AppCompat.Widget
             if (text != Query)
             {
                 Query = text;
-                _listener?.OnQueryTextChange(text);
                 QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, text));
             }
             if (submit && text.Length > 0)
             {
-                _listener?.OnQueryTextSubmit(text);
                 QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, text));
             }
         }
@@ -167,12 +128,6 @@ namespace AndroidX.AppCompat.Widget
         }
 
         public override string? Describe() => Query.Length > 0 ? "query \"" + Query + "\"" : QueryHint != null ? "hint \"" + QueryHint + "\"" : "search";
-
-        public interface IOnQueryTextListener
-        {
-            bool OnQueryTextChange(string newText);
-            bool OnQueryTextSubmit(string query);
-        }
 
         public class QueryTextChangeEventArgs : EventArgs
         {
@@ -198,8 +153,6 @@ namespace AndroidX.AppCompat.Widget
         private readonly Menu _menu;
         // The field and helper that apps reach through Java reflection to force icons (mPopup.setForceShowIcon).
         private readonly MenuPopupHelper mPopup = new();
-        private IOnMenuItemClickListener? _listener;
-        private IOnDismissListener? _dismissListener;
 
         public PopupMenu(Context context, View anchor) : this(context, anchor, 0) { }
         public PopupMenu(Context context, View anchor, int gravity)
@@ -213,15 +166,11 @@ namespace AndroidX.AppCompat.Widget
         public View Anchor { get; }
         public int Gravity { get; set; }
         public IMenu Menu => _menu;
-        public MenuInflater MenuInflater => new(_context);
         public bool IsShowing { get; private set; }
-        public bool ForceShowIcon => mPopup.ForceShowIcon;
         public event EventHandler<MenuItemClickEventArgs>? MenuItemClick;
         public event EventHandler<DismissEventArgs>? DismissEvent;
 
         public void Inflate(int menuRes) => Res.InflateMenu(_context, menuRes, _menu);
-        public void SetOnMenuItemClickListener(IOnMenuItemClickListener? listener) => _listener = listener;
-        public void SetOnDismissListener(IOnDismissListener? listener) => _dismissListener = listener;
         public void SetForceShowIcon(bool force) => mPopup.SetForceShowIcon(force);
 
         public void Show()
@@ -236,7 +185,6 @@ namespace AndroidX.AppCompat.Widget
             if (!IsShowing) return;
             IsShowing = false;
             lock (Host.Overlays) Host.Overlays.Remove(this);
-            _dismissListener?.OnDismiss(this);
             DismissEvent?.Invoke(this, new DismissEventArgs(this));
         }
 
@@ -244,20 +192,16 @@ namespace AndroidX.AppCompat.Widget
         public bool Select(IMenuItem item)
         {
             if (!item.IsEnabled) return false;
-            var handled = _listener?.OnMenuItemClick(item) ?? false;
             var args = new MenuItemClickEventArgs(true, item);
             MenuItemClick?.Invoke(this, args);
             if (!item.HasSubMenu) Dismiss();
-            return handled || MenuItemClick != null;
+            return MenuItemClick != null;
         }
 
         Android.App.Activity? IOverlay.Owner => Android.App.Dialog.ActivityOf(_context) ?? Android.App.Dialog.ActivityOf(Anchor.Context) ?? Host.Current;
         View? IOverlay.Content => null;
         public string Describe() => "popup menu" + (Anchor.Id > 0 && Res.Name(Anchor.Id) is { } n ? " at " + n : "");
         public void Back() => Dismiss();
-
-        public interface IOnMenuItemClickListener { bool OnMenuItemClick(IMenuItem? item); }
-        public interface IOnDismissListener { void OnDismiss(PopupMenu? menu); }
 
         public class MenuItemClickEventArgs : EventArgs
         {

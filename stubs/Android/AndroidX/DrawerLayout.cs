@@ -12,16 +12,6 @@ namespace AndroidX.Core.View
     {
         public const int Start = 8388611;
         public const int End = 8388613;
-        public const int RelativeLayoutDirection = 8388608;
-        public static int GetAbsoluteGravity(int gravity, int layoutDirection) => gravity;
-    }
-
-    public static class ViewCompat
-    {
-        public static void SetLayoutDirection(Android.Views.View view, int layoutDirection) => view.LayoutDirection = (LayoutDirection)layoutDirection;
-        public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
-        public static void SetNestedScrollingEnabled(Android.Views.View view, bool enabled) { }
-        public static int GenerateViewId() => Android.Views.View.GenerateViewId();
     }
 }
 
@@ -29,7 +19,6 @@ namespace AndroidX.DrawerLayout.Widget
 {
     public class DrawerLayout : ViewGroup
     {
-        public const int LockModeUnlocked = 0, LockModeLockedClosed = 1, LockModeLockedOpen = 2;
         private readonly Dictionary<int, int> _drawerIndexes = new();
         private readonly Dictionary<Android.Views.View, int> _gravity = new();
         private readonly List<IDrawerListener> _listeners = new();
@@ -38,7 +27,6 @@ namespace AndroidX.DrawerLayout.Widget
         public DrawerLayout(Context? context) : base(context) { }
         public event EventHandler<DrawerOpenedEventArgs>? DrawerOpened;
         public event EventHandler<DrawerClosedEventArgs>? DrawerClosed;
-        public int DrawerLockMode { get; private set; }
 
         public override void Inflated(XElement e)
         {
@@ -77,21 +65,12 @@ namespace AndroidX.DrawerLayout.Widget
         }
 
         public bool IsDrawerOpen(int gravity) => Drawer(gravity) is { } d && _open.Contains(d);
-        public bool IsDrawerOpen(Android.Views.View drawer) => _open.Contains(drawer);
-        public bool IsDrawerVisible(int gravity) => IsDrawerOpen(gravity);
-        public bool IsOpen => _open.Count > 0;
         public void OpenDrawer(int gravity) => OpenDrawer(gravity, true);
         public void OpenDrawer(int gravity, bool animate) { if (Drawer(gravity) is { } d) OpenDrawer(d); }
         public void CloseDrawer(int gravity) => CloseDrawer(gravity, true);
         public void CloseDrawer(int gravity, bool animate) { if (Drawer(gravity) is { } d) CloseDrawer(d); }
-        public void CloseDrawers() { foreach (var d in _open.ToList()) CloseDrawer(d); }
-        public void Open() => OpenDrawer(Core.View.GravityCompat.Start);
         public void Close() => CloseDrawer(Core.View.GravityCompat.Start);
-        public void SetDrawerLockMode(int lockMode) => DrawerLockMode = lockMode;
-        public void SetDrawerLockMode(int lockMode, int edgeGravity) => DrawerLockMode = lockMode;
         public void AddDrawerListener(IDrawerListener listener) => _listeners.Add(listener);
-        public void RemoveDrawerListener(IDrawerListener listener) => _listeners.Remove(listener);
-        public void SetScrimColor(Android.Graphics.Color color) { }
 
         public void OpenDrawer(Android.Views.View drawer)
         {

@@ -32,21 +32,8 @@ namespace AndroidX.Activity
     public class OnBackPressedDispatcher : Java.Lang.Object
     {
         private readonly ComponentActivity? _activity;
-        private readonly Action? _fallback;
         private readonly List<OnBackPressedCallback> _callbacks = new();
         internal OnBackPressedDispatcher(ComponentActivity activity) => _activity = activity;
-        public OnBackPressedDispatcher() { }
-        public OnBackPressedDispatcher(Java.Lang.IRunnable? fallback) => _fallback = fallback == null ? null : fallback.Run;
-
-        public void AddCallback(OnBackPressedCallback callback)
-        {
-            _callbacks.Add(callback);
-            callback.Dispatcher = this;
-        }
-
-        public void AddCallback(ILifecycleOwner owner, OnBackPressedCallback callback) => AddCallback(callback);
-        internal void Remove(OnBackPressedCallback callback) => _callbacks.Remove(callback);
-        public bool HasEnabledCallbacks() => _callbacks.Any(c => c.Enabled);
 
         public void OnBackPressed()
         {
@@ -57,22 +44,15 @@ namespace AndroidX.Activity
                 callback.HandleOnBackPressed();
                 return;
             }
-            if (_activity == null)
-            {
-                _fallback?.Invoke();
-                return;
-            }
+            if (_activity == null) return;
             if (!_activity.StandInBackFallback()) _activity.Finish();
         }
     }
 
     public abstract class OnBackPressedCallback : Java.Lang.Object
     {
-        protected OnBackPressedCallback(bool enabled) => Enabled = enabled;
         public bool Enabled { get; set; }
-        internal OnBackPressedDispatcher? Dispatcher { get; set; }
         public abstract void HandleOnBackPressed();
-        public void Remove() => Dispatcher?.Remove(this);
     }
 }
 
@@ -127,7 +107,6 @@ namespace AndroidX.Fragment.App
 
     public class Fragment : Java.Lang.Object, ILifecycleOwner
     {
-        private FragmentManager? _childManager;
         internal FragmentManager? Manager;
         internal int State;
         internal int MaxState = FragmentManager.Resumed;
@@ -135,32 +114,18 @@ namespace AndroidX.Fragment.App
         internal ViewGroup? ContainerView;
 
         public Fragment() { }
-        public Fragment(int contentLayoutId) => ContentLayoutId = contentLayoutId;
-        private int ContentLayoutId { get; }
 
         public Bundle? Arguments { get; set; }
         public string? Tag { get; internal set; }
         public int Id { get; internal set; }
         public View? View { get; internal set; }
         public bool HasOptionsMenu { get; set; }
-        public bool RetainInstance { get; set; }
         public bool IsHidden { get; internal set; }
         public bool IsDetached { get; internal set; }
         public bool IsAdded => Manager != null && !Removing && State >= FragmentManager.Created;
-        public bool IsRemoving => Removing;
-        public bool IsResumed => State >= FragmentManager.Resumed;
-        public bool IsStateSaved => false;
-        public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible;
-        public bool IsInLayout => false;
-        public bool UserVisibleHint { get; set; } = true;
 
         public FragmentActivity? Activity => Manager?.Activity;
         public Context? Context => Activity;
-        public Fragment? ParentFragment => Manager?.Parent;
-        public FragmentManager? FragmentManager => Manager;
-        public FragmentManager ParentFragmentManager => Manager ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not associated with a fragment manager.");
-        public FragmentManager ChildFragmentManager => _childManager ??= new FragmentManager(null, this);
-        internal FragmentManager? ChildManagerIfAny => _childManager;
         public ILifecycleOwner ViewLifecycleOwner => this;
         public AndroidX.Lifecycle.Lifecycle Lifecycle => new(() => State switch
         {
@@ -170,29 +135,15 @@ namespace AndroidX.Fragment.App
             _ => Removing ? AndroidX.Lifecycle.Lifecycle.State.Destroyed : AndroidX.Lifecycle.Lifecycle.State.Initialized
         });
         public Android.Content.Res.Resources Resources => RequireContext().Resources;
-        public LayoutInflater LayoutInflater => LayoutInflater.From(RequireContext());
 
         public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
         public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
-        public View RequireView() => View ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " did not return a View from onCreateView() or this was called before onCreateView().");
-        public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " does not have any arguments.");
-        public Fragment RequireParentFragment() => ParentFragment ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " is not a child Fragment.");
 
         public string GetString(int resId) => Resources.GetString(resId);
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-        public Java.Lang.ICharSequence GetText(int resId) => Resources.GetText(resId);
-        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
-        public void SetMenuVisibility(bool visible) { }
-
-        public void StartActivity(Intent intent) =>
-            (Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to Activity")).StartActivity(intent);
-        public void StartActivity(Intent intent, Bundle? options) => StartActivity(intent);
-        public void StartActivityForResult(Intent intent, int requestCode) => StartActivity(intent);
 
         public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle? savedInstanceState) { }
-        public virtual View? OnCreateView(LayoutInflater inflater, ViewGroup? container, Bundle? savedInstanceState) =>
-            ContentLayoutId != 0 ? inflater.Inflate(ContentLayoutId, container, false) : null;
+        public virtual View? OnCreateView(LayoutInflater inflater, ViewGroup? container, Bundle? savedInstanceState) => null;
         public virtual void OnViewCreated(View view, Bundle? savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle? savedInstanceState) { }
         public virtual void OnViewStateRestored(Bundle? savedInstanceState) { }
@@ -204,14 +155,6 @@ namespace AndroidX.Fragment.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnHiddenChanged(bool hidden) { }
-        public virtual void OnSaveInstanceState(Bundle outState) { }
-        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
-        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
-        public void RequestPermissions(string[] permissions, int requestCode) =>
-            Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(_ => Android.Content.PM.Permission.Granted).ToArray()));
 
         // Stand-in hooks for DialogFragment.
         internal virtual LayoutInflater StandInInflater() => LayoutInflater.From(Activity);
@@ -231,7 +174,6 @@ namespace AndroidX.Fragment.App
     public class FragmentManager : Java.Lang.Object
     {
         internal const int Initializing = 0, Created = 1, ViewCreated = 2, Started = 3, Resumed = 4;
-        public const int PopBackStackInclusive = 1;
         private readonly FragmentActivity? _activity;
         private readonly List<Fragment> _added = new();
         private readonly List<Fragment> _retained = new();
@@ -248,20 +190,13 @@ namespace AndroidX.Fragment.App
         internal Fragment? Parent { get; }
         internal FragmentActivity? Activity => Parent != null ? Parent.Activity : _activity;
         public bool IsDestroyed { get; private set; }
-        public bool IsStateSaved => false;
-        public IList<Fragment> Fragments => _added.ToList();
         public int BackStackEntryCount => _backStack.Count;
         public FragmentTransaction BeginTransaction() => new(this);
-        public Fragment? PrimaryNavigationFragment => null;
 
         public Fragment? FindFragmentByTag(string? tag) =>
             tag == null ? null : _added.LastOrDefault(f => f.Tag == tag) ?? _retained.LastOrDefault(f => f.Tag == tag);
 
-        public Fragment? FindFragmentById(int id) => _added.LastOrDefault(f => f.Id == id) ?? _retained.LastOrDefault(f => f.Id == id);
-
         public void PopBackStack() => Host.Post(() => PopBackStackImmediate());
-        public void PopBackStack(string? name, int flags) => Host.Post(() => PopBackStackImmediate(name, flags));
-        public void PopBackStack(int id, int flags) => Host.Post(() => PopBackStackImmediate());
 
         public bool PopBackStackImmediate()
         {
@@ -271,25 +206,6 @@ namespace AndroidX.Fragment.App
             _backStack.RemoveAt(_backStack.Count - 1);
             Pop(record);
             return true;
-        }
-
-        public bool PopBackStackImmediate(string? name, int flags)
-        {
-            ExecutePendingTransactions();
-            if (name == null) return (flags & PopBackStackInclusive) != 0 ? PopAll() : PopBackStackImmediate();
-            var index = _backStack.FindLastIndex(r => r.BackStackName == name);
-            if (index < 0) return false;
-            if ((flags & PopBackStackInclusive) == 0) index++;
-            var any = false;
-            while (_backStack.Count > index) any |= PopBackStackImmediate();
-            return any;
-        }
-
-        private bool PopAll()
-        {
-            var any = false;
-            while (_backStack.Count > 0) any |= PopBackStackImmediate();
-            return any;
         }
 
         public bool ExecutePendingTransactions()
@@ -518,7 +434,6 @@ namespace AndroidX.Fragment.App
                     Activity?.OnAttachFragment(f);
                     f.OnCreate(null);
                     f.State = Created;
-                    f.ChildManagerIfAny?.Dispatch(Created);
                     break;
                 case Created:
                     var container = FindContainer(f);
@@ -537,18 +452,15 @@ namespace AndroidX.Fragment.App
                     f.OnViewStateRestored(null);
                     f.State = ViewCreated;
                     f.StandInViewCreated();
-                    f.ChildManagerIfAny?.Dispatch(ViewCreated);
                     break;
                 case ViewCreated:
                     f.OnStart();
                     f.State = Started;
                     f.StandInStarted();
-                    f.ChildManagerIfAny?.Dispatch(Started);
                     break;
                 case Started:
                     f.OnResume();
                     f.State = Resumed;
-                    f.ChildManagerIfAny?.Dispatch(Resumed);
                     break;
             }
         }
@@ -558,18 +470,15 @@ namespace AndroidX.Fragment.App
             switch (f.State)
             {
                 case Resumed:
-                    f.ChildManagerIfAny?.Dispatch(Started);
                     f.State = Started;
                     f.OnPause();
                     break;
                 case Started:
-                    f.ChildManagerIfAny?.Dispatch(ViewCreated);
                     f.State = ViewCreated;
                     f.OnStop();
                     f.StandInStopped();
                     break;
                 case ViewCreated:
-                    f.ChildManagerIfAny?.Dispatch(Created);
                     f.State = Created;
                     f.OnDestroyView();
                     f.StandInViewDestroyed();
@@ -577,7 +486,6 @@ namespace AndroidX.Fragment.App
                     f.View = null;
                     break;
                 case Created:
-                    f.ChildManagerIfAny?.Destroy();
                     f.State = Initializing;
                     f.OnDestroy();
                     f.OnDetach();
@@ -600,8 +508,6 @@ namespace AndroidX.Fragment.App
         internal FragmentTransaction(FragmentManager manager) => _manager = manager;
         internal bool AddedToBackStack { get; private set; }
         internal string? BackStackName { get; private set; }
-        public bool IsEmpty => Ops.Count == 0;
-        public bool IsAddToBackStackAllowed => true;
 
         private FragmentTransaction Do(Op op) { Ops.Add(op); return this; }
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Do(new(OpKind.Add, fragment, containerViewId));
@@ -609,12 +515,7 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Add(Fragment fragment, string? tag) => Do(new(OpKind.Add, fragment, 0, tag));
         internal FragmentTransaction AddInto(ViewGroup container, Fragment fragment, string? tag) => Do(new(OpKind.Add, fragment, 0, tag, container));
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Do(new(OpKind.Replace, fragment, containerViewId));
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string? tag) => Do(new(OpKind.Replace, fragment, containerViewId, tag));
         public FragmentTransaction Remove(Fragment fragment) => Do(new(OpKind.Remove, fragment));
-        public FragmentTransaction Show(Fragment fragment) => Do(new(OpKind.Show, fragment));
-        public FragmentTransaction Hide(Fragment fragment) => Do(new(OpKind.Hide, fragment));
-        public FragmentTransaction Detach(Fragment fragment) => Do(new(OpKind.Detach, fragment));
-        public FragmentTransaction Attach(Fragment fragment) => Do(new(OpKind.Attach, fragment));
 
         public FragmentTransaction AddToBackStack(string? name)
         {
@@ -623,12 +524,7 @@ namespace AndroidX.Fragment.App
             return this;
         }
 
-        public FragmentTransaction DisallowAddToBackStack() => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
-        public FragmentTransaction SetPrimaryNavigationFragment(Fragment? fragment) => this;
 
         private void Check()
         {
@@ -651,36 +547,19 @@ namespace AndroidX.Fragment.App
             if (AddedToBackStack) throw new Java.Lang.IllegalStateException("This transaction is already being added to the back stack");
             _manager.ExecuteNow(this);
         }
-
-        public void CommitNowAllowingStateLoss() => CommitNow();
     }
 
     public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
     {
-        public const int StyleNormal = 0, StyleNoTitle = 1, StyleNoFrame = 2, StyleNoInput = 3;
         private bool _cancelable = true;
         private bool _dismissed;
         private bool _viewDestroyed;
 
         public DialogFragment() { }
-        public DialogFragment(int contentLayoutId) : base(contentLayoutId) { }
 
         public Android.App.Dialog? Dialog { get; private set; }
         public bool ShowsDialog { get; set; } = true;
         public int Theme { get; private set; }
-
-        public bool Cancelable
-        {
-            get => _cancelable;
-            set
-            {
-                _cancelable = value;
-                Dialog?.SetCancelable(value);
-            }
-        }
-
-        public Android.App.Dialog RequireDialog() => Dialog ?? throw new Java.Lang.IllegalStateException("DialogFragment " + this + " does not have a Dialog.");
-        public void SetStyle(int style, int theme) => Theme = theme;
 
         public virtual Android.App.Dialog OnCreateDialog(Bundle? savedInstanceState) => new(RequireContext(), Theme);
 
@@ -690,21 +569,7 @@ namespace AndroidX.Fragment.App
             manager.BeginTransaction().Add(this, tag).Commit();
         }
 
-        public int Show(FragmentTransaction transaction, string? tag)
-        {
-            _dismissed = false;
-            return transaction.Add(this, tag).Commit();
-        }
-
-        public void ShowNow(FragmentManager manager, string? tag)
-        {
-            _dismissed = false;
-            manager.BeginTransaction().Add(this, tag).CommitNow();
-        }
-
         public virtual void Dismiss() => DismissInternal(false);
-        public virtual void DismissAllowingStateLoss() => DismissInternal(false);
-        public void DismissNow() => DismissInternal(false);
 
         private void DismissInternal(bool fromOnDismiss)
         {

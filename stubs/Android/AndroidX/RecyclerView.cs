@@ -11,7 +11,7 @@ namespace AndroidX.RecyclerView.Widget
     public class RecyclerView : ViewGroup, IScrollable, ISwipeable
     {
         public const int NoPosition = -1;
-        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
+        public const int ScrollStateIdle = 0, ScrollStateDragging = 1;
 
         private Adapter? _adapter, _bound;
         private LayoutManager? _layout;
@@ -19,7 +19,6 @@ namespace AndroidX.RecyclerView.Widget
         private readonly List<ViewHolder> _holders = new();
         private readonly List<OnScrollListener> _scrollListeners = new();
         private readonly List<IOnItemTouchListener> _touchListeners = new();
-        private readonly List<ItemDecoration> _decorations = new();
         private readonly Observer _observer;
         private bool _pending;
         internal ItemTouchHelper? TouchHelper;
@@ -29,9 +28,6 @@ namespace AndroidX.RecyclerView.Widget
         public bool HasFixedSize { get; set; }
         public bool NestedScrollingEnabled { get; set; } = true;
         public int ScrollState { get; private set; }
-
-        /// <summary>The holders bound now, one per adapter position (stand-in, not Android API).</summary>
-        public IReadOnlyList<ViewHolder> BoundHolders => _holders;
 
         public virtual void SetAdapter(Adapter? adapter)
         {
@@ -51,21 +47,10 @@ namespace AndroidX.RecyclerView.Widget
             RequestBind();
         }
 
-        public LayoutManager? GetLayoutManager() => _layout;
         public void SetItemAnimator(ItemAnimator? animator) => _animator = animator;
-        public ItemAnimator? GetItemAnimator() => _animator;
-        public void SetHasFixedSize(bool value) => HasFixedSize = value;
-        public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
-        public void RemoveOnScrollListener(OnScrollListener listener) => _scrollListeners.Remove(listener);
-        public void ClearOnScrollListeners() => _scrollListeners.Clear();
         public void AddOnItemTouchListener(IOnItemTouchListener listener) => _touchListeners.Add(listener);
-        public void RemoveOnItemTouchListener(IOnItemTouchListener listener) => _touchListeners.Remove(listener);
-        public void AddItemDecoration(ItemDecoration decoration) => _decorations.Add(decoration);
-        public void RemoveItemDecoration(ItemDecoration decoration) => _decorations.Remove(decoration);
         public void ScrollToPosition(int position) => _layout?.ScrollToPosition(position);
-        public void SmoothScrollToPosition(int position) => _layout?.ScrollToPosition(position);
         public bool CanScrollHorizontally(int direction) => CanScroll(direction, true);
-        public bool CanScrollVertically(int direction) => CanScroll(direction, false);
 
         private bool CanScroll(int direction, bool horizontal)
         {
@@ -75,9 +60,6 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public ViewHolder? FindViewHolderForAdapterPosition(int position) => position >= 0 && position < _holders.Count ? _holders[position] : null;
-        public ViewHolder? FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
-        public ViewHolder? GetChildViewHolder(View? child) => _holders.FirstOrDefault(h => h.ItemView == child);
-        public int GetChildAdapterPosition(View? child) => GetChildViewHolder(child)?.AbsoluteAdapterPosition ?? NoPosition;
 
         /// <summary>Binds again on the main looper (as a layout pass would), once for any number of notifications.</summary>
         internal void RequestBind()
@@ -181,7 +163,6 @@ namespace AndroidX.RecyclerView.Widget
             private readonly List<AdapterDataObserver> _observers = new();
             public abstract int ItemCount { get; }
             public bool HasStableIds { get; private set; }
-            public bool HasObservers => _observers.Count > 0;
             public StateRestorationPolicy RestorationPolicy { get; private set; }
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
@@ -189,11 +170,7 @@ namespace AndroidX.RecyclerView.Widget
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => -1;
             public virtual void OnViewRecycled(ViewHolder holder) { }
-            public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
-            public virtual void OnDetachedFromRecyclerView(RecyclerView recyclerView) { }
-            public void SetHasStableIds(bool value) => HasStableIds = value;
             public void SetStateRestorationPolicy(StateRestorationPolicy policy) => RestorationPolicy = policy;
-            public StateRestorationPolicy GetStateRestorationPolicy() => RestorationPolicy;
 
             public ViewHolder CreateViewHolder(ViewGroup parent, int viewType)
             {
@@ -215,14 +192,7 @@ namespace AndroidX.RecyclerView.Widget
             private void Each(Action<AdapterDataObserver> a) { foreach (var o in _observers.ToList()) a(o); }
 
             public void NotifyDataSetChanged() => Each(o => o.OnChanged());
-            public void NotifyItemChanged(int position) => Each(o => o.OnItemRangeChanged(position, 1));
-            public void NotifyItemChanged(int position, Java.Lang.Object? payload) => Each(o => o.OnItemRangeChanged(position, 1));
-            public void NotifyItemRangeChanged(int start, int count) => Each(o => o.OnItemRangeChanged(start, count));
             public void NotifyItemInserted(int position) => Each(o => o.OnItemRangeInserted(position, 1));
-            public void NotifyItemRangeInserted(int start, int count) => Each(o => o.OnItemRangeInserted(start, count));
-            public void NotifyItemRemoved(int position) => Each(o => o.OnItemRangeRemoved(position, 1));
-            public void NotifyItemRangeRemoved(int start, int count) => Each(o => o.OnItemRangeRemoved(start, count));
-            public void NotifyItemMoved(int from, int to) => Each(o => o.OnItemRangeMoved(from, to, 1));
 
             public enum StateRestorationPolicy { Allow = 0, PreventWhenEmpty = 1, Prevent = 2 }
         }
@@ -231,10 +201,7 @@ namespace AndroidX.RecyclerView.Widget
         public abstract class AdapterDataObserver : Java.Lang.Object
         {
             public virtual void OnChanged() { }
-            public virtual void OnItemRangeChanged(int start, int count) => OnChanged();
             public virtual void OnItemRangeInserted(int start, int count) => OnChanged();
-            public virtual void OnItemRangeRemoved(int start, int count) => OnChanged();
-            public virtual void OnItemRangeMoved(int from, int to, int count) => OnChanged();
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -245,14 +212,7 @@ namespace AndroidX.RecyclerView.Widget
             internal Adapter? BindingAdapter { get; set; }
             public int ItemViewType { get; internal set; }
             public long ItemId { get; internal set; } = -1;
-            public int AdapterPosition => Position;
             public int AbsoluteAdapterPosition => Position;
-            public int BindingAdapterPosition => Position;
-            public int LayoutPosition => Position;
-            public int OldPosition => NoPosition;
-            public bool IsRecyclable { get; set; } = true;
-            public Adapter? GetBindingAdapter() => BindingAdapter;
-            public void SetIsRecyclable(bool value) => IsRecyclable = value;
 
             internal void Unbind()
             {
@@ -269,24 +229,13 @@ namespace AndroidX.RecyclerView.Widget
             internal virtual int Window => 5;
             internal int LastVisible() => Math.Min(First + Window, ItemCount) - 1;
             public int ItemCount => Owner?.GetAdapter()?.ItemCount ?? 0;
-            public int ChildCount => Owner?.ChildCount ?? 0;
-            public View? GetChildAt(int index) => Owner?.GetChildAt(index);
-            public View? FindViewByPosition(int position) => Owner?.FindViewHolderForAdapterPosition(position)?.ItemView;
-            public int GetPosition(View view) => Owner?.GetChildAdapterPosition(view) ?? NoPosition;
             public virtual void ScrollToPosition(int position) => First = Math.Max(0, Math.Min(position, Math.Max(0, ItemCount - 1)));
             public virtual bool CanScrollHorizontally() => false;
-            public virtual bool CanScrollVertically() => true;
         }
 
         public abstract class ItemDecoration : Java.Lang.Object { }
 
-        public class ItemAnimator : Java.Lang.Object
-        {
-            public long AddDuration { get; set; } = 120;
-            public long RemoveDuration { get; set; } = 120;
-            public long ChangeDuration { get; set; } = 250;
-            public long MoveDuration { get; set; } = 250;
-        }
+        public class ItemAnimator : Java.Lang.Object { }
 
         public abstract class OnScrollListener : Java.Lang.Object
         {
@@ -304,19 +253,12 @@ namespace AndroidX.RecyclerView.Widget
 
     public class LinearLayoutManager : RecyclerView.LayoutManager
     {
-        public const int Horizontal = 0, Vertical = 1, InvalidOffset = int.MinValue;
+        public const int Horizontal = 0, Vertical = 1;
         public LinearLayoutManager(Context? context) : this(context, Vertical, false) { }
         public LinearLayoutManager(Context? context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
         public int Orientation { get; set; }
         public bool ReverseLayout { get; set; }
-        public bool StackFromEnd { get; set; }
         public override bool CanScrollHorizontally() => Orientation == Horizontal;
-        public override bool CanScrollVertically() => Orientation == Vertical;
-        public int FindFirstVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : First;
-        public int FindFirstCompletelyVisibleItemPosition() => FindFirstVisibleItemPosition();
-        public int FindLastVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : LastVisible();
-        public int FindLastCompletelyVisibleItemPosition() => FindLastVisibleItemPosition();
-        public void ScrollToPositionWithOffset(int position, int offset) => ScrollToPosition(position);
     }
 
     public class GridLayoutManager : LinearLayoutManager
@@ -332,7 +274,6 @@ namespace AndroidX.RecyclerView.Widget
         public abstract class SpanSizeLookup : Java.Lang.Object
         {
             public abstract int GetSpanSize(int position);
-            public virtual int GetSpanIndex(int position, int spanCount) => position % Math.Max(1, spanCount);
         }
 
         public sealed class DefaultSpanSizeLookup : SpanSizeLookup
@@ -343,14 +284,11 @@ namespace AndroidX.RecyclerView.Widget
 
     public class StaggeredGridLayoutManager : RecyclerView.LayoutManager
     {
-        public const int Horizontal = 0, Vertical = 1, GapHandlingNone = 0, GapHandlingMoveItemsBetweenSpans = 2;
-        public StaggeredGridLayoutManager(int spanCount, int orientation) { SpanCount = spanCount; Orientation = orientation; }
+        public const int Horizontal = 0;
         public int SpanCount { get; set; }
         public int Orientation { get; set; }
-        public int GapStrategy { get; set; } = GapHandlingMoveItemsBetweenSpans;
         internal override int Window => 5 * Math.Max(1, SpanCount);
         public override bool CanScrollHorizontally() => Orientation == Horizontal;
-        public override bool CanScrollVertically() => Orientation == Vertical;
     }
 
     /// <summary>Drag and swipe for a RecyclerView; the stand-in only swipes, when the device asks (RecyclerView.SwipeRow).</summary>
@@ -369,28 +307,14 @@ namespace AndroidX.RecyclerView.Widget
             if (recyclerView != null) recyclerView.TouchHelper = this;
         }
 
-        public void StartSwipe(RecyclerView.ViewHolder holder) { }
-        public void StartDrag(RecyclerView.ViewHolder holder) { }
-
         public abstract class Callback : Java.Lang.Object
         {
             public abstract int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder);
             public abstract bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target);
             public abstract void OnSwiped(RecyclerView.ViewHolder viewHolder, int direction);
-            public virtual bool IsItemViewSwipeEnabled => true;
-            public virtual bool IsLongPressDragEnabled => true;
-            public virtual void ClearView(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) { }
             public static int MakeFlag(int actionState, int directions) => directions << (actionState * 8);
             public static int MakeMovementFlags(int dragFlags, int swipeFlags) =>
                 MakeFlag(ActionStateIdle, swipeFlags | dragFlags) | MakeFlag(ActionStateSwipe, swipeFlags) | MakeFlag(ActionStateDrag, dragFlags);
-        }
-
-        public abstract class SimpleCallback : Callback
-        {
-            protected SimpleCallback(int dragDirs, int swipeDirs) { DefaultDragDirs = dragDirs; DefaultSwipeDirs = swipeDirs; }
-            public int DefaultDragDirs { get; set; }
-            public int DefaultSwipeDirs { get; set; }
-            public override int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) => MakeMovementFlags(DefaultDragDirs, DefaultSwipeDirs);
         }
     }
 }

@@ -14,8 +14,7 @@ namespace AndroidX.ViewPager2.Widget
 
     public class ViewPager2 : ViewGroup, IPickable
     {
-        public const int OrientationHorizontal = 0, OrientationVertical = 1, OffscreenPageLimitDefault = -1;
-        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
+        public const int OrientationHorizontal = 0, OffscreenPageLimitDefault = -1;
         private readonly SortedDictionary<int, RecyclerView.ViewHolder> _pages = new();
         private readonly List<OnPageChangeCallback> _callbacks = new();
         private readonly Observer _observer;
@@ -29,8 +28,6 @@ namespace AndroidX.ViewPager2.Widget
         public int Orientation { get; set; }
         public bool UserInputEnabled { get; set; } = true;
         public int CurrentItem { get; private set; }
-        public int ScrollState => ScrollStateIdle;
-        public bool IsFakeDragging => false;
 
         public RecyclerView.Adapter? Adapter
         {
@@ -76,12 +73,7 @@ namespace AndroidX.ViewPager2.Widget
         }
 
         public void RegisterOnPageChangeCallback(OnPageChangeCallback callback) => _callbacks.Add(callback);
-        public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback) => _callbacks.Remove(callback);
         public void SetPageTransformer(IPageTransformer? transformer) { _transformer = transformer; RequestRefresh(); }
-        public void RequestTransform() => RequestRefresh();
-        public void AddItemDecoration(RecyclerView.ItemDecoration decoration) { }
-        public bool BeginFakeDrag() => false;
-        public bool EndFakeDrag() => false;
 
         /// <summary>The device swipes to a page: by its index, or "next" / "previous".</summary>
         public bool Pick(string what)
@@ -183,8 +175,6 @@ namespace AndroidX.ViewPager2.Widget
 
         public abstract class OnPageChangeCallback : Java.Lang.Object
         {
-            public virtual void OnPageScrollStateChanged(int state) { }
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
             public virtual void OnPageSelected(int position) { }
         }
 
@@ -212,12 +202,10 @@ namespace AndroidX.ViewPager2.Adapter
         private readonly Dictionary<long, Fragment.App.Fragment> _fragments = new();
 
         protected FragmentStateAdapter(FragmentActivity fragmentActivity) : this(fragmentActivity.SupportFragmentManager) { }
-        protected FragmentStateAdapter(Fragment.App.Fragment fragment) : this(fragment.ChildFragmentManager) { }
         protected FragmentStateAdapter(FragmentManager fragmentManager) => _manager = fragmentManager;
 
         public abstract Fragment.App.Fragment CreateFragment(int position);
         public override long GetItemId(int position) => position;
-        public virtual bool ContainsItem(long itemId) => itemId >= 0 && itemId < ItemCount;
 
         public sealed override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType) =>
             new FragmentViewHolder(new Android.Widget.FrameLayout(parent.Context));

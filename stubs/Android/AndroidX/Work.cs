@@ -3,7 +3,6 @@
 // work"): each worker is made with a context and parameters and its DoWork() runs on a thread-pool thread. Periodic work stays.
 using System.Text.Json;
 using Android.Content;
-using Java.Util.Concurrent;
 using StandIn;
 
 namespace AndroidX.Work
@@ -18,49 +17,13 @@ namespace AndroidX.Work
         private readonly string _name;
         private NetworkType(string name) => _name = name;
         public static NetworkType NotRequired { get; } = new("NOT_REQUIRED");
-        public static NetworkType Connected { get; } = new("CONNECTED");
-        public static NetworkType Unmetered { get; } = new("UNMETERED");
-        public static NetworkType NotRoaming { get; } = new("NOT_ROAMING");
-        public static NetworkType Metered { get; } = new("METERED");
-        internal static NetworkType Parse(string? name) => new[] { Connected, Unmetered, NotRoaming, Metered }.FirstOrDefault(n => n._name == name) ?? NotRequired;
         public override string ToString() => _name;
-    }
-
-    public sealed class ExistingPeriodicWorkPolicy : Java.Lang.Object
-    {
-        private ExistingPeriodicWorkPolicy() { }
-        public static ExistingPeriodicWorkPolicy Keep { get; } = new();
-        public static ExistingPeriodicWorkPolicy Replace { get; } = new();
-        public static ExistingPeriodicWorkPolicy Update { get; } = new();
-        public static ExistingPeriodicWorkPolicy CancelAndReenqueue { get; } = new();
-    }
-
-    public sealed class ExistingWorkPolicy : Java.Lang.Object
-    {
-        private ExistingWorkPolicy() { }
-        public static ExistingWorkPolicy Keep { get; } = new();
-        public static ExistingWorkPolicy Replace { get; } = new();
-        public static ExistingWorkPolicy Append { get; } = new();
-        public static ExistingWorkPolicy AppendOrReplace { get; } = new();
     }
 
     public class Constraints : Java.Lang.Object
     {
         public static Constraints None { get; } = new();
         public NetworkType RequiredNetworkType { get; private set; } = NetworkType.NotRequired;
-        public bool RequiresCharging { get; private set; }
-        public bool RequiresBatteryNotLow { get; private set; }
-
-        public class Builder : Java.Lang.Object
-        {
-            private readonly Constraints _c = new();
-            public Builder SetRequiredNetworkType(NetworkType networkType) { _c.RequiredNetworkType = networkType; return this; }
-            public Builder SetRequiresCharging(bool requiresCharging) { _c.RequiresCharging = requiresCharging; return this; }
-            public Builder SetRequiresBatteryNotLow(bool requiresBatteryNotLow) { _c.RequiresBatteryNotLow = requiresBatteryNotLow; return this; }
-            public Builder SetRequiresStorageNotLow(bool requiresStorageNotLow) => this;
-            public Builder SetRequiresDeviceIdle(bool requiresDeviceIdle) => this;
-            public Constraints Build() => _c;
-        }
     }
 
     public abstract class WorkRequest : Java.Lang.Object
@@ -71,60 +34,22 @@ namespace AndroidX.Work
         internal TimeSpan? Interval { get; set; }
         internal Constraints Constraints { get; set; } = Constraints.None;
         internal List<string> TagList { get; } = new();
-        public ICollection<string> Tags => TagList;
 
-        public abstract class Builder : Java.Lang.Object
-        {
-            internal abstract WorkRequest Request { get; }
-        }
-
-        internal static Type? Resolve(Java.Lang.Class workerClass) =>
-            Host.App?.GetType(workerClass.Name) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(workerClass.Name)).FirstOrDefault(t => t != null);
-    }
-
-    public sealed class OneTimeWorkRequest : WorkRequest
-    {
-        public static OneTimeWorkRequest From<T>() where T : ListenableWorker => Builder.From<T>().Build();
-
-        public new sealed class Builder : WorkRequest.Builder
-        {
-            private readonly OneTimeWorkRequest _r = new();
-            internal override WorkRequest Request => _r;
-            private Builder(Type type) { _r.WorkerType = type; _r.WorkerName = type.FullName; }
-            public Builder(Java.Lang.Class workerClass) : this(Resolve(workerClass) ?? typeof(ListenableWorker)) => _r.WorkerName = workerClass.Name;
-            public static Builder From<T>() where T : ListenableWorker => new(typeof(T));
-            public Builder SetConstraints(Constraints constraints) { _r.Constraints = constraints; return this; }
-            public Builder AddTag(string tag) { _r.TagList.Add(tag); return this; }
-            public Builder SetInitialDelay(long duration, TimeUnit timeUnit) => this;
-            public Builder SetInitialDelay(TimeSpan duration) => this;
-            public OneTimeWorkRequest Build() => _r;
-        }
+        public abstract class Builder : Java.Lang.Object { }
     }
 
     public sealed class PeriodicWorkRequest : WorkRequest
     {
-        public const long MinPeriodicIntervalMillis = 900000L;
-
         public new sealed class Builder : WorkRequest.Builder
         {
             private readonly PeriodicWorkRequest _r = new();
-            internal override WorkRequest Request => _r;
             private Builder(Type type, TimeSpan repeatInterval)
             {
                 _r.WorkerType = type;
                 _r.WorkerName = type.FullName;
                 _r.Interval = repeatInterval < TimeSpan.FromMinutes(15) ? TimeSpan.FromMinutes(15) : repeatInterval;
             }
-            public Builder(Java.Lang.Class workerClass, long repeatInterval, TimeUnit repeatIntervalTimeUnit)
-                : this(Resolve(workerClass) ?? typeof(ListenableWorker), TimeSpan.FromMilliseconds(repeatIntervalTimeUnit.ToMillis(repeatInterval))) => _r.WorkerName = workerClass.Name;
             public static Builder From<T>(TimeSpan repeatInterval) where T : ListenableWorker => new(typeof(T), repeatInterval);
-            public static Builder From<T>(TimeSpan repeatInterval, TimeSpan flexInterval) where T : ListenableWorker => new(typeof(T), repeatInterval);
-            public static Builder From<T>(long repeatInterval, TimeUnit repeatIntervalTimeUnit) where T : ListenableWorker =>
-                new(typeof(T), TimeSpan.FromMilliseconds(repeatIntervalTimeUnit.ToMillis(repeatInterval)));
-            public Builder SetConstraints(Constraints constraints) { _r.Constraints = constraints; return this; }
-            public Builder AddTag(string tag) { _r.TagList.Add(tag); return this; }
-            public Builder SetInitialDelay(long duration, TimeUnit timeUnit) => this;
-            public Builder SetInitialDelay(TimeSpan duration) => this;
             public PeriodicWorkRequest Build() => _r;
         }
     }
@@ -148,11 +73,6 @@ namespace AndroidX.Work
         }
 
         public Context ApplicationContext { get; }
-        public Guid Id => _params.Id;
-        public ICollection<string> Tags => _params.Tags;
-        public int RunAttemptCount => _params.RunAttemptCount;
-        public bool IsStopped { get; internal set; }
-        public virtual void OnStopped() { }
 
         internal abstract Result Run();
 
@@ -193,28 +113,8 @@ namespace AndroidX.Work
         }
 
         public static WorkManager GetInstance(Context? context) => Manager;
-        public static WorkManager Instance => Manager;
 
         public IOperation Enqueue(WorkRequest request) => Add(request, null, false);
-        public IOperation Enqueue(IList<WorkRequest> requests)
-        {
-            foreach (var r in requests) Add(r, null, false);
-            return new Operation();
-        }
-
-        public IOperation EnqueueUniquePeriodicWork(string uniqueWorkName, ExistingPeriodicWorkPolicy existingPeriodicWorkPolicy, PeriodicWorkRequest periodicWork) =>
-            Add(periodicWork, uniqueWorkName, existingPeriodicWorkPolicy != ExistingPeriodicWorkPolicy.Keep);
-
-        public IOperation EnqueueUniqueWork(string uniqueWorkName, ExistingWorkPolicy existingWorkPolicy, OneTimeWorkRequest work) =>
-            Add(work, uniqueWorkName, existingWorkPolicy != ExistingWorkPolicy.Keep);
-
-        public IOperation CancelUniqueWork(string uniqueWorkName) => Change(w => w.RemoveAll(e => e.UniqueName == uniqueWorkName));
-        public IOperation CancelAllWorkByTag(string tag) => Change(w => w.RemoveAll(e => e.Tags.Contains(tag)));
-        public IOperation CancelWorkById(Guid id) => Change(w => w.RemoveAll(e => e.Id == id));
-        public IOperation CancelAllWork() => Change(w => w.Clear());
-
-        /// <summary>The names of the enqueued workers' types, for the device's screen.</summary>
-        public static IReadOnlyList<string> Pending() => Manager.Change(_ => { }, w => w.Select(e => e.Worker).ToList());
 
         /// <summary>
         /// Runs the enqueued work whose constraints hold, each DoWork() on a thread-pool thread, waiting for it; one-time

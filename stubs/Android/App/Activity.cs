@@ -16,11 +16,8 @@ namespace Android.App
         public bool MainLauncher { get; set; }
         public bool NoHistory { get; set; }
         public bool Exported { get; set; }
-        public string? Name { get; set; }
         public Android.Content.PM.LaunchMode LaunchMode { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
-        public string? ParentActivity { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -31,15 +28,7 @@ namespace Android.App
         public string[]? Categories { get; set; }
         public string? DataScheme { get; set; }
         public string? DataHost { get; set; }
-        public string? DataPathPrefix { get; set; }
         public bool AutoVerify { get; set; }
-        public string? Label { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute
-    {
-        public string? Label { get; set; }
     }
 
     public class Application : ContextWrapper
@@ -62,7 +51,6 @@ namespace Android.App
         public virtual MenuInflater MenuInflater => new(this);
         /// <summary>The options menu as last built from OnCreateOptionsMenu and the menu providers.</summary>
         public IMenu? OptionsMenu { get; private set; }
-        public Android.Views.ActionMode? ActionMode { get; set; }
 
         public Activity()
         {
@@ -122,8 +110,6 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent? intent) { }
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent? data) { }
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
         public virtual void OnBackPressed() => Finish();
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
@@ -136,12 +122,6 @@ namespace Android.App
             LayoutInflater.Inflate(layoutResId, Window.Content, true);
         }
 
-        public virtual void SetContentView(View view)
-        {
-            Window.Content.RemoveAllViews();
-            Window.Content.AddView(view);
-        }
-
         public T? FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
         public View? FindViewById(int id) => Window.DecorView.FindViewById(id);
 
@@ -149,8 +129,6 @@ namespace Android.App
         {
             if (Host.IsMainThread) action(); else Host.Post(action);
         }
-
-        public void RunOnUiThread(Java.Lang.IRunnable runnable) => RunOnUiThread(runnable.Run);
 
         public virtual void Finish()
         {
@@ -167,8 +145,6 @@ namespace Android.App
         public virtual void Recreate() => Host.Post(() => Host.Recreate(this));
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
-
-        public void StartActivityForResult(Intent intent, int requestCode) => StartActivity(intent);
 
         public void RequestPermissions(string[] permissions, int requestCode) =>
             Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(_ => Android.Content.PM.Permission.Granted).ToArray()));
@@ -207,16 +183,6 @@ namespace Android.App
             _menuProviders.Add((provider, active));
             InvalidateOptionsMenu();
         }
-
-        public void RemoveMenuProvider(IMenuProvider provider)
-        {
-            _menuProviders.RemoveAll(p => p.provider == provider);
-            InvalidateOptionsMenu();
-        }
-
-        public void InvalidateMenu() => InvalidateOptionsMenu();
     }
-
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
 }
 

@@ -9,30 +9,17 @@ using StandIn;
 
 namespace Android.Content
 {
-    public interface IDialogInterface
-    {
-        void Cancel();
-        void Dismiss();
-    }
+    public interface IDialogInterface { }
 
     public interface IDialogInterfaceOnClickListener { void OnClick(IDialogInterface? dialog, int which); }
     public interface IDialogInterfaceOnCancelListener { void OnCancel(IDialogInterface? dialog); }
     public interface IDialogInterfaceOnDismissListener { void OnDismiss(IDialogInterface? dialog); }
-    public interface IDialogInterfaceOnShowListener { void OnShow(IDialogInterface? dialog); }
 
     public static class DialogInterface
     {
         public const int ButtonPositive = -1;
         public const int ButtonNegative = -2;
         public const int ButtonNeutral = -3;
-    }
-
-    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
-
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) => Which = which;
-        public int Which { get; }
     }
 }
 
@@ -43,7 +30,6 @@ namespace Android.App
         private bool _created;
         private IDialogInterfaceOnDismissListener? _dismissListener;
         private IDialogInterfaceOnCancelListener? _cancelListener;
-        private IDialogInterfaceOnShowListener? _showListener;
 
         public Dialog(Context context) { Context = context; Window = new Window(context); }
         public Dialog(Context context, int themeResId) : this(context) { }
@@ -80,10 +66,7 @@ namespace Android.App
         public void Back() { if (Cancelable) Cancel(); }
 
         public void SetTitle(string? title) => TitleText = title;
-        public void SetTitle(int resId) => TitleText = Res.GetString(resId);
-        public void SetTitle(Java.Lang.ICharSequence? title) => TitleText = title?.ToString();
         public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool cancel) { }
 
         public virtual void SetContentView(View? view)
         {
@@ -91,14 +74,8 @@ namespace Android.App
             Window.Content.AddView(view);
         }
 
-        public virtual void SetContentView(int layoutResId) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResId, null, false));
-        public T? FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
-        public View? FindViewById(int id) => Window.DecorView.FindViewById(id);
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
-
         public void SetOnDismissListener(IDialogInterfaceOnDismissListener? listener) => _dismissListener = listener;
         public void SetOnCancelListener(IDialogInterfaceOnCancelListener? listener) => _cancelListener = listener;
-        public void SetOnShowListener(IDialogInterfaceOnShowListener? listener) => _showListener = listener;
 
         protected virtual void OnCreate(Bundle? savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -122,7 +99,6 @@ namespace Android.App
             IsShowing = true;
             lock (Host.Overlays) Host.Overlays.Add(this);
             OnStart();
-            _showListener?.OnShow(this);
             ShowEvent?.Invoke(this, EventArgs.Empty);
         }
 
@@ -166,7 +142,6 @@ namespace Android.App
         public IDialogInterfaceOnCancelListener? OnCancel;
 
         public static Action<IDialogInterface, int>? Of(IDialogInterfaceOnClickListener? l) => l == null ? null : (d, w) => l.OnClick(d, w);
-        public static Action<IDialogInterface, int>? Of(EventHandler<DialogClickEventArgs>? h) => h == null ? null : (d, w) => h(d, new DialogClickEventArgs(w));
 
         /// <summary>Fills the dialog: message, custom view, items and the three buttons.</summary>
         public void Apply(Dialog dialog, Dictionary<int, Button> buttons)
@@ -207,54 +182,6 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
-        private readonly Dictionary<int, Button> _buttons = new();
         protected AlertDialog(Context context) : base(context) { }
-        internal AlertDialog(AlertParams p) : base(p.Context) => p.Apply(this, _buttons);
-        public Button? GetButton(int whichButton) => _buttons.GetValueOrDefault(whichButton);
-        public void SetMessage(string? message) { if (FindViewById<TextView>(Android.Resource.Id.Message) is { } t) t.Text = message; }
-
-        public class Builder : Java.Lang.Object
-        {
-            private readonly AlertParams _p;
-            public Builder(Context context) => _p = new AlertParams { Context = context };
-            public Builder(Context context, int themeResId) : this(context) { }
-            public Context Context => _p.Context;
-            private Builder Do(Action a) { a(); return this; }
-            public Builder SetTitle(string? title) => Do(() => _p.Title = title);
-            public Builder SetTitle(int resId) => Do(() => _p.Title = Res.GetString(resId));
-            public Builder SetTitle(Java.Lang.ICharSequence? title) => Do(() => _p.Title = title?.ToString());
-            public Builder SetMessage(string? message) => Do(() => _p.Message = message);
-            public Builder SetMessage(int resId) => Do(() => _p.Message = Res.GetString(resId));
-            public Builder SetMessage(Java.Lang.ICharSequence? message) => Do(() => _p.Message = message?.ToString());
-            public Builder SetIcon(int resId) => Do(() => _p.IconName = Res.Name(resId));
-            public Builder SetIcon(Android.Graphics.Drawables.Drawable? icon) => this;
-            public Builder SetCancelable(bool cancelable) => Do(() => _p.Cancelable = cancelable);
-            public Builder SetView(View? view) => Do(() => _p.View = view);
-            public Builder SetView(int layoutResId) => Do(() => _p.ViewLayout = layoutResId);
-            public Builder SetPositiveButton(string? text, IDialogInterfaceOnClickListener? l) => Do(() => _p.Buttons[-1] = (text ?? "", AlertParams.Of(l)));
-            public Builder SetPositiveButton(string? text, EventHandler<DialogClickEventArgs>? h) => Do(() => _p.Buttons[-1] = (text ?? "", AlertParams.Of(h)));
-            public Builder SetPositiveButton(int resId, IDialogInterfaceOnClickListener? l) => SetPositiveButton(Res.GetString(resId), l);
-            public Builder SetPositiveButton(int resId, EventHandler<DialogClickEventArgs>? h) => SetPositiveButton(Res.GetString(resId), h);
-            public Builder SetNegativeButton(string? text, IDialogInterfaceOnClickListener? l) => Do(() => _p.Buttons[-2] = (text ?? "", AlertParams.Of(l)));
-            public Builder SetNegativeButton(string? text, EventHandler<DialogClickEventArgs>? h) => Do(() => _p.Buttons[-2] = (text ?? "", AlertParams.Of(h)));
-            public Builder SetNegativeButton(int resId, IDialogInterfaceOnClickListener? l) => SetNegativeButton(Res.GetString(resId), l);
-            public Builder SetNegativeButton(int resId, EventHandler<DialogClickEventArgs>? h) => SetNegativeButton(Res.GetString(resId), h);
-            public Builder SetNeutralButton(string? text, IDialogInterfaceOnClickListener? l) => Do(() => _p.Buttons[-3] = (text ?? "", AlertParams.Of(l)));
-            public Builder SetNeutralButton(string? text, EventHandler<DialogClickEventArgs>? h) => Do(() => _p.Buttons[-3] = (text ?? "", AlertParams.Of(h)));
-            public Builder SetNeutralButton(int resId, IDialogInterfaceOnClickListener? l) => SetNeutralButton(Res.GetString(resId), l);
-            public Builder SetNeutralButton(int resId, EventHandler<DialogClickEventArgs>? h) => SetNeutralButton(Res.GetString(resId), h);
-            public Builder SetItems(string[]? items, EventHandler<DialogClickEventArgs>? h) => Do(() => { _p.Items = items; _p.ItemsListener = AlertParams.Of(h); });
-            public Builder SetItems(string[]? items, IDialogInterfaceOnClickListener? l) => Do(() => { _p.Items = items; _p.ItemsListener = AlertParams.Of(l); });
-            public Builder SetItems(int itemsId, EventHandler<DialogClickEventArgs>? h) => SetItems(Res.GetStringArray(itemsId), h);
-            public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener? l) => Do(() => _p.OnDismiss = l);
-            public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener? l) => Do(() => _p.OnCancel = l);
-            public AlertDialog Create() => new(_p);
-            public AlertDialog Show()
-            {
-                var d = Create();
-                d.Show();
-                return d;
-            }
-        }
     }
 }

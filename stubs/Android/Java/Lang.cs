@@ -4,13 +4,8 @@ namespace Java.Lang
     public class Object : IDisposable, Android.Runtime.IJavaObject
     {
         public Object() { }
-        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-        public IntPtr Handle => IntPtr.Zero;
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
         protected virtual void Dispose(bool disposing) { }
-        public T JavaCast<T>() where T : class => (this as T)!;
-        public static implicit operator Object(string s) => new String(s);
-        public static implicit operator Object(int i) => new Integer(i);
         public static implicit operator Object(bool b) => new Boolean(b);
         /// <summary>The object's class, for the few Java reflection calls the app makes (over the stand-in's own fields and methods).</summary>
         public Class Class => Class.FromType(GetType());
@@ -18,7 +13,6 @@ namespace Java.Lang
 
     public interface ICharSequence : IEnumerable<char>
     {
-        int Length();
         string ToString();
     }
 
@@ -26,7 +20,6 @@ namespace Java.Lang
     {
         private readonly string _value;
         public String(string value) => _value = value ?? "";
-        public int Length() => _value.Length;
         public override string ToString() => _value;
         public IEnumerator<char> GetEnumerator() => _value.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -37,7 +30,6 @@ namespace Java.Lang
     public sealed class Integer : Object
     {
         public int Value { get; }
-        public Integer(int value) => Value = value;
         public override string ToString() => Value.ToString();
         public override bool Equals(object? obj) => obj is Integer i && i.Value == Value;
         public override int GetHashCode() => Value;
@@ -69,15 +61,6 @@ namespace Java.Lang
         }
     }
 
-    public interface IRunnable { void Run(); }
-
-    public class Runnable : Object, IRunnable
-    {
-        private readonly Action _action;
-        public Runnable(Action action) => _action = action;
-        public void Run() => _action();
-    }
-
     public class Throwable : System.Exception
     {
         public Throwable() { }
@@ -98,19 +81,16 @@ namespace Java.Lang
 
     public class IndexOutOfBoundsException : RuntimeException
     {
-        public IndexOutOfBoundsException() { }
         public IndexOutOfBoundsException(string? message) : base(message) { }
     }
 
     public class IllegalStateException : RuntimeException
     {
-        public IllegalStateException() { }
         public IllegalStateException(string? message) : base(message) { }
     }
 
     public class IllegalArgumentException : RuntimeException
     {
-        public IllegalArgumentException() { }
         public IllegalArgumentException(string? message) : base(message) { }
     }
 
@@ -121,11 +101,6 @@ namespace Java.Lang
 
     public class NoSuchFieldException : ReflectiveOperationException { public NoSuchFieldException(string? message) : base(message) { } }
     public class NoSuchMethodException : ReflectiveOperationException { public NoSuchMethodException(string? message) : base(message) { } }
-
-    public static class StringExtensions
-    {
-        public static ICharSequence ToJavaString(this string s) => new String(s);
-    }
 }
 
 namespace Java.Lang.Reflect
@@ -135,7 +110,6 @@ namespace Java.Lang.Reflect
         private readonly System.Reflection.FieldInfo _field;
         internal Field(System.Reflection.FieldInfo field) => _field = field;
         public bool Accessible { get; set; }
-        public string Name => _field.Name;
         public Java.Lang.Object? Get(Java.Lang.Object? obj) => _field.GetValue(obj) as Java.Lang.Object;
     }
 
@@ -143,8 +117,6 @@ namespace Java.Lang.Reflect
     {
         private readonly System.Reflection.MethodInfo _method;
         internal Method(System.Reflection.MethodInfo method) => _method = method;
-        public bool Accessible { get; set; }
-        public string Name => _method.Name;
         public Java.Lang.Object? Invoke(Java.Lang.Object? obj, params Java.Lang.Object?[] args) =>
             _method.Invoke(obj, args.Select(a => a switch { Java.Lang.Boolean b => (object)b.Value, Java.Lang.Integer i => i.Value, Java.Lang.String s => s.ToString(), _ => a }).ToArray()) as Java.Lang.Object;
     }
@@ -159,42 +131,28 @@ namespace Java.IO
         public IOException(string? message) : base(message) { }
     }
 
-    public class EOFException : IOException
-    {
-        public EOFException() { }
-        public EOFException(string? message) : base(message) { }
-    }
+    public class EOFException : IOException { }
 }
 
 namespace Java.Net
 {
     public class UnknownHostException : Java.IO.IOException
     {
-        public UnknownHostException() { }
         public UnknownHostException(string? message) : base(message) { }
     }
 }
 
 namespace Java.Interop
 {
-    public static class JavaObjectExtensions
-    {
-        public static T JavaCast<T>(this Android.Runtime.IJavaObject? instance) where T : class => (instance as T)!;
-    }
+    public static class JavaObjectExtensions { }
 }
 
 namespace Android.Runtime
 {
-    public interface IJavaObject { IntPtr Handle { get; } }
+    public interface IJavaObject { }
 
     public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
 
     [AttributeUsage(AttributeTargets.All)]
     public sealed class GeneratedEnumAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class RegisterAttribute : Attribute
-    {
-        public RegisterAttribute(string name) { }
-    }
 }

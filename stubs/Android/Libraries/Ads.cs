@@ -2,7 +2,6 @@
 // posts OnAdFailedToLoad to its listener; InterstitialAd.Load posts the callback's OnAdFailedToLoad.
 using Android.App;
 using Android.Content;
-using Android.Gms.Ads.Initialization;
 using Android.Views;
 using StandIn;
 
@@ -12,27 +11,15 @@ namespace Android.Gms.Ads
     {
         public static bool Initialized { get; private set; }
         public static void Initialize(Context? context) => Initialized = true;
-
-        public static void Initialize(Context? context, IOnInitializationCompleteListener? listener)
-        {
-            Initialized = true;
-            if (listener != null) Host.Post(() => listener.OnInitializationComplete(new InitializationStatus()));
-        }
-
-        private sealed class InitializationStatus : Java.Lang.Object, IInitializationStatus
-        {
-            public IDictionary<string, IAdapterStatus> AdapterStatusMap { get; } = new Dictionary<string, IAdapterStatus>();
-        }
     }
 
     public class AdRequest : Java.Lang.Object
     {
-        public const int ErrorCodeInternalError = 0, ErrorCodeInvalidRequest = 1, ErrorCodeNetworkError = 2, ErrorCodeNoFill = 3;
+        public const int ErrorCodeNoFill = 3;
         private AdRequest() { }
 
         public class Builder : Java.Lang.Object
         {
-            public Builder AddKeyword(string keyword) => this;
             public AdRequest Build() => new();
         }
     }
@@ -69,10 +56,6 @@ namespace Android.Gms.Ads
     {
         public virtual void OnAdLoaded() { }
         public virtual void OnAdFailedToLoad(LoadAdError error) { }
-        public virtual void OnAdOpened() { }
-        public virtual void OnAdClosed() { }
-        public virtual void OnAdClicked() { }
-        public virtual void OnAdImpression() { }
     }
 
     public abstract class BaseAdView : ViewGroup
@@ -124,23 +107,12 @@ namespace Android.Gms.Ads
     {
         public virtual void OnAdFailedToLoad(LoadAdError error) { }
     }
-
-    public abstract class FullScreenContentCallback : Java.Lang.Object
-    {
-        public virtual void OnAdDismissedFullScreenContent() { }
-        public virtual void OnAdFailedToShowFullScreenContent(AdError error) { }
-        public virtual void OnAdShowedFullScreenContent() { }
-        public virtual void OnAdImpression() { }
-        public virtual void OnAdClicked() { }
-    }
 }
 
 namespace Android.Gms.Ads.Interstitial
 {
     public abstract class InterstitialAd : Java.Lang.Object
     {
-        public abstract string AdUnitId { get; }
-        public FullScreenContentCallback? FullScreenContentCallback { get; set; }
         public abstract void Show(Activity? activity);
 
         /// <summary>No interstitial ever loads: the callback hears OnAdFailedToLoad on the main looper.</summary>
@@ -156,6 +128,5 @@ namespace Android.Gms.Ads.Interstitial
 namespace Android.Gms.Ads.Initialization
 {
     public interface IOnInitializationCompleteListener { void OnInitializationComplete(IInitializationStatus p0); }
-    public interface IInitializationStatus { IDictionary<string, IAdapterStatus> AdapterStatusMap { get; } }
-    public interface IAdapterStatus { string Description { get; } int Latency { get; } }
+    public interface IInitializationStatus { }
 }

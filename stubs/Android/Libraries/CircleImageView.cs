@@ -7,10 +7,5 @@ namespace DE.Hdodenhof.Circleimageview
     public class CircleImageView : ImageView
     {
         public CircleImageView(Context? context) : base(context) { }
-        public int BorderColor { get; set; }
-        public int BorderWidth { get; set; }
-        public bool BorderOverlay { get; set; }
-        public int CircleBackgroundColor { get; set; }
-        public bool DisableCircularTransformation { get; set; }
     }
 }

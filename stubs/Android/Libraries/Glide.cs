@@ -13,19 +13,11 @@ namespace Bumptech.Glide
     {
         public static RequestManager With(Context? context) => new();
         public static RequestManager With(Activity? activity) => new();
-        public static RequestManager With(View? view) => new();
-        public static RequestManager With(AndroidX.Fragment.App.Fragment? fragment) => new();
     }
 
     public class RequestManager : Java.Lang.Object
     {
         public RequestBuilder Load(string? url) => new(string.IsNullOrEmpty(url) ? null : url);
-        public RequestBuilder Load(int resourceId) => new(RequestOptions.Name(resourceId));
-        public RequestBuilder Load(Android.Net.Uri? uri) => new(uri?.ToString());
-        public RequestManager ApplyDefaultRequestOptions(RequestOptions options) => this;
-        public void Clear(View? view) { if (view is ImageView image) image.ImageSource = null; }
-        public void PauseRequests() { }
-        public void ResumeRequests() { }
     }
 
     public class RequestBuilder : Java.Lang.Object
@@ -34,13 +26,6 @@ namespace Bumptech.Glide
         private readonly RequestOptions _options = new();
         internal RequestBuilder(string? source) => _source = source;
         public RequestBuilder Apply(BaseRequestOptions? options) { if (options is RequestOptions o) _options.Merge(o); return this; }
-        public RequestBuilder Placeholder(int resourceId) { _options.Placeholder(resourceId); return this; }
-        public RequestBuilder Error(int resourceId) { _options.Error(resourceId); return this; }
-        public RequestBuilder CenterCrop() => this;
-        public RequestBuilder FitCenter() => this;
-        public RequestBuilder CircleCrop() => this;
-        public RequestBuilder Thumbnail(float sizeMultiplier) => this;
-        public RequestBuilder Thumbnail(RequestBuilder? thumbnailRequest) => this;
 
         /// <summary>Shows the URL at once; a null or empty URL shows the error drawable, else the placeholder, as Glide does.</summary>
         public Request.Target.ViewTarget Into(ImageView? view)
@@ -64,8 +49,6 @@ namespace Bumptech.Glide.Request
         public RequestOptions Placeholder(int resourceId) { PlaceholderName = Name(resourceId); return this; }
         public RequestOptions Error(int resourceId) { ErrorName = Name(resourceId); return this; }
         public RequestOptions CenterCrop() => this;
-        public RequestOptions FitCenter() => this;
-        public RequestOptions CircleCrop() => this;
         public RequestOptions Clone() => new RequestOptions().Merge(this);
 
         internal RequestOptions Merge(RequestOptions other)

@@ -14,19 +14,11 @@ namespace Org.JsoupLib
     public static class Jsoup
     {
         public static IConnection Connect(string url) => new HttpConnection(url);
-        public static Document Parse(string html) => Parse(html, "");
         public static Document Parse(string html, string baseUri) => new(new HtmlParser().ParseDocument(html ?? ""), baseUri);
     }
 
     public interface IConnection
     {
-        IConnection UserAgent(string userAgent);
-        IConnection Timeout(int millis);
-        IConnection Referrer(string referrer);
-        IConnection Header(string name, string value);
-        IConnection IgnoreContentType(bool ignoreContentType);
-        IConnection IgnoreHttpErrors(bool ignoreHttpErrors);
-        IConnection FollowRedirects(bool followRedirects);
         Document Get();
     }
 
@@ -46,7 +38,7 @@ namespace Org.JsoupLib
         private readonly string _url;
         private readonly Dictionary<string, string> _headers = new();
         private int _timeout = 30000;
-        private bool _ignoreHttpErrors, _followRedirects = true;
+        private bool _followRedirects = true;
 
         public HttpConnection(string url)
         {
@@ -55,14 +47,6 @@ namespace Org.JsoupLib
             _url = url;
             _headers["User-Agent"] = "Mozilla/5.0 (Linux; Android 14) jsoup";
         }
-
-        public IConnection UserAgent(string userAgent) { _headers["User-Agent"] = userAgent; return this; }
-        public IConnection Timeout(int millis) { _timeout = millis; return this; }
-        public IConnection Referrer(string referrer) { _headers["Referer"] = referrer; return this; }
-        public IConnection Header(string name, string value) { _headers[name] = value; return this; }
-        public IConnection IgnoreContentType(bool ignoreContentType) => this;
-        public IConnection IgnoreHttpErrors(bool ignoreHttpErrors) { _ignoreHttpErrors = ignoreHttpErrors; return this; }
-        public IConnection FollowRedirects(bool followRedirects) { _followRedirects = followRedirects; return this; }
 
         /// <summary>Fetches and parses the page, synchronously as jsoup does.</summary>
         public Document Get()
@@ -91,7 +75,7 @@ namespace Org.JsoupLib
             foreach (var (name, value) in _headers) request.Headers.TryAddWithoutValidation(name, value);
             using var response = await client.SendAsync(request).ConfigureAwait(false);
             var finalUrl = response.RequestMessage?.RequestUri?.ToString() ?? _url;
-            if (!response.IsSuccessStatusCode && !_ignoreHttpErrors)
+            if (!response.IsSuccessStatusCode)
                 throw new HttpStatusException("HTTP error fetching URL", (int)response.StatusCode, finalUrl);
             var bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
             var charset = response.Content.Headers.ContentType?.CharSet?.Trim('"');
@@ -144,23 +128,7 @@ namespace Org.JsoupLib.Nodes
             return Regex.Replace(sb.ToString(), @"\s+", " ").Trim();
         }
 
-        public string OwnText() =>
-            Regex.Replace(string.Concat(Dom.ChildNodes.OfType<IText>().Select(t => t.Data)), @"\s+", " ").Trim();
-
-        public string WholeText() => Dom.TextContent;
-        public bool HasText() => Text().Length > 0;
-        public string Html() => Dom.InnerHtml.Trim();
         public string OuterHtml() => Dom.OuterHtml;
-        public string TagName() => Dom.LocalName;
-        public string NodeName() => Dom.LocalName;
-        public string Id() => Dom.Id ?? "";
-        public string ClassName() => Dom.ClassName ?? "";
-        public bool HasClass(string className) => Dom.ClassList.Contains(className);
-        public bool HasAttr(string attributeKey) => Dom.HasAttribute(attributeKey.StartsWith("abs:") ? attributeKey[4..] : attributeKey);
-        public string Val() => Dom.GetAttribute("value") ?? "";
-
-        public string Attr(string attributeKey) =>
-            attributeKey.StartsWith("abs:") ? AbsUrl(attributeKey[4..]) : Dom.GetAttribute(attributeKey) ?? "";
 
         /// <summary>The attribute as an absolute URL against the page's address, or "" when it cannot be made one.</summary>
         public string AbsUrl(string attributeKey)
@@ -174,22 +142,8 @@ namespace Org.JsoupLib.Nodes
             return baseUri != null && Uri.TryCreate(baseUri, value, out var resolved) ? resolved.ToString() : "";
         }
 
-        public Element? Parent() => Dom.ParentElement is { } p ? Wrap(p, BaseUri) : null;
-        public Org.JsoupLib.Select.Elements Children() => new(Dom.Children.Select(c => Wrap(c, BaseUri)));
-        public int ChildrenSize() => Dom.Children.Length;
-        public Element Child(int index) => index >= 0 && index < Dom.Children.Length ? Wrap(Dom.Children[index], BaseUri) : throw new Java.Lang.IndexOutOfBoundsException("Index: " + index);
-        public Element? NextElementSibling() => Dom.NextElementSibling is { } n ? Wrap(n, BaseUri) : null;
-        public Element? PreviousElementSibling() => Dom.PreviousElementSibling is { } n ? Wrap(n, BaseUri) : null;
-
         /// <summary>The elements matching the CSS query, this element included, as jsoup selects.</summary>
         public Org.JsoupLib.Select.Elements Select(string cssQuery) => Org.JsoupLib.Select.Elements.From(new[] { this }, cssQuery);
-        public Element? SelectFirst(string cssQuery) => Select(cssQuery).First();
-        public Org.JsoupLib.Select.Elements GetElementsByTag(string tagName) => Select(tagName);
-        public Org.JsoupLib.Select.Elements GetElementsByClass(string className) => new(Dom.GetElementsByClassName(className).Select(c => Wrap(c, BaseUri)));
-        public Org.JsoupLib.Select.Elements GetElementsByAttribute(string key) => Select("[" + key + "]");
-        public Element? GetElementById(string id) => Dom.QuerySelectorAll("*").FirstOrDefault(e => e.Id == id) is { } e ? Wrap(e, BaseUri) : null;
-        public Org.JsoupLib.Select.Elements GetAllElements() => Select("*");
-        public bool Is(string cssQuery) => Org.JsoupLib.Select.Elements.Matches(Dom, cssQuery);
 
         public override string ToString() => OuterHtml();
         public override bool Equals(object? obj) => obj is Element e && ReferenceEquals(e.Dom, Dom);
@@ -201,11 +155,6 @@ namespace Org.JsoupLib.Nodes
         private readonly IDocument _document;
 
         internal Document(IDocument document, string baseUri) : base(document.DocumentElement, baseUri) => _document = document;
-
-        public string Location() => BaseUri;
-        public string Title() => _document.Title ?? "";
-        public Element? Body() => _document.Body is { } b ? Wrap(b, BaseUri) : null;
-        public Element? Head() => _document.Head is { } h ? Wrap(h, BaseUri) : null;
     }
 }
 
@@ -215,7 +164,6 @@ namespace Org.JsoupLib.Select
     {
         private readonly List<Element> _items;
 
-        public Elements() => _items = new List<Element>();
         public Elements(IEnumerable<Element> elements) => _items = elements.ToList();
 
         /// <summary>
@@ -242,31 +190,17 @@ namespace Org.JsoupLib.Select
             return new Elements(result);
         }
 
-        internal static bool Matches(IElement element, string cssQuery) => element.Matches(Css(cssQuery));
-
         private static string Css(string query) =>
             Regex.Replace(query, @"\[\s*([^\s\^\$\*~\|!=\]]+)\s*([\^\$\*~\|!]?=)\s*([^""'\]\s][^\]]*?)\s*\]", "[$1$2\"$3\"]");
 
         public Elements Select(string cssQuery) => From(_items, cssQuery);
         public Elements Eq(int index) => new(index >= 0 && index < _items.Count ? new[] { _items[index] } : Array.Empty<Element>());
         public Element? First() => _items.Count > 0 ? _items[0] : null;
-        public Element? Last() => _items.Count > 0 ? _items[^1] : null;
         public int Size() => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public Element Get(int index) => index >= 0 && index < _items.Count ? _items[index] : throw new Java.Lang.IndexOutOfBoundsException("Index: " + index + ", Size: " + _items.Count);
 
         public string Text() => string.Join(" ", _items.Select(e => e.Text()).Where(t => t.Length > 0));
-        public IList<string> EachText() => _items.Select(e => e.Text()).Where(t => t.Length > 0).ToList();
-        public string Html() => string.Join("\n", _items.Select(e => e.Html()));
         public string OuterHtml() => string.Join("\n", _items.Select(e => e.OuterHtml()));
-        public string Attr(string attributeKey) => _items.FirstOrDefault(e => e.HasAttr(attributeKey))?.Attr(attributeKey) ?? "";
-        public IList<string> EachAttr(string attributeKey) => _items.Where(e => e.HasAttr(attributeKey)).Select(e => e.Attr(attributeKey)).ToList();
-        public bool HasAttr(string attributeKey) => _items.Any(e => e.HasAttr(attributeKey));
-        public bool HasClass(string className) => _items.Any(e => e.HasClass(className));
-        public bool HasText() => _items.Any(e => e.HasText());
-        public bool Is(string cssQuery) => _items.Any(e => e.Is(cssQuery));
-        public Elements Not(string cssQuery) => new(_items.Where(e => !e.Is(cssQuery)));
-        public Elements Parents() => new(_items.Select(e => e.Parent()).OfType<Element>().Distinct());
         public override string ToString() => OuterHtml();
 
         public int Count => _items.Count;

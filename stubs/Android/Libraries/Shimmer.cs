@@ -9,11 +9,8 @@ namespace Facebook.Shimmer
         public ShimmerFrameLayout(Context? context) : base(context) { }
         public bool IsShimmerStarted { get; private set; }
         public bool IsShimmerVisible { get; private set; } = true;
-        public bool IsShimmerRunning => IsShimmerStarted;
         public void StartShimmer() { IsShimmerStarted = true; IsShimmerVisible = true; }
         public void StopShimmer() => IsShimmerStarted = false;
-        public void HideShimmer() { IsShimmerStarted = false; IsShimmerVisible = false; }
-        public void ShowShimmer(bool startShimmer) { IsShimmerVisible = true; if (startShimmer) IsShimmerStarted = true; }
         public override string? Describe() => IsShimmerStarted && IsShimmerVisible ? "shimmering" : base.Describe();
     }
 }

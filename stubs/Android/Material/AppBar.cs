@@ -6,15 +6,6 @@ namespace Google.Android.Material.AppBar
     public class AppBarLayout : global::Android.Widget.LinearLayout
     {
         public AppBarLayout(Context? context) : base(context) { }
-        public void SetExpanded(bool expanded) { }
-        public void SetExpanded(bool expanded, bool animate) { }
-    }
-
-    public class CollapsingToolbarLayout : global::Android.Widget.FrameLayout
-    {
-        public CollapsingToolbarLayout(Context? context) : base(context) { }
-        public string? Title { get; set; }
-        public bool TitleEnabled { get; set; } = true;
     }
 
     public class MaterialToolbar : AndroidX.AppCompat.Widget.Toolbar

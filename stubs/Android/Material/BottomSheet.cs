@@ -7,21 +7,8 @@ namespace Google.Android.Material.BottomSheet
 {
     public class BottomSheetDialog : AndroidX.AppCompat.App.AppCompatDialog
     {
-        public BottomSheetDialog(Context context) : base(context) { }
         public BottomSheetDialog(Context context, int theme) : base(context, theme) { }
         protected override string Kind => "sheet";
-        public BottomSheetBehavior Behavior { get; } = new();
-        public bool DismissWithAnimation { get; set; }
-    }
-
-    public class BottomSheetBehavior : Java.Lang.Object
-    {
-        public const int StateDragging = 1, StateSettling = 2, StateExpanded = 3, StateCollapsed = 4, StateHidden = 5, StateHalfExpanded = 6;
-        public int State { get; set; } = StateCollapsed;
-        public int PeekHeight { get; set; }
-        public bool SkipCollapsed { get; set; }
-        public bool Hideable { get; set; } = true;
-        public bool Draggable { get; set; } = true;
     }
 
     public class BottomSheetDialogFragment : AndroidX.AppCompat.App.AppCompatDialogFragment
@@ -35,6 +22,5 @@ namespace Google.Android.Material.Dialog
     public class MaterialAlertDialogBuilder : AndroidX.AppCompat.App.AlertDialog.Builder
     {
         public MaterialAlertDialogBuilder(Context context) : base(context) { }
-        public MaterialAlertDialogBuilder(Context context, int overrideThemeResId) : base(context) { }
     }
 }

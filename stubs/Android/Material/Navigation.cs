@@ -15,10 +15,6 @@ namespace Google.Android.Material.Navigation
 
         public NavigationView(Context? context) : base(context) => _menu = new Menu(context);
         public IMenu Menu => _menu;
-        public int HeaderCount => _headers.Count;
-        public IMenuItem? CheckedItem => _menu.AllItems().FirstOrDefault(i => i.IsChecked);
-        public global::Android.Content.Res.ColorStateList? ItemIconTintList { get; set; }
-        public global::Android.Content.Res.ColorStateList? ItemTextColor { get; set; }
         public int ItemTextAppearance { get; private set; }
         public event EventHandler<NavigationItemSelectedEventArgs>? NavigationItemSelected;
 
@@ -37,17 +33,10 @@ namespace Google.Android.Material.Navigation
             AddView(view, _headers.Count - 1);
         }
 
-        public void RemoveHeaderView(View view)
-        {
-            _headers.Remove(view);
-            RemoveView(view);
-        }
-
         public void InflateMenu(int resId) => Res.InflateMenu(Context, resId, _menu);
         public void SetNavigationItemSelectedListener(IOnNavigationItemSelectedListener? listener) => _listener = listener;
         public void SetItemTextAppearance(int resId) => ItemTextAppearance = resId;
         public void SetCheckedItem(int id) { if (_menu.FindItem(id) is MenuItem item) _menu.CheckOnly(item); }
-        public void SetCheckedItem(IMenuItem item) { if (item is MenuItem m) _menu.CheckOnly(m); }
 
         /// <summary>What tapping a drawer item does: it becomes the checked one and the listener is told.</summary>
         public bool Select(IMenuItem item)

@@ -30,14 +30,11 @@ namespace Google.Android.Material.Snackbar
         }
 
         public int Duration { get; set; }
-        public View View => _layout;
         public bool IsShown { get; private set; }
-        public string? Text => _text.Text;
         /// <summary>A stand-in: a snackbar that is not indefinite goes away by itself, so the device may clear it once printed.</summary>
         public bool Transient => Duration != LengthIndefinite;
 
         public static Snackbar Make(View view, string? text, int duration) => new(FindSuitableParent(view), text, duration);
-        public static Snackbar Make(View view, Java.Lang.ICharSequence? text, int duration) => Make(view, text?.ToString(), duration);
         public static Snackbar Make(View view, int resId, int duration) => Make(view, view.Resources.GetString(resId), duration);
 
         /// <summary>As Material does: the nearest CoordinatorLayout or content frame up the tree, else the last FrameLayout met; none throws.</summary>
@@ -57,33 +54,6 @@ namespace Google.Android.Material.Snackbar
             return fallback ?? throw new Java.Lang.IllegalArgumentException("No suitable parent found from the given view. Please provide a valid view.");
         }
 
-        public Snackbar SetText(string? text) { _text.Text = text; return this; }
-        public Snackbar SetText(int resId) { _text.Text = Res.GetString(resId); return this; }
-        public Snackbar SetDuration(int duration) { Duration = duration; return this; }
-        public Snackbar SetActionTextColor(global::Android.Graphics.Color color) { _action.SetTextColor(color); return this; }
-        public Snackbar SetActionTextColor(global::Android.Content.Res.ColorStateList? colors) { _action.SetTextColor(colors); return this; }
-        public Snackbar SetTextColor(global::Android.Graphics.Color color) { _text.SetTextColor(color); return this; }
-        public Snackbar SetBackgroundTint(int color) => this;
-        public Snackbar SetAnchorView(View? anchor) => this;
-        public Snackbar SetAnchorView(int anchorId) => this;
-
-        public Snackbar SetAction(string? text, Action<View>? clickHandler)
-        {
-            _action.Text = text;
-            _action.Visibility = string.IsNullOrEmpty(text) || clickHandler == null ? ViewStates.Gone : ViewStates.Visible;
-            _action.Click += (_, _) =>
-            {
-                clickHandler?.Invoke(_action);
-                Dismiss();
-            };
-            return this;
-        }
-
-        public Snackbar SetAction(int resId, Action<View>? clickHandler) => SetAction(Res.GetString(resId), clickHandler);
-        public Snackbar SetAction(Java.Lang.ICharSequence? text, View.IOnClickListener? listener) => SetAction(text?.ToString(), listener == null ? null : v => listener.OnClick(v));
-        public Snackbar SetAction(string? text, View.IOnClickListener? listener) => SetAction(text, listener == null ? null : v => listener.OnClick(v));
-        public Snackbar SetAction(int resId, View.IOnClickListener? listener) => SetAction(Res.GetString(resId), listener);
-
         public void Show()
         {
             lock (Host.Overlays)
@@ -93,12 +63,6 @@ namespace Google.Android.Material.Snackbar
                 Host.Overlays.Add(this);
             }
             IsShown = true;
-        }
-
-        public void Dismiss()
-        {
-            IsShown = false;
-            lock (Host.Overlays) Host.Overlays.Remove(this);
         }
 
         global::Android.App.Activity? IOverlay.Owner => _owner;

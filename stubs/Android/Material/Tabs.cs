@@ -1,7 +1,6 @@
 // Stand-in for Google.Android.Material.Tabs of the Material binding: TabLayout keeps its tabs (text, icon) and the selected one,
 // which the device picks by index or text (IPickable); TabLayoutMediator links it with a ViewPager2 both ways.
 using Android.Content;
-using Android.Views;
 using AndroidX.ViewPager2.Widget;
 using StandIn;
 
@@ -11,7 +10,6 @@ namespace Google.Android.Material.Tabs
 
     public class TabLayout : global::Android.Widget.HorizontalScrollView, IPickable
     {
-        public const int ModeScrollable = 0, ModeFixed = 1, ModeAuto = 2, GravityFill = 0, GravityCenter = 1, GravityStart = 2;
         private readonly List<Tab> _tabs = new();
         private readonly List<IOnTabSelectedListener> _listeners = new();
         private Tab? _selected;
@@ -19,20 +17,13 @@ namespace Google.Android.Material.Tabs
         public TabLayout(Context? context) : base(context) { }
         public int TabCount => _tabs.Count;
         public int SelectedTabPosition => _selected?.Position ?? -1;
-        public int TabMode { get; set; } = ModeFixed;
-        public int TabGravity { get; set; }
-        public bool TabIndicatorFullWidth { get; set; } = true;
-        public global::Android.Content.Res.ColorStateList? TabTextColors { get; set; }
-        public global::Android.Content.Res.ColorStateList? TabIconTint { get; set; }
         public event EventHandler<TabSelectedEventArgs>? TabSelected;
         public event EventHandler<TabUnselectedEventArgs>? TabUnselected;
         public event EventHandler<TabReselectedEventArgs>? TabReselected;
 
         public Tab NewTab() => new(this);
         public Tab? GetTabAt(int index) => index >= 0 && index < _tabs.Count ? _tabs[index] : null;
-        public void AddTab(Tab tab) => AddTab(tab, _tabs.Count, _tabs.Count == 0);
         public void AddTab(Tab tab, bool setSelected) => AddTab(tab, _tabs.Count, setSelected);
-        public void AddTab(Tab tab, int position) => AddTab(tab, position, _tabs.Count == 0);
 
         public void AddTab(Tab tab, int position, bool setSelected)
         {
@@ -40,14 +31,6 @@ namespace Google.Android.Material.Tabs
             _tabs.Insert(Math.Clamp(position, 0, _tabs.Count), tab);
             if (setSelected) SelectTab(tab);
         }
-
-        public void RemoveTab(Tab tab)
-        {
-            _tabs.Remove(tab);
-            if (_selected == tab) _selected = null;
-        }
-
-        public void RemoveTabAt(int position) { if (GetTabAt(position) is { } t) RemoveTab(t); }
 
         public void RemoveAllTabs()
         {
@@ -57,12 +40,6 @@ namespace Google.Android.Material.Tabs
 
         internal int PositionOf(Tab tab) => _tabs.IndexOf(tab);
         public void AddOnTabSelectedListener(IOnTabSelectedListener listener) { if (!_listeners.Contains(listener)) _listeners.Add(listener); }
-        public void RemoveOnTabSelectedListener(IOnTabSelectedListener listener) => _listeners.Remove(listener);
-        public void ClearOnTabSelectedListeners() => _listeners.Clear();
-        public void SetScrollPosition(int position, float positionOffset, bool updateSelectedText) { }
-        public void SetTabTextColors(global::Android.Graphics.Color normal, global::Android.Graphics.Color selected) { }
-        public void SetSelectedTabIndicatorColor(global::Android.Graphics.Color color) { }
-        public void SetSelectedTabIndicatorHeight(int height) { }
         public void SelectTab(Tab? tab) => SelectTab(tab, true);
 
         public void SelectTab(Tab? tab, bool updateIndicator)
@@ -111,28 +88,11 @@ namespace Google.Android.Material.Tabs
             public TabLayout? Parent { get; }
             public string? Text { get; set; }
             public global::Android.Graphics.Drawables.Drawable? Icon { get; set; }
-            public string? ContentDescription { get; set; }
-            public View? CustomView { get; set; }
-            public Java.Lang.Object? Tag { get; set; }
-            public int Id { get; set; } = -1;
             public int Position => Parent?.PositionOf(this) ?? -1;
-            public bool IsSelected => Parent?.SelectedTabPosition == Position && Position >= 0;
-            public Java.Lang.ICharSequence? TextFormatted { get => Text == null ? null : new Java.Lang.String(Text); set => Text = value?.ToString(); }
 
-            public Tab SetText(string? text) { Text = text; return this; }
-            public Tab SetText(int resId) { Text = Res.GetString(resId); return this; }
-            public Tab SetText(Java.Lang.ICharSequence? text) { Text = text?.ToString(); return this; }
             /// <summary>A stand-in: the icon's resource as "@drawable/name", for the screen.</summary>
             public string? IconName { get; private set; }
             public Tab SetIcon(int resId) { Icon = global::Android.Content.Res.Resources.Instance.GetDrawable(resId); IconName = "@" + Res.KindOf(resId) + "/" + Res.Name(resId); return this; }
-            public Tab SetIcon(global::Android.Graphics.Drawables.Drawable? icon) { Icon = icon; IconName = null; return this; }
-            public Tab SetContentDescription(string? description) { ContentDescription = description; return this; }
-            public Tab SetContentDescription(int resId) { ContentDescription = Res.GetString(resId); return this; }
-            public Tab SetCustomView(View? view) { CustomView = view; return this; }
-            public Tab SetCustomView(int layoutResId) { CustomView = LayoutInflater.From(Parent?.Context).Inflate(layoutResId, null, false); return this; }
-            public Tab SetTag(Java.Lang.Object? tag) { Tag = tag; return this; }
-            public Tab SetId(int id) { Id = id; return this; }
-            public void Select() => Parent?.SelectTab(this);
         }
 
         public interface IOnTabSelectedListener
@@ -174,7 +134,6 @@ namespace Google.Android.Material.Tabs
         private Observer? _observer;
 
         public TabLayoutMediator(TabLayout tabLayout, ViewPager2 viewPager, ITabConfigurationStrategy strategy) : this(tabLayout, viewPager, true, true, strategy) { }
-        public TabLayoutMediator(TabLayout tabLayout, ViewPager2 viewPager, bool autoRefresh, ITabConfigurationStrategy strategy) : this(tabLayout, viewPager, autoRefresh, true, strategy) { }
 
         public TabLayoutMediator(TabLayout tabLayout, ViewPager2 viewPager, bool autoRefresh, bool smoothScroll, ITabConfigurationStrategy strategy)
         {
@@ -202,18 +161,6 @@ namespace Google.Android.Material.Tabs
                 _adapter.RegisterAdapterDataObserver(_observer);
             }
             PopulateTabs();
-        }
-
-        public void Detach()
-        {
-            if (_observer != null) _adapter?.UnregisterAdapterDataObserver(_observer);
-            if (_tabListener != null) _tabs.RemoveOnTabSelectedListener(_tabListener);
-            if (_pageCallback != null) _pager.UnregisterOnPageChangeCallback(_pageCallback);
-            _observer = null;
-            _tabListener = null;
-            _pageCallback = null;
-            _adapter = null;
-            IsAttached = false;
         }
 
         private void PopulateTabs()

@@ -8,50 +8,14 @@ namespace Android.OS
         private readonly Dictionary<string, object?> _map = new();
         internal Android.Content.Intent? Intent { get; init; }
         public Bundle() { }
-        public Bundle(Bundle? other) { if (other != null) foreach (var (k, v) in other._map) _map[k] = v; }
         public void PutString(string? key, string? value) => _map[key ?? ""] = value;
         public void PutInt(string? key, int value) => _map[key ?? ""] = value;
-        public void PutLong(string? key, long value) => _map[key ?? ""] = value;
-        public void PutBoolean(string? key, bool value) => _map[key ?? ""] = value;
-        public void PutFloat(string? key, float value) => _map[key ?? ""] = value;
         internal void Put(string key, object? value) => _map[key] = value;
         public object? Get(string? key) => _map.GetValueOrDefault(key ?? "");
         public string? GetString(string? key) => Get(key) as string;
-        public string? GetString(string? key, string? defaultValue) => Get(key) as string ?? defaultValue;
         public int GetInt(string? key) => GetInt(key, 0);
         public int GetInt(string? key, int defaultValue) => Get(key) is int i ? i : defaultValue;
-        public long GetLong(string? key, long defaultValue = 0) => Get(key) is long l ? l : defaultValue;
-        public bool GetBoolean(string? key, bool defaultValue = false) => Get(key) is bool b ? b : defaultValue;
-        public float GetFloat(string? key, float defaultValue = 0) => Get(key) is float f ? f : defaultValue;
-        public bool ContainsKey(string? key) => _map.ContainsKey(key ?? "");
         public ICollection<string> KeySet() => _map.Keys.ToList();
-        public bool IsEmpty => _map.Count == 0;
-    }
-
-    public class Looper : Java.Lang.Object
-    {
-        public static Looper MainLooper { get; } = new();
-        public static Looper? MyLooper() => Host.IsMainThread ? MainLooper : null;
-    }
-
-    public class Handler : Java.Lang.Object
-    {
-        private readonly List<Action> _posted = new();
-        public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { Host.Post(action); return true; }
-        public bool Post(Java.Lang.IRunnable r) => Post(r.Run);
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            lock (_posted) _posted.Add(action);
-            Host.PostDelayed(action, delayMillis);
-            return true;
-        }
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
-        public void RemoveCallbacksAndMessages(Java.Lang.Object? token)
-        {
-            lock (_posted) { foreach (var a in _posted) Host.RemoveDelayed(a); _posted.Clear(); }
-        }
     }
 
     public abstract class CountDownTimer : Java.Lang.Object
@@ -94,11 +58,7 @@ namespace Android.OS
         }
         public static string Manufacturer => "StandIn";
         public static string Model => "Device";
-        public static string Brand => "StandIn";
     }
 
-    public abstract class AsyncTask : Java.Lang.Object
-    {
-        public enum Status { Pending, Running, Finished }
-    }
+    public abstract class AsyncTask : Java.Lang.Object { }
 }

@@ -27,13 +27,7 @@ namespace Android.Speech.Tts
         public static class Engine
         {
             public const string KeyParamUtteranceId = "utteranceId";
-            public const string KeyParamVolume = "volume";
-            public const string KeyParamStream = "streamType";
         }
-
-        public const int LangAvailable = 0;
-        public const int LangMissingData = -1;
-        public const int LangNotSupported = -2;
 
         private UtteranceProgressListener? _listener;
         private bool _shutdown;
@@ -48,8 +42,6 @@ namespace Android.Speech.Tts
 
         public bool IsSpeaking { get; private set; }
         public Java.Util.Locale? Language { get; private set; }
-        public float Pitch { get; private set; } = 1;
-        public float SpeechRate { get; private set; } = 1;
 
         public OperationResult SetOnUtteranceProgressListener(UtteranceProgressListener? listener)
         {
@@ -63,13 +55,6 @@ namespace Android.Speech.Tts
             Language = loc;
             return LanguageAvailableResult.Available;
         }
-
-        public LanguageAvailableResult IsLanguageAvailable(Java.Util.Locale? loc) => LanguageAvailableResult.Available;
-        public OperationResult SetPitch(float pitch) { Pitch = pitch; return OperationResult.Success; }
-        public OperationResult SetSpeechRate(float speechRate) { SpeechRate = speechRate; return OperationResult.Success; }
-
-        public OperationResult Speak(Java.Lang.ICharSequence? text, QueueMode queueMode, Bundle? @params, string? utteranceId) =>
-            Speak(text?.ToString(), queueMode, @params, utteranceId);
 
         /// <summary>Records "speak: text", then posts the listener's OnStart, and OnDone once the text is read (60 ms a character).</summary>
         public OperationResult Speak(string? text, QueueMode queueMode, Bundle? @params, string? utteranceId)

@@ -79,11 +79,6 @@ public static partial class Host
         lock (Delayed) Delayed.Add((DateTime.UtcNow.AddMilliseconds(millis), _seq++, action));
     }
 
-    public static void RemoveDelayed(Action action)
-    {
-        lock (Delayed) Delayed.RemoveAll(d => d.action == action);
-    }
-
     /// <summary>Runs the action on the main thread and waits for it.</summary>
     public static void Invoke(Action action)
     {

@@ -15,24 +15,11 @@ namespace Com.Telerik.Widget.List
 
         public RadListView(Context? context) : base(context) => SetLayoutManager(new LinearLayoutManager(context));
 
-        public IReadOnlyList<ListViewBehavior> Behaviors => _behaviors;
-
         public void AddBehavior(ListViewBehavior behavior)
         {
             if (behavior == null || _behaviors.Contains(behavior)) return;
             _behaviors.Add(behavior);
             behavior.Owner = this;
-        }
-
-        public void RemoveBehavior(ListViewBehavior behavior)
-        {
-            if (_behaviors.Remove(behavior)) behavior.Owner = null;
-        }
-
-        public void ClearBehaviors()
-        {
-            foreach (var b in _behaviors) b.Owner = null;
-            _behaviors.Clear();
         }
 
         public override void SetAdapter(RecyclerView.Adapter? adapter)
@@ -70,7 +57,6 @@ namespace Com.Telerik.Widget.List
         }
 
         internal void LoadingFinished() { foreach (var b in _behaviors.OfType<LoadOnDemandBehavior>().ToList()) b.EndLoad(); }
-        internal void RefreshFinished() { foreach (var b in _behaviors.OfType<SwipeRefreshBehavior>().ToList()) b.EndRefresh(true); }
 
         public override string? Describe()
         {
@@ -92,13 +78,10 @@ namespace Com.Telerik.Widget.List
     {
         private readonly List<ILoadOnDemandListener> _listeners = new();
         public LoadOnDemandBehavior() { }
-        public LoadOnDemandBehavior(View? manualDemandContent, View? automaticDemandContent) { }
         public LoadOnDemandMode Mode { get; set; } = LoadOnDemandMode.Manual;
-        public int MaxRemainingItems { get; set; } = 10;
         public bool IsLoading { get; private set; }
 
         public void AddListener(ILoadOnDemandListener listener) { if (!_listeners.Contains(listener)) _listeners.Add(listener); }
-        public void RemoveListener(ILoadOnDemandListener listener) => _listeners.Remove(listener);
 
         public void StartLoad()
         {
@@ -128,7 +111,6 @@ namespace Com.Telerik.Widget.List
         public bool IsRefreshing { get; private set; }
 
         public void AddListener(ISwipeRefreshListener listener) { if (!_listeners.Contains(listener)) _listeners.Add(listener); }
-        public void RemoveListener(ISwipeRefreshListener listener) => _listeners.Remove(listener);
 
         internal void Refresh()
         {
@@ -154,42 +136,12 @@ namespace Com.Telerik.Widget.List
         public override int ItemCount => Items?.Count ?? 0;
 
         public virtual object? GetItem(int position) => Items?[position];
-        public virtual int GetPosition(object? item) => Items?.IndexOf(item) ?? -1;
 
         public virtual bool Add(object? item)
         {
             Items!.Add(item);
             NotifyItemInserted(Items.Count - 1);
             return true;
-        }
-
-        public virtual void Add(int index, object? item)
-        {
-            Items!.Insert(index, item);
-            NotifyItemInserted(index);
-        }
-
-        public virtual bool Remove(object? item)
-        {
-            var index = GetPosition(item);
-            if (index < 0) return false;
-            Items!.RemoveAt(index);
-            NotifyItemRemoved(index);
-            return true;
-        }
-
-        public virtual object? Remove(int index)
-        {
-            var item = Items![index];
-            Items.RemoveAt(index);
-            NotifyItemRemoved(index);
-            return item;
-        }
-
-        public virtual void SetItems(IList? items)
-        {
-            Items = items;
-            NotifyDataSetChanged();
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType) => new ListViewHolder(new TextView(parent?.Context));
@@ -210,14 +162,6 @@ namespace Com.Telerik.Widget.List
             NotifyDataSetChanged();
             foreach (var l in Lists.ToList()) l.LoadingFinished();
         }
-
-        public void NotifyRefreshFinished()
-        {
-            NotifyDataSetChanged();
-            foreach (var l in Lists.ToList()) l.RefreshFinished();
-        }
-
-        public void NotifySwipeExecuteFinished() => NotifyDataSetChanged();
     }
 
     public class ListViewHolder : RecyclerView.ViewHolder

@@ -4,9 +4,7 @@ namespace Android.Views.Animations
     public class Animation : Java.Lang.Object
     {
         public string? Name { get; set; }
-        public long Duration { get; set; }
         public event EventHandler<AnimationEndEventArgs>? AnimationEnd;
-        public void SetAnimationListener(IAnimationListener? listener) => Listener = listener;
         public IAnimationListener? Listener { get; private set; }
         internal void RunOn(View view)
         {
@@ -18,7 +16,6 @@ namespace Android.Views.Animations
         {
             void OnAnimationStart(Animation? animation);
             void OnAnimationEnd(Animation? animation);
-            void OnAnimationRepeat(Animation? animation);
         }
         public class AnimationEndEventArgs : EventArgs
         {
@@ -40,10 +37,6 @@ namespace Android.Views.Animations
 namespace Android.Animation
 {
     public class LayoutTransition : Java.Lang.Object { }
-    public class Animator : Java.Lang.Object
-    {
-        public interface IAnimatorListener { }
-    }
 }
 
 namespace AndroidX.Lifecycle

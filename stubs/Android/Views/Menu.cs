@@ -7,12 +7,10 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
-        int GroupId { get; }
         string? Title { get; }
         Java.Lang.ICharSequence? TitleFormatted { get; }
         bool IsVisible { get; }
         bool IsChecked { get; }
-        bool IsCheckable { get; }
         bool IsEnabled { get; }
         View? ActionView { get; }
         ISubMenu? SubMenu { get; }
@@ -20,14 +18,9 @@ namespace Android.Views
         IMenuItem SetVisible(bool visible);
         IMenuItem SetChecked(bool isChecked);
         IMenuItem SetCheckable(bool checkable);
-        IMenuItem SetEnabled(bool enabled);
-        IMenuItem SetTitle(string? title);
         IMenuItem SetTitle(int resId);
         IMenuItem SetIcon(int resId);
-        IMenuItem SetIcon(Android.Graphics.Drawables.Drawable? icon);
-        IMenuItem SetShowAsAction(ShowAsAction action);
         IMenuItem SetOnActionExpandListener(IMenuItemOnActionExpandListener? listener);
-        IMenuItem SetActionView(View? view);
         bool ExpandActionView();
         bool CollapseActionView();
     }
@@ -38,27 +31,17 @@ namespace Android.Views
         bool OnMenuItemActionCollapse(IMenuItem item);
     }
 
-    [Flags] public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
-
     public interface IMenu
     {
         int Size();
         IMenuItem? GetItem(int index);
         IMenuItem? FindItem(int id);
         IMenuItem? Add(int groupId, int itemId, int order, string? title);
-        IMenuItem? Add(string? title);
         ISubMenu? AddSubMenu(int groupId, int itemId, int order, string? title);
         void Clear();
-        void RemoveItem(int id);
-        void SetGroupVisible(int group, bool visible);
-        void SetGroupCheckable(int group, bool checkable, bool exclusive);
-        bool HasVisibleItems { get; }
     }
 
-    public interface ISubMenu : IMenu
-    {
-        IMenuItem Item { get; }
-    }
+    public interface ISubMenu : IMenu { }
 
     public class Menu : Java.Lang.Object, IMenu
     {
@@ -86,8 +69,6 @@ namespace Android.Views
             return item;
         }
 
-        public IMenuItem? Add(string? title) => Add(0, 0, 0, title);
-
         public ISubMenu? AddSubMenu(int groupId, int itemId, int order, string? title)
         {
             var item = (MenuItem?)FindItem(itemId) ?? (MenuItem)Add(groupId, itemId, order, title)!;
@@ -95,10 +76,6 @@ namespace Android.Views
         }
 
         public void Clear() => _items.Clear();
-        public void RemoveItem(int id) => _items.RemoveAll(i => i.ItemId == id);
-        public void SetGroupVisible(int group, bool visible) { foreach (var i in _items.Where(i => i.GroupId == group)) i.SetVisible(visible); }
-        public void SetGroupCheckable(int group, bool checkable, bool exclusive) { foreach (var i in _items.Where(i => i.GroupId == group)) i.SetCheckable(checkable); }
-        public bool HasVisibleItems => _items.Any(i => i.IsVisible);
 
         /// <summary>All items, those of sub menus included, in order.</summary>
         public IEnumerable<MenuItem> AllItems() => _items.SelectMany(i => new[] { i }.Concat(i.Sub?.AllItems() ?? Enumerable.Empty<MenuItem>()));
@@ -155,14 +132,9 @@ namespace Android.Views
             return this;
         }
         public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
-        public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
-        public IMenuItem SetTitle(string? title) { Title = title; return this; }
         public IMenuItem SetTitle(int resId) { Title = Res.GetString(resId); return this; }
         public IMenuItem SetIcon(int resId) { IconName = Res.Name(resId); return this; }
-        public IMenuItem SetIcon(Android.Graphics.Drawables.Drawable? icon) => this;
-        public IMenuItem SetShowAsAction(ShowAsAction action) => this;
         public IMenuItem SetOnActionExpandListener(IMenuItemOnActionExpandListener? listener) { _expandListener = listener; return this; }
-        public IMenuItem SetActionView(View? view) { _actionView = view; return this; }
 
         public bool ExpandActionView()
         {
@@ -201,11 +173,6 @@ namespace Android.Views
         public View? Inflate(int resource, ViewGroup? root) => Inflate(resource, root, root != null);
         public View? Inflate(int resource, ViewGroup? root, bool attachToRoot) => Res.Inflate(Context, resource, root, attachToRoot);
     }
-
-    public abstract class ActionMode : Java.Lang.Object
-    {
-        public abstract void Finish();
-    }
 }
 
 namespace AndroidX.Core.View
@@ -217,14 +184,11 @@ namespace AndroidX.Core.View
         void OnCreateMenu(IMenu menu, MenuInflater menuInflater);
         bool OnMenuItemSelected(IMenuItem menuItem);
         void OnPrepareMenu(IMenu menu) { }
-        void OnMenuClosed(IMenu menu) { }
     }
 
     public interface IMenuHost
     {
         void AddMenuProvider(IMenuProvider provider);
         void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner, AndroidX.Lifecycle.Lifecycle.State state);
-        void RemoveMenuProvider(IMenuProvider provider);
-        void InvalidateMenu();
     }
 }

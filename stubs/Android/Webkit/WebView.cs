@@ -11,7 +11,6 @@ namespace Android.Webkit
     public class WebView : ViewGroup
     {
         private WebViewClient _client = new();
-        private WebChromeClient? _chrome;
         private readonly List<string> _history = new();
         private int _generation;
 
@@ -19,17 +18,13 @@ namespace Android.Webkit
 
         public WebSettings Settings { get; } = new();
         public string? Url { get; private set; }
-        public string? OriginalUrl => Url;
         public string? Title { get; private set; }
-        /// <summary>The HTML given to LoadData / LoadDataWithBaseURL (stand-in, not Android API).</summary>
+        /// <summary>The HTML given to LoadDataWithBaseURL (stand-in, not Android API).</summary>
         public string? Data { get; private set; }
         public int Progress { get; private set; }
         public int InitialScale { get; private set; }
-        public WebViewClient WebViewClient => _client;
-        public WebChromeClient? WebChromeClient => _chrome;
 
         public void SetWebViewClient(WebViewClient? client) => _client = client ?? new WebViewClient();
-        public void SetWebChromeClient(WebChromeClient? client) => _chrome = client;
         public void SetInitialScale(int scaleInPercent) => InitialScale = scaleInPercent;
 
         public void LoadUrl(string url)
@@ -38,10 +33,6 @@ namespace Android.Webkit
             Title = url;
             Open(url);
         }
-
-        public void LoadUrl(string url, IDictionary<string, string>? additionalHttpHeaders) => LoadUrl(url);
-
-        public void LoadData(string? data, string? mimeType, string? encoding) => LoadDataWithBaseURL(null, data, mimeType, encoding, null);
 
         public void LoadDataWithBaseURL(string? baseUrl, string? data, string? mimeType, string? encoding, string? historyUrl)
         {
@@ -65,35 +56,10 @@ namespace Android.Webkit
                 {
                     if (generation != _generation) return;
                     Progress = 100;
-                    _chrome?.OnProgressChanged(this, 100);
-                    if (Title != null) _chrome?.OnReceivedTitle(this, Title);
                     _client.OnPageFinished(this, url);
                 });
             });
         }
-
-        public void Reload() { if (Url != null) Open(Url); }
-        public void StopLoading() => _generation++;
-        public bool CanGoBack() => _history.Count > 1;
-        public bool CanGoForward() => false;
-
-        public void GoBack()
-        {
-            if (!CanGoBack()) return;
-            _history.RemoveAt(_history.Count - 1);
-            var previous = _history[^1];
-            _history.RemoveAt(_history.Count - 1);
-            Data = null;
-            Open(previous);
-        }
-
-        public void ClearHistory() => _history.RemoveRange(0, Math.Max(0, _history.Count - 1));
-        public void ClearCache(bool includeDiskFiles) { }
-        public void OnPause() { }
-        public void OnResume() { }
-        public void Destroy() { }
-        public void AddJavascriptInterface(Java.Lang.Object obj, string name) { }
-        public void EvaluateJavascript(string script, IValueCallback? resultCallback) => Host.Post(() => resultCallback?.OnReceiveValue(new Java.Lang.String("null")));
 
         public override string? Describe()
         {
@@ -122,52 +88,27 @@ namespace Android.Webkit
         }
     }
 
-    public interface IValueCallback { void OnReceiveValue(Java.Lang.Object? value); }
-
     public class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
         public bool DomStorageEnabled { get; set; }
         public bool BuiltInZoomControls { get; set; }
-        public bool DisplayZoomControls { get; set; } = true;
         public bool LoadWithOverviewMode { get; set; }
         public bool UseWideViewPort { get; set; }
         public bool LoadsImagesAutomatically { get; set; } = true;
-        public bool BlockNetworkImage { get; set; }
-        public bool AllowFileAccess { get; set; }
-        public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-        public bool MediaPlaybackRequiresUserGesture { get; set; } = true;
         public int TextZoom { get; set; } = 100;
         public int DefaultFontSize { get; set; } = 16;
-        public int MinimumFontSize { get; set; } = 8;
-        public string? UserAgentString { get; set; }
-        public string? DefaultTextEncodingName { get; set; } = "UTF-8";
-        public CacheModes CacheMode { get; set; } = CacheModes.Default;
         public LayoutAlgorithm CurrentLayoutAlgorithm { get; private set; } = LayoutAlgorithm.Normal;
         public bool SupportZoom { get; private set; } = true;
         public void SetSupportZoom(bool support) => SupportZoom = support;
         public void SetLayoutAlgorithm(LayoutAlgorithm algorithm) => CurrentLayoutAlgorithm = algorithm;
-        public void SetAppCacheEnabled(bool flag) { }
-        public void SetRenderPriority(RenderPriority priority) { }
 
         public enum LayoutAlgorithm { Normal = 0, SingleColumn = 1, NarrowColumns = 2, TextAutosizing = 3 }
-        public enum RenderPriority { Normal = 0, High = 1, Low = 2 }
     }
-
-    public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
 
     public interface IWebResourceRequest
     {
         Android.Net.Uri? Url { get; }
-        bool IsForMainFrame { get; }
-        bool HasGesture { get; }
-        string? Method { get; }
-    }
-
-    public class WebResourceError : Java.Lang.Object
-    {
-        public int ErrorCode { get; init; }
-        public string? Description { get; init; }
     }
 
     public class WebViewClient : Java.Lang.Object
@@ -176,16 +117,5 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView? view, string? url) { }
         public virtual bool ShouldOverrideUrlLoading(WebView? view, string? url) => false;
         public virtual bool ShouldOverrideUrlLoading(WebView? view, IWebResourceRequest? request) => ShouldOverrideUrlLoading(view, request?.Url?.ToString());
-        public virtual void OnReceivedError(WebView? view, IWebResourceRequest? request, WebResourceError? error) { }
-        public virtual void OnLoadResource(WebView? view, string? url) { }
-    }
-
-    public class WebChromeClient : Java.Lang.Object
-    {
-        public virtual void OnProgressChanged(WebView? view, int newProgress) { }
-        public virtual void OnReceivedTitle(WebView? view, string? title) { }
-        public virtual void OnShowCustomView(View? view, ICustomViewCallback? callback) { }
-        public virtual void OnHideCustomView() { }
-        public interface ICustomViewCallback { void OnCustomViewHidden(); }
     }
 }

@@ -13,26 +13,15 @@ namespace Android.Widget
         public Toast(Context? context) => _context = context;
         public string? Text { get; private set; }
         public ToastLength Duration { get; set; }
-        public Android.Views.View? View { get; set; }
         /// <summary>A stand-in: toasts go away by themselves, so the device clears them once printed.</summary>
         public bool Transient => true;
 
         public static Toast MakeText(Context? context, string? text, ToastLength duration) => new(context) { Text = text, Duration = duration };
-        public static Toast MakeText(Context? context, Java.Lang.ICharSequence? text, ToastLength duration) => MakeText(context, text?.ToString(), duration);
         public static Toast MakeText(Context? context, int resId, ToastLength duration) => MakeText(context, Res.GetString(resId), duration);
-
-        public void SetText(string? text) => Text = text;
-        public void SetText(int resId) => Text = Res.GetString(resId);
-        public void SetGravity(Android.Views.GravityFlags gravity, int xOffset, int yOffset) { }
 
         public void Show()
         {
             lock (Host.Overlays) if (!Host.Overlays.Contains(this)) Host.Overlays.Add(this);
-        }
-
-        public void Cancel()
-        {
-            lock (Host.Overlays) Host.Overlays.Remove(this);
         }
 
         Android.App.Activity? IOverlay.Owner => Android.App.Dialog.ActivityOf(_context) ?? Host.Current;

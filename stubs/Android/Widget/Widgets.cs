@@ -10,12 +10,6 @@ namespace Android.Widget
     public class FrameLayout : ViewGroup
     {
         public FrameLayout(Context? context) : base(context) { }
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) => Gravity = gravity;
-            public GravityFlags Gravity { get; set; }
-        }
     }
 
     public enum Orientation { Horizontal = 0, Vertical = 1 }
@@ -24,15 +18,6 @@ namespace Android.Widget
     {
         public LinearLayout(Context? context) : base(context) { }
         public Orientation Orientation { get; set; }
-        public GravityFlags Gravity { get; set; }
-        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) => Weight = weight;
-            public float Weight { get; set; }
-            public GravityFlags Gravity { get; set; }
-        }
     }
 
     public class RelativeLayout : ViewGroup
@@ -41,36 +26,18 @@ namespace Android.Widget
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public void AddRule(LayoutRules verb) { }
-            public void AddRule(LayoutRules verb, int subject) { }
         }
     }
-
-    public enum LayoutRules { AlignParentBottom = 12, AlignParentTop = 10, CenterInParent = 13, Below = 3, Above = 2, AlignParentEnd = 21, AlignParentStart = 20 }
 
     public class GridLayout : ViewGroup
     {
         public GridLayout(Context? context) : base(context) { }
-        public int ColumnCount { get; set; }
-        public int RowCount { get; set; }
-    }
-
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context? context) : base(context) { }
-        public void FullScroll(FocusSearchDirection direction) { }
-        public void ScrollTo(int x, int y) => ScrollY = y;
-        public void SmoothScrollTo(int x, int y) => ScrollY = y;
     }
 
     public class HorizontalScrollView : FrameLayout
     {
         public HorizontalScrollView(Context? context) : base(context) { }
     }
-
-    public enum FocusSearchDirection { Up = 33, Down = 130 }
-
-    public enum TextViewBufferType { Normal = 0, Spannable = 1, Editable = 2 }
 
     public class TextView : View
     {
@@ -94,47 +61,16 @@ namespace Android.Widget
             }
         }
 
-        public Java.Lang.ICharSequence? TextFormatted
-        {
-            get => new Java.Lang.String(_text);
-            set => Text = value?.ToString();
-        }
-
         public string? Hint { get; set; }
-        public float TextSize { get; set; } = 14;
         public Typeface? Typeface { get; set; }
         public TypefaceStyle TypefaceStyle { get; private set; }
-        public GravityFlags Gravity { get; set; }
         public int CurrentTextColor { get; private set; }
         public Android.Content.Res.ColorStateList? CompoundDrawableTintList { get; set; }
-        public Android.Text.Method.IMovementMethod? MovementMethod { get; set; }
-        public Android.Text.InputTypes InputType { get; set; }
-        public int MaxLines { get; set; }
-        public Android.Text.TextUtils.TruncateAt? Ellipsize { get; set; }
         public string? Error { get; set; }
-        public Android.Text.IEditable? EditableText => new Android.Text.Editable(_text);
 
-        public void SetText(string? text, TextViewBufferType type) => Text = text;
-        public void SetText(int resId) => Text = Res.GetString(resId);
-        public void SetText(Java.Lang.ICharSequence? text, TextViewBufferType type) => Text = text?.ToString();
         public void SetTypeface(Typeface? tf, TypefaceStyle style) { Typeface = tf; TypefaceStyle = style; }
-        public void SetTypeface(Typeface? tf) => Typeface = tf;
         public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
-        public void SetTextColor(Android.Content.Res.ColorStateList? colors) => CurrentTextColor = colors?.DefaultColor ?? 0;
-        public void SetTextSize(Android.Util.ComplexUnitType unit, float size) => TextSize = size;
-        public void SetTextIsSelectable(bool selectable) { }
-        public void SetLines(int lines) { }
-        public void SetMaxLines(int lines) => MaxLines = lines;
-        public void SetSingleLine(bool single) { }
         public void SetError(string? error, Android.Graphics.Drawables.Drawable? icon) => Error = error;
-        public void SetHint(int resId) => Hint = Res.GetString(resId);
-        public void Append(string? text) => Text += text;
-        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
-        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) { }
-        public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable? l, Android.Graphics.Drawables.Drawable? t, Android.Graphics.Drawables.Drawable? r, Android.Graphics.Drawables.Drawable? b) { }
-        public void SetTextAppearance(int resId) { }
-        public void SetLinkTextColor(Color color) { }
-        public void SetLineSpacing(float add, float mult) { }
 
         public override void Inflated(XElement e)
         {
@@ -165,13 +101,6 @@ namespace Android.Widget
     public class EditText : TextView
     {
         public EditText(Context? context) : base(context) { }
-        public void SetSelection(int index) { }
-        public void SelectAll() { }
-    }
-
-    public class AutoCompleteTextView : EditText
-    {
-        public AutoCompleteTextView(Context? context) : base(context) { }
     }
 
     public class Button : TextView
@@ -197,7 +126,6 @@ namespace Android.Widget
             }
         }
 
-        public void SetChecked(bool value) => Checked = value;
         public void Toggle() => Checked = !Checked;
 
         public override bool PerformClick()
@@ -223,21 +151,17 @@ namespace Android.Widget
         }
     }
 
-    public class CheckBox : CompoundButton { public CheckBox(Context? context) : base(context) { } }
     public class RadioButton : CompoundButton { public RadioButton(Context? context) : base(context) { } }
-    public class Switch : CompoundButton { public Switch(Context? context) : base(context) { } }
     public class ToggleButton : CompoundButton { public ToggleButton(Context? context) : base(context) { } }
 
     public class RadioGroup : LinearLayout
     {
         public RadioGroup(Context? context) : base(context) { }
-        public int CheckedRadioButtonId => Children.OfType<RadioButton>().FirstOrDefault(r => r.Checked)?.Id ?? -1;
         internal void ChildChecked(CompoundButton button)
         {
             if (!button.Checked) return;
             foreach (var other in Children.OfType<RadioButton>().Where(r => r != button && r.Checked)) other.Checked = false;
         }
-        public void Check(int id) { if (FindViewById(id) is RadioButton r) r.Checked = true; }
     }
 
     public class ImageView : View
@@ -245,17 +169,8 @@ namespace Android.Widget
         public ImageView(Context? context) : base(context) { }
         /// <summary>What the image shows: a URL loaded into it, or a resource's name.</summary>
         public string? ImageSource { get; set; }
-        public ScaleType? CurrentScaleType { get; private set; }
         public Android.Content.Res.ColorStateList? ImageTintList { get; set; }
         public void SetImageResource(int resId) => ImageSource = "@" + Res.KindOf(resId) + "/" + Res.Name(resId);
-        public void SetImageDrawable(Android.Graphics.Drawables.Drawable? drawable) => ImageSource = drawable?.Describe();
-        public void SetImageBitmap(Bitmap? bitmap) => ImageSource = "bitmap";
-        public void SetImageURI(Android.Net.Uri? uri) => ImageSource = uri?.ToString();
-        public void SetScaleType(ScaleType scaleType) => CurrentScaleType = scaleType;
-        public void SetColorFilter(Color color) { }
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
-        public void SetColorFilter(ColorFilter? filter) { }
-        public Android.Graphics.Drawables.Drawable? Drawable => ImageSource == null ? null : new Android.Graphics.Drawables.Drawable(ImageSource);
 
         public override void Inflated(XElement e)
         {
@@ -277,7 +192,6 @@ namespace Android.Widget
         public int Progress { get; set; }
         public int Max { get; set; } = 100;
         public bool Indeterminate { get; set; } = true;
-        public void SetProgress(int progress, bool animate) => Progress = progress;
         public override string? Describe() => Indeterminate ? "busy" : Progress + "/" + Max;
     }
 
@@ -316,7 +230,4 @@ namespace Android.Widget
     }
 
     public class TableLayout : LinearLayout { public TableLayout(Context? context) : base(context) { Orientation = Orientation.Vertical; } }
-    public class TableRow : LinearLayout { public TableRow(Context? context) : base(context) { } }
-
-    public class Space : View { public Space(Context? context) : base(context) { } }
 }
