@@ -16,6 +16,13 @@ public sealed class App : IDisposable
         Phone = new Phone(typeof(Resource).Assembly.Location, Path.Combine(Path.GetTempPath(), "wordpress-tests-" + Guid.NewGuid().ToString("N")));
     }
 
+    /// <summary>Opens the drawer with the toolbar's home button and runs a command in it.</summary>
+    public string Drawer(string command)
+    {
+        Phone.Do("tap home");
+        return Phone.Do(command);
+    }
+
     public void Dispose() => _servers.Stop();
 }
 

@@ -11,8 +11,7 @@ public class ArticleTests(App app)
     {
         Function.Pref.Edit()!.PutBoolean("ISwipeRight", slider).Apply();
         app.Phone.Start();
-        app.Phone.Do("tap home");
-        app.Phone.Do("tap radio_arabic");
+        app.Drawer("tap radio_arabic");
         return app.Phone.Do("tap " + card);
     }
 

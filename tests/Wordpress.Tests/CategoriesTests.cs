@@ -12,12 +12,10 @@ public class CategoriesTests(App app)
     public void ACategoryPagesOnlyItsPostsUnderTheStripOfAllCategories()
     {
         app.Phone.Start();
-        app.Phone.Do("tap home");
-        app.Phone.Do("menu nav_Categories");
+        app.Drawer("menu nav_Categories");
         app.Phone.Start();
         Function.Pref!.Edit()!.Remove("PostLimits")!.Apply();
-        app.Phone.Do("tap home");
-        app.Phone.Do("menu nav_Categories");
+        app.Drawer("menu nav_Categories");
         Assert.Contains("recyler RadListView items 13", app.Phone.Do("scroll recyler"));
         var screen = app.Phone.Do("tap NameCat 12");
         Assert.Contains("profilehorizontalList RecyclerView items 13", screen);

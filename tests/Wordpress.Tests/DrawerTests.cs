@@ -6,27 +6,15 @@ namespace Wordpress.Tests;
 [Collection("app")]
 public class DrawerTests(App app)
 {
-    private string Menu(string item)
-    {
-        app.Phone.Do("tap home");
-        return app.Phone.Do("menu " + item);
-    }
-
-    private string Radio(string id)
-    {
-        app.Phone.Do("tap home");
-        return app.Phone.Do("tap " + id);
-    }
-
     [Fact]
     public void LanguageSwitchRestartsInThatLanguageAndDirection()
     {
-        if (!app.Phone.Start().Contains(" rtl ==")) Radio("radio_arabic");
-        var french = Radio("radio_french");
+        if (!app.Phone.Start().Contains(" rtl ==")) app.Drawer("tap radio_arabic");
+        var french = app.Drawer("tap radio_french");
         Assert.StartsWith("== MainActivity \"Actualités\" ==", french);
         Assert.Contains("postPublished MaterialTextView \"il y a", french);
 
-        var arabic = Radio("radio_arabic");
+        var arabic = app.Drawer("tap radio_arabic");
         Assert.StartsWith("== MainActivity \"الأخبار\" rtl ==", arabic);
         Assert.Contains("postPublished MaterialTextView \"منذ", arabic);
     }
@@ -35,18 +23,18 @@ public class DrawerTests(App app)
     public void SettingsAreSavedReadBackAndUsedByTheFeed()
     {
         app.Phone.Start();
-        Menu("nav_schedule");
+        app.Drawer("menu nav_schedule");
         app.Phone.Do("type postLimits 10");
         var set = app.Phone.Do("tap plusBtn");
         if (set.Contains("bigCardsButton ToggleButton [ ]")) app.Phone.Do("tap bigCardsButton");
         try
         {
-            Menu("nav_home");
-            var reopened = Menu("nav_schedule");
+            app.Drawer("menu nav_home");
+            var reopened = app.Drawer("menu nav_schedule");
             Assert.Contains("postLimits EditText \"20\"", reopened);
             Assert.Contains("bigCardsButton ToggleButton [x]", reopened);
 
-            Menu("nav_home");
+            app.Drawer("menu nav_home");
             var feed = app.Phone.Do("pull recycler");
             Assert.Contains("recycler RadListView items 20", feed);
             Assert.Contains("postThumb ImageView image https://news-portal.example/wp-content/uploads/2025/03/fus-rabat-classement-768x512.jpg", feed);
@@ -62,7 +50,7 @@ public class DrawerTests(App app)
     public void ContactFormChecksItsFieldsThenComposesTheEmail()
     {
         app.Phone.Start();
-        Menu("nav_gallary");
+        app.Drawer("menu nav_gallary");
         Assert.Matches("subjectBox EditText hint \"[^\"]+\" error", app.Phone.Do("tap sendFab"));
         app.Phone.Do("type subjectBox Bonjour");
         app.Phone.Do("type messageBox Merci");
@@ -87,7 +75,7 @@ public class DrawerTests(App app)
     public void AboutShowsTheAppNameAndVersion()
     {
         app.Phone.Start();
-        var about = Menu("nav_articles");
+        var about = app.Drawer("menu nav_articles");
         Assert.Matches("about_name MaterialTextView \"[^\"]+\"", about);
         Assert.Matches("about_version MaterialTextView \"[^\"]+ 1.0\"", about);
     }
@@ -96,14 +84,14 @@ public class DrawerTests(App app)
     public void RateRequestsTheStoreReview()
     {
         app.Phone.Start();
-        Assert.Contains(">> store review requested", Menu("nav_Rate"));
+        Assert.Contains(">> store review requested", app.Drawer("menu nav_Rate"));
     }
 
     [Fact]
     public void ShareSendsTheStoreLink()
     {
         app.Phone.Start();
-        var share = Menu("nav_Share");
+        var share = app.Drawer("menu nav_Share");
         Assert.Contains(">> intent: chooser \"Share\": android.intent.action.SEND type=text/plain", share);
         Assert.Contains("https://play.google.com/store/apps/details?id=com.newsportal.wordpress", share);
     }
@@ -112,20 +100,20 @@ public class DrawerTests(App app)
     public void MoreAppsFallsBackToTheWebStore()
     {
         app.Phone.Start();
-        Assert.Contains(">> intent: android.intent.action.VIEW https://play.google.com/store/search?q=pub:braritor", Menu("nav_More"));
+        Assert.Contains(">> intent: android.intent.action.VIEW https://play.google.com/store/search?q=pub:braritor", app.Drawer("menu nav_More"));
     }
 
     [Fact]
     public void UpdateCheckSaysNoneOrStartsTheFlow()
     {
         app.Phone.Start();
-        var none = Menu("nav_Check");
+        var none = app.Drawer("menu nav_Check");
         Assert.Contains("-- toast:", none);
         Assert.DoesNotContain("in-app update flow", none);
         try
         {
             AppUpdateManagerFactory.UpdateAvailable = true;
-            Assert.Contains(">> in-app update flow: immediate, request code 101", Menu("nav_Check"));
+            Assert.Contains(">> in-app update flow: immediate, request code 101", app.Drawer("menu nav_Check"));
         }
         finally
         {

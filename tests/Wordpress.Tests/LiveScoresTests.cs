@@ -6,8 +6,7 @@ public class LiveScoresTests(App app)
     private string Open()
     {
         app.Phone.Start();
-        app.Phone.Do("tap home");
-        app.Phone.Do("menu nav_LiveScore");
+        app.Drawer("menu nav_LiveScore");
         return app.Phone.Do("menu botolaProMenu");
     }
 

@@ -11,13 +11,11 @@ public class VideosTests(App app)
     public void VideosShowInEachStyleAndTheStyleIsKept()
     {
         app.Phone.Start();
-        app.Phone.Do("tap home");
-        Assert.Contains(Derby, app.Phone.Do("menu nav_Videos"));
+        Assert.Contains(Derby, app.Drawer("menu nav_Videos"));
         Assert.Contains("recyclerView RadListView items 4, 2 columns\n", app.Phone.Do("menu grid_style"));
         Assert.Contains("recyclerView RadListView items 4, 2 columns, spans 2 1 1 1\n", app.Phone.Do("menu magazine_style"));
         app.Phone.Start();
-        app.Phone.Do("tap home");
-        var screen = app.Phone.Do("menu nav_Videos");
+        var screen = app.Drawer("menu nav_Videos");
         Assert.Contains("items 4, 2 columns, spans 2 1 1 1", screen);
         Assert.Contains("magazine_style \"مجلة\" *", screen);
         Assert.Contains("recyclerView RadListView items 4\n", app.Phone.Do("menu grid_list"));
@@ -28,8 +26,7 @@ public class VideosTests(App app)
     {
         app.Phone.Start();
         Function.Pref!.Edit()!.Remove("PostLimits")!.Apply();
-        app.Phone.Do("tap home");
-        app.Phone.Do("menu nav_Videos");
+        app.Drawer("menu nav_Videos");
         var screen = app.Phone.Do("tap videoTitle 4");
         Assert.Contains("webbview WebView url https://www.youtube.com/embed/q7Rz2LmKx01?autoplay=1", screen);
         Assert.Contains($"vidplayertitle TextView \"{Derby}\"", screen);

@@ -55,7 +55,7 @@ namespace Org.JsoupLib
             if (StandIn.Host.Offline) throw new Java.Net.UnknownHostException("Unable to resolve host \"" + host + "\": No address associated with hostname");
             try
             {
-                var (html, finalUrl) = StandIn.Net.Track(Fetch).GetAwaiter().GetResult();
+                var (html, finalUrl) = Fetch().GetAwaiter().GetResult();
                 return Jsoup.Parse(html, finalUrl);
             }
             catch (Java.IO.IOException) { throw; }

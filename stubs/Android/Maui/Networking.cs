@@ -25,7 +25,7 @@ namespace Microsoft.Maui.Networking
         public static NetworkAccess NetworkAccess => Host.Offline ? NetworkAccess.None : NetworkAccess.Internet;
 
         public static IEnumerable<ConnectionProfile> ConnectionProfiles =>
-            Host.Offline ? Array.Empty<ConnectionProfile>() : new[] { Host.Wifi ? ConnectionProfile.WiFi : ConnectionProfile.Cellular };
+            Host.Offline ? Array.Empty<ConnectionProfile>() : new[] { ConnectionProfile.WiFi };
 
         public static event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged;
 

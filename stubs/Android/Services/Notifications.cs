@@ -51,9 +51,6 @@ namespace Android.App
         public static NotificationManager Instance { get; } = new();
         private readonly Dictionary<string, NotificationChannel> _channels = new();
         private readonly List<(string? tag, int id, string line)> _shown = new();
-        private string _dataDir = "";
-
-#pragma warning disable CA2255 // registers the system service when the library loads, as the host would at boot
 
         public static NotificationManager FromContext(Context? context) => Instance;
 
@@ -68,7 +65,6 @@ namespace Android.App
             var line = notification.Describe();
             lock (_shown)
             {
-                Forget();
                 var index = _shown.FindIndex(s => s.tag == tag && s.id == id);
                 if (index >= 0) _shown[index] = (tag, id, line); else _shown.Add((tag, id, line));
                 Publish();
@@ -76,14 +72,6 @@ namespace Android.App
         }
 
         public void CancelAll() { lock (_shown) { _shown.Clear(); Publish(); } }
-
-        // A new data folder is a new phone: it shows none of the old one's notifications.
-        private void Forget()
-        {
-            if (_dataDir == Host.DataDir) return;
-            _dataDir = Host.DataDir;
-            _shown.Clear();
-        }
 
         private void Publish()
         {

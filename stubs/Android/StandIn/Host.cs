@@ -155,10 +155,4 @@ public static class Net
         public void OnError(Exception error) { }
         public void OnCompleted() { }
     }
-    public static async Task<T> Track<T>(Func<Task<T>> call)
-    {
-        Interlocked.Increment(ref _inFlight);
-        try { return await call().ConfigureAwait(false); }
-        finally { Interlocked.Decrement(ref _inFlight); }
-    }
 }
