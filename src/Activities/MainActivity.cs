@@ -32,10 +32,6 @@ namespace Wordpress.Activities;
 [Activity(Label = "@string/app_name", LaunchMode = LaunchMode.SingleInstance, Icon = "@mipmap/ic_launcher", Theme = "@style/Theme.MyTheme.NoActionBar.TransparentStatus", ConfigurationChanges = ConfigChanges.Orientation)]
 public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemSelectedListener
 {
-    /// <summary>
-    /// -1 means no section shown yet, so the first ListItemClicked(0) is never skipped.
-    /// </summary>
-    private int _oldPosition = -1;
     private Activity _activity;
     private DrawerLayout? _drawerLayout;
     private Toolbar? _toolbar;
@@ -341,11 +337,10 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
 
     private void ListItemClicked(int position)
     {
-        // Re-selecting the current section does nothing, avoiding a duplicate fragment and back
-        // stack entry.
-        if (position == _oldPosition) return;
-
-        _oldPosition = position;
+        // Re-selecting the section on screen does nothing, avoiding a duplicate fragment and back
+        // stack entry; sections are tagged with their position.
+        var shown = SupportFragmentManager.FindFragmentById(Resource.Id.content_frame);
+        if (shown?.Tag == position.ToString()) return;
 
         // Positions outside 0 to 7 leave fragment null and the replace below fails inside its try
         // block.
@@ -406,10 +401,11 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                // Each switch is added to the back stack under the fragment's class name, so back
-                // steps through earlier sections.
-                SupportFragmentManager.BeginTransaction().SetCustomAnimations(Resource.Animation.flipslide_in, Resource.Animation.flipslide_out).Replace(Resource.Id.content_frame, fragment!)
-                    .AddToBackStack(fragment?.Class.Name).Commit();
+                // Each switch but the first is added to the back stack under the fragment's class
+                // name, so back steps through earlier sections and leaves the app on the first.
+                var transaction = SupportFragmentManager.BeginTransaction().SetCustomAnimations(Resource.Animation.flipslide_in, Resource.Animation.flipslide_out).Replace(Resource.Id.content_frame, fragment!, position.ToString());
+                if (shown != null) transaction.AddToBackStack(fragment?.Class.Name);
+                transaction.Commit();
             });
         }
         catch (Exception)

@@ -539,8 +539,9 @@ public class SearchViewListener : Java.Lang.Object, IMenuItemOnActionExpandListe
     public bool OnMenuItemActionCollapse(IMenuItem item)
     {
         // Collapsing the search pops the top back-stack entry, which closes the profile opened by
-        // a submit. If no profile was opened, an unrelated entry may be popped instead.
-        _context?.SupportFragmentManager.PopBackStack();
+        // a submit; with no profile open, nothing is popped.
+        if (_context?.SupportFragmentManager.FindFragmentByTag("DetailProfileTag")?.IsAdded == true)
+            _context.SupportFragmentManager.PopBackStack();
         // Returning true allows the collapse to happen.
         return true;
     }

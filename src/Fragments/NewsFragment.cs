@@ -68,6 +68,8 @@ public class NewsFragment : Fragment
                 {
                     // List order fixes the tab positions. TabConfigurationStrategy icons and the
                     // titles array are matched to these indexes.
+                    // A view made again after back starts a new list, not two more pages.
+                    fragmentList.Clear();
                     fragmentList.Add(new CardFeed());
                     fragmentList.Add(new Favorite());
 

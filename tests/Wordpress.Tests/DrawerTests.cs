@@ -20,6 +20,20 @@ public class DrawerTests(App app)
     }
 
     [Fact]
+    public void BackStepsThroughTheSectionsThenLeavesTheApp()
+    {
+        app.Phone.Start();
+        for (var i = 0; i < 2; i++)
+        {
+            Assert.Contains("recyler RadListView", app.Drawer("menu nav_Categories"));
+            Assert.Contains("viewpager ViewPager2 page 0 of 2", app.Phone.Do("back"));
+        }
+        app.Phone.Do("menu action_search");
+        Assert.Contains("viewpager ViewPager2 page 0 of 2", app.Phone.Do("back"));
+        Assert.Contains("(home screen: the app is closed)", app.Phone.Do("back"));
+    }
+
+    [Fact]
     public void SettingsAreSavedReadBackAndUsedByTheFeed()
     {
         app.Phone.Start();

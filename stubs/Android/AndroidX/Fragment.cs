@@ -196,6 +196,8 @@ namespace AndroidX.Fragment.App
         public Fragment? FindFragmentByTag(string? tag) =>
             tag == null ? null : _added.LastOrDefault(f => f.Tag == tag) ?? _retained.LastOrDefault(f => f.Tag == tag);
 
+        public Fragment? FindFragmentById(int id) => _added.LastOrDefault(f => f.Id == id);
+
         public void PopBackStack() => Host.Post(() => PopBackStackImmediate());
 
         public bool PopBackStackImmediate()
@@ -515,6 +517,7 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Add(Fragment fragment, string? tag) => Do(new(OpKind.Add, fragment, 0, tag));
         internal FragmentTransaction AddInto(ViewGroup container, Fragment fragment, string? tag) => Do(new(OpKind.Add, fragment, 0, tag, container));
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Do(new(OpKind.Replace, fragment, containerViewId));
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string? tag) => Do(new(OpKind.Replace, fragment, containerViewId, tag));
         public FragmentTransaction Remove(Fragment fragment) => Do(new(OpKind.Remove, fragment));
 
         public FragmentTransaction AddToBackStack(string? name)
