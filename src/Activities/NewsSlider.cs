@@ -19,6 +19,8 @@ public class NewsSlider : AppCompatActivity
     /// activity closes.
     /// </summary>
     private static NewsSlider instance = null!;
+    /// <summary>The list whose row opened the slider, handed over by RecycleAdapter.ShowDetails.</summary>
+    internal static List<Models.RootObject>? Posts;
     private TabLayout? _dotsTab;
     private ViewPager2? _newsPager;
 
@@ -84,9 +86,9 @@ public class NewsSlider : AppCompatActivity
 
         var site = GetString(Resource.String.site).AsMemory();
 
-        // The posts come from the cache stored under the site string key; no network request is
-        // made here.
-        var list = await CacheAdapter.Get<List<Models.RootObject>>($"{site}");
+        // The posts are the list the row was tapped in, else the cache stored under the site
+        // string key; no network request is made here.
+        var list = Posts ?? await CacheAdapter.Get<List<Models.RootObject>>($"{site}");
         var posts = list;
 
         MainThread.BeginInvokeOnMainThread(() =>

@@ -774,8 +774,10 @@ namespace Wordpress.Adapters
                 {
                     var i = new Intent(_context ?? Platform.AppContext, typeof(NewsSlider));
                     // The position is sent as a string under the key "ActiclePosition". Whatever
-                    // reads it must use the same key and parse it back.
+                    // reads it must use the same key and parse it back. It is a position in this
+                    // row's list, which the slider pages over.
                     i.PutExtra("ActiclePosition", position.ToString());
+                    NewsSlider.Posts = Items.Cast<RootObject>().ToList();
                     _context?.StartActivity(i);
                     return;
                 }
@@ -1284,8 +1286,8 @@ namespace Wordpress.Adapters
         }
 
         /// <summary>
-        /// Appends posts on the main thread and skips any post that Items.Contains already finds,
-        /// so loading the same page twice does not duplicate rows. Notifying after the loop redraws
+        /// Appends posts on the main thread and skips any post whose id Items already holds, so
+        /// loading the same page twice does not duplicate rows. Notifying after the loop redraws
         /// the list once per batch.
         /// </summary>
         public async void AddItems(List<RootObject> list)
@@ -1295,7 +1297,7 @@ namespace Wordpress.Adapters
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     for (var index = 0; index < list.Count; index++)
-                        if (!Items.Contains(list[index]))
+                        if (!Items.Cast<RootObject>().Any(p => p.Id == list[index].Id))
                             Items.Add(list[index]);
 
                     NotifyDataSetChanged();

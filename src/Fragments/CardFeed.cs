@@ -81,7 +81,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                     // Runs the download off the UI thread. The token only stops a task that has
                     // not started yet. Nothing awaits the result, so failures inside DownloadFeed
                     // never reach the catch below.
-                    Task.Run(() => GetJson.DownloadFeed(context: _activity, isFirstLoad: 1, shimmerFrameLayout: _shimmerText, recycleview: _mRecyclerView, cardMessage: _cardMessage, pageIndex: PageIndex), _cancelManager.Token).ConfigureAwait(false);
+                    Task.Run(() => GetJson.DownloadFeed(context: _activity, isFirstLoad: 1, shimmerFrameLayout: _shimmerText, recycleview: _mRecyclerView, cardMessage: _cardMessage, pageIndex: PageIndex, saveData: true), _cancelManager.Token).ConfigureAwait(false);
                 });
 
             }
@@ -117,7 +117,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                 {
                     // EndRefresh runs in the continuation whether the download succeeded, faulted
                     // or was cancelled, so the pull indicator is always dismissed.
-                    Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
+                    Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
                 });
 
             }
@@ -304,7 +304,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             // Hiding the button before the download means a second tap cannot start a parallel
             // reload.
             _reload.Visibility = ViewStates.Gone;
-            Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
+            Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
         });
     }
 

@@ -312,9 +312,6 @@ public static async Task DownloadFeed(
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        // _adapter is assigned inside the main-thread callback, while AddToCache
-                        // below runs on this thread right after posting it. So the cached Items
-                        // may come from whatever adapter was stored earlier.
                         _adapter = recycleview?.GetAdapter() as RecycleAdapter;
                         _adapter?.AddItems(postList);
                         _adapter?.NotifyLoadingFinished();
@@ -322,9 +319,11 @@ public static async Task DownloadFeed(
 
                     try
                     {
-                        // Save database
+                        // Save database: the adapter's list with this page, joined on the main
+                        // thread after the callback above, where AddItems adds it later.
                         if (saveData)
-                            await Function.AddToCache($"{_baseUrl}", _adapter?.Items, 5);
+                            await Function.AddToCache($"{_baseUrl}", await MainThread.InvokeOnMainThreadAsync(() =>
+                                _adapter?.Items?.Cast<RootObject>().UnionBy(postList, p => p.Id).ToList()), 5);
 
                         // A page shorter than PostLimits (default 10) means there are no more
                         // posts. For example, 7 of 10 ends load-more.

@@ -8,10 +8,14 @@ public sealed class App : IDisposable
 {
     private readonly Running _servers;
     public Phone Phone { get; }
+    public string Data { get; }
 
     public App()
     {
-        _servers = StandInServers.Start();
+        // A copy of the servers' data, so that a test can add a post to the site.
+        Data = Directory.CreateTempSubdirectory("wordpress-tests-data-").FullName;
+        foreach (var file in Directory.GetFiles(StandInServers.DefaultDataDir)) File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
+        _servers = StandInServers.Start(Data);
         _servers.UseInThisProcess();
         Phone = new Phone(typeof(Resource).Assembly.Location, Path.Combine(Path.GetTempPath(), "wordpress-tests-" + Guid.NewGuid().ToString("N")));
     }
@@ -23,7 +27,11 @@ public sealed class App : IDisposable
         return Phone.Do(command);
     }
 
-    public void Dispose() => _servers.Stop();
+    public void Dispose()
+    {
+        _servers.Stop();
+        Directory.Delete(Data, true);
+    }
 }
 
 [CollectionDefinition("app")]

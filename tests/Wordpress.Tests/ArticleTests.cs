@@ -67,6 +67,13 @@ public class ArticleTests(App app)
             Assert.Contains("news_pager ViewPager2 page 2 of", slider);
             Assert.Contains("tvPostTitle MaterialTextView " + Qualified, slider);
             Assert.Contains("tvPostTitle MaterialTextView \"حوار مع رئيس الرجاء حول مشروع الأكاديمية\"", app.Phone.Do("pick news_pager 3"));
+
+            app.Phone.Start();
+            app.Drawer("menu nav_Categories");
+            app.Phone.Do("tap NameCat 3");
+            slider = app.Phone.Do("tap click 1");
+            Assert.Contains("news_pager ViewPager2 page 1 of 2", slider);
+            Assert.Contains("tvPostTitle MaterialTextView \"المدرب يعلن لائحة المنتخب لكأس إفريقيا\"", slider);
         }
         finally
         {

@@ -28,6 +28,17 @@ public class FeedTests(App app)
         Assert.True(all.Count > first.Count, string.Join("\n", all));
         Assert.Equal(first, all.Take(first.Count));
         Assert.DoesNotContain(all.Skip(first.Count), first.Contains);
+        app.Phone.Do("offline");
+        try
+        {
+            Assert.Equal(all, Titles(app.Phone.Start()));
+        }
+        finally
+        {
+            app.Phone.Do("online");
+        }
+        var again = Titles(app.Phone.Do("scroll recycler"));
+        Assert.Equal(again.Distinct(), again);
         Assert.Single(Regex.Matches(app.Phone.Do("tap bookmarkO 2"), "popup menu"));
     }
 
@@ -94,6 +105,29 @@ public class FeedTests(App app)
         var screen = app.Phone.Do("tap btnReload");
         Assert.DoesNotContain("btnReload", screen);
         Assert.NotEqual("1201", Host.Invoke(() => Function.Pref.GetString("ArticleID", null)));
+    }
+
+    [Fact]
+    public void AReloadAndAPullAreWhatTheNextStartShows()
+    {
+        app.Phone.Start();
+        var posts = Path.Combine(app.Data, "posts.json");
+        var saved = File.ReadAllText(posts);
+        try
+        {
+            File.WriteAllText(posts, "[{\"id\": 1300, \"date\": \"2025-04-01T09:00:00\", \"slug\": \"new\", \"title\": \"Nouvel article\", \"content\": \"<p>Texte.</p>\", \"author\": 3, \"categories\": [3]}," + saved.TrimStart()[1..]);
+            Assert.Contains("btnReload", app.Phone.Start());
+            app.Phone.Do("tap btnReload");
+            var screen = app.Phone.Start();
+            Assert.Equal("Nouvel article", Titles(screen)[0]);
+            Assert.DoesNotContain("btnReload", screen);
+        }
+        finally
+        {
+            File.WriteAllText(posts, saved);
+        }
+        app.Phone.Do("pull recycler");
+        Assert.DoesNotContain("Nouvel article", app.Phone.Start());
     }
 
     [Fact]
