@@ -146,6 +146,8 @@ namespace Wordpress.Fragments
                 // Passing 0 selects the first-load path, which fills the list or shows the message
                 // card.
                 GetJson.RunTask(() => GetComments(0), _shimmerText, _mRecyclerView, _cardMessage);
+                // The message card's retry button runs the first load again.
+                if (_txtButton != null) _txtButton.Click += (_, _) => GetJson.RunTask(() => GetComments(0), _shimmerText, _mRecyclerView, _cardMessage);
             }
 
             return view;

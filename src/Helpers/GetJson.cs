@@ -70,9 +70,8 @@ public static class GetJson
     private static class RequestUriUtil
     {
         /// <summary>
-        /// Appends each non-null entry as key=value in dictionary order. Keys and values go in as
-        /// given with no URL encoding, so a search term or translation text containing '&amp;', '#'
-        /// or spaces changes the query.
+        /// Appends each non-null entry as key=value in dictionary order. Values are URL-encoded, so
+        /// a search term or translation text containing '&amp;', '#' or spaces stays one value.
         /// </summary>
         public static string GetUriWithQueryString(string requestUri, Dictionary<string, string> queryStringParams)
         {
@@ -92,7 +91,7 @@ public static class GetJson
                 builder.Append(requestUri.Contains('?') ? '&' : '?');
                 builder.Append(param.Key);
                 builder.Append('=');
-                builder.Append(param.Value);
+                builder.Append(Uri.EscapeDataString(param.Value));
             }
 
             return builder.ToString();
@@ -853,8 +852,7 @@ public static async Task DownloadFeed(
                 {"tl", toLanguage},{"q",textToTranslate}
             };
 
-            // Parameters are concatenated without URL encoding, so text with '&' or '#' is cut
-            // short. dj=1 asks for a JSON object, which FetchJsonAsync reads as a one-item list.
+            // dj=1 asks for a JSON object, which FetchJsonAsync reads as a one-item list.
             return await FetchJsonAsync<Sentence>(RequestUriUtil.GetUriWithQueryString("https://translate.googleapis.com/translate_a/single?client=gtx&sl=auto&format=html&dt=t&ie=UTF-8&oe=UTF-8&dj=1&source=icon"
         , dictionary)).ConfigureAwait(false);
         }

@@ -47,6 +47,17 @@ public class ArticleTests(App app)
         Assert.Contains("recyler RadListView items 3", comments);
         Assert.Contains("tv_content MaterialTextView \"مبروك التأهل للمونديال\"", comments);
         app.Phone.Do("back");
+        app.Phone.Do("offline");
+        try
+        {
+            Assert.Contains("txtButton", app.Phone.Do("menu menu_comments"));
+        }
+        finally
+        {
+            app.Phone.Do("online");
+        }
+        Assert.Contains("recyler RadListView items 3", app.Phone.Do("tap txtButton"));
+        app.Phone.Do("back");
 
         app.Phone.Do("menu menu_font");
         app.Phone.Do("seek size_bar 55");
