@@ -288,7 +288,7 @@ public class NewsSliderAdapter : ListViewAdapter
                 {
                     var favorite = new Database.Favorites
                     {
-                        Title = p?.Title?.Rendered,
+                        Title = WebUtility.HtmlDecode(p?.Title?.Rendered),
                         Image = _feedImg.ToString(),
                         Content = _mDescription.ToString()
                     };

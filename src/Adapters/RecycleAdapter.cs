@@ -1118,7 +1118,7 @@ namespace Wordpress.Adapters
 
                                                             Database.Favorites o = new()
                                                             {
-                                                                Title = p?.Title?.Rendered,
+                                                                Title = WebUtility.HtmlDecode(p?.Title?.Rendered),
                                                                 Image = _feedImg.ToString(),
                                                                 Content = p?.Content?.Rendered,
                                                                 Author = _authorName.ToString(),
@@ -1180,7 +1180,7 @@ namespace Wordpress.Adapters
                                                             0,
                                                             _context?.GetString(Resource.String.staticDb)
                                                             + $"/?p={p?.Id}",
-                                                            p?.Title?.Rendered);
+                                                            WebUtility.HtmlDecode(p?.Title?.Rendered));
                                                     }
                                                     catch (Exception)
                                                     {

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Device;
 using Servers;
 
@@ -18,6 +19,17 @@ public sealed class App : IDisposable
         _servers = StandInServers.Start(Data);
         _servers.UseInThisProcess();
         Phone = new Phone(typeof(Resource).Assembly.Location, Path.Combine(Path.GetTempPath(), "wordpress-tests-" + Guid.NewGuid().ToString("N")));
+    }
+
+    public string Posts => Path.Combine(Data, "posts.json");
+
+    /// <summary>Puts a post dated after all others on the site; returns the file as it was, to write back.</summary>
+    public string AddNewestPost(int id, string title, string content = "")
+    {
+        var saved = File.ReadAllText(Posts);
+        File.WriteAllText(Posts, $"[{{\"id\": {id}, \"date\": \"2025-04-01T09:00:00\", \"slug\": \"new-{id}\", \"title\": {JsonSerializer.Serialize(title)}, " +
+            $"\"content\": {JsonSerializer.Serialize(content)}, \"author\": 3, \"categories\": [3]}}," + saved.TrimStart()[1..]);
+        return saved;
     }
 
     /// <summary>Opens the drawer with the toolbar's home button and runs a command in it.</summary>

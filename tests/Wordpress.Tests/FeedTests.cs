@@ -111,11 +111,9 @@ public class FeedTests(App app)
     public void AReloadAndAPullAreWhatTheNextStartShows()
     {
         app.Phone.Start();
-        var posts = Path.Combine(app.Data, "posts.json");
-        var saved = File.ReadAllText(posts);
+        var saved = app.AddNewestPost(1300, "Nouvel article");
         try
         {
-            File.WriteAllText(posts, "[{\"id\": 1300, \"date\": \"2025-04-01T09:00:00\", \"slug\": \"new\", \"title\": \"Nouvel article\", \"content\": \"<p>Texte.</p>\", \"author\": 3, \"categories\": [3]}," + saved.TrimStart()[1..]);
             Assert.Contains("btnReload", app.Phone.Start());
             app.Phone.Do("tap btnReload");
             var screen = app.Phone.Start();
@@ -124,10 +122,45 @@ public class FeedTests(App app)
         }
         finally
         {
-            File.WriteAllText(posts, saved);
+            File.WriteAllText(app.Posts, saved);
         }
         app.Phone.Do("pull recycler");
         Assert.DoesNotContain("Nouvel article", app.Phone.Start());
+    }
+
+    [Fact]
+    public void AnAmpersandStaysInTheSharedFilteredSwipedAndTranslatedPost()
+    {
+        const string title = "Derby : Raja & Wydad fixé au 20 décembre";
+        var saved = app.AddNewestPost(1301, title, "<p>Le derby Raja & Wydad aura lieu le 20 décembre.</p>");
+        try
+        {
+            app.Phone.Start();
+            app.Phone.Do("pull recycler");
+            ClearFavourites();
+            app.Phone.Do("tap bookmarkO 1");
+            Assert.Contains($"TEXT={title}\n", app.Phone.Do("menu share"));
+            foreach (var n in new[] { 1, 2, 3 })
+            {
+                app.Phone.Do($"tap bookmarkO {n}");
+                app.Phone.Do("menu unmark");
+            }
+            var titles = Titles(app.Phone.Do("pick slidingTabs 1"), "title");
+            app.Phone.Do("menu menu_search");
+            Assert.Equal([title], Titles(app.Phone.Do("type menu_search Raja & Wydad"), "title"));
+            app.Phone.Do("type menu_search ");
+            Assert.Equal(titles.Where(t => t != title), Titles(app.Phone.Do($"swipe newsRecylerView {titles.IndexOf(title) + 1} start"), "title"));
+            ClearFavourites();
+
+            app.Phone.Do("tap postTitle 1");
+            Assert.Contains("الوداد aura lieu le 20 décembre.\"", app.Phone.Do("menu menu_translate"));
+        }
+        finally
+        {
+            File.WriteAllText(app.Posts, saved);
+            app.Phone.Start();
+            app.Phone.Do("pull recycler");
+        }
     }
 
     [Fact]
