@@ -34,10 +34,9 @@ namespace Wordpress.Fragments
         IOnInitializationCompleteListener
     {
         /// <summary>
-        /// Static, so the page position outlives this fragment and is shared with every instance.
-        /// Refresh and Retry reset it to 1 before the first load.
+        /// The page position of this screen. Refresh and Retry reset it to 1 before the first load.
         /// </summary>
-        private static int _userIndex = 1;
+        private int _userIndex = 1;
         private readonly CancellationTokenSource cancelManager = new();
         private LinearLayout _cardMessage;
         private FragmentActivity _context;
@@ -359,9 +358,7 @@ namespace Wordpress.Fragments
                             return;
                         }
 
-                        // The adapter is read and updated on the main thread, but the cache write
-                        // below can run before this post executes. _uAdapter may then still be
-                        // null or lack the new page.
+                        // The adapter is read and updated on the main thread.
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
                             _uAdapter = _mRecyclerView?.GetAdapter() as UsersAdapter;
@@ -372,9 +369,11 @@ namespace Wordpress.Fragments
                         try
                         {
                             // The whole accumulated list is cached, not just this page, so offline
-                            // mode restores every loaded page. The value 15 is passed through to
-                            // AddToCache unchanged.
-                            await Function.AddToCache($"{userData}", _uAdapter?.Items, 15);
+                            // mode restores every loaded page. The page is joined in here on the
+                            // main thread, where AddItems adds it later. The value 15 is passed
+                            // through to AddToCache unchanged.
+                            await Function.AddToCache($"{userData}", await MainThread.InvokeOnMainThreadAsync(() =>
+                                _uAdapter?.Items?.Cast<EmbeddedAuthor>().UnionBy(_userResult, a => a.Id).ToList()), 15);
 
                             // A short page, below the page size of 10, is taken as the last one.
                             if (_userResult?.Count < 10)

@@ -147,7 +147,7 @@ public class UsersAdapter : ListViewAdapter
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 for (var i = 0; i < list.Count; i++)
-                    if (!Items.Contains(list[i]))
+                    if (!Items.Cast<EmbeddedAuthor>().Any(a => a.Id == list[i].Id))
                         Items.Add(list[i]);
                 NotifyDataSetChanged();
             });

@@ -1,5 +1,7 @@
 using System.Reflection;
+using System.Text.RegularExpressions;
 using StandIn;
+using Wordpress.Adapters;
 using Wordpress.Activities;
 using Wordpress.Helpers;
 
@@ -30,13 +32,18 @@ public class CategoriesTests(App app)
         Assert.Contains("recyler RadListView items 13", screen);
     }
 
+    private string ListItemClicked(int position)
+    {
+        Host.Invoke(() => typeof(MainActivity).GetMethod("ListItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(Host.Current, [position]));
+        return app.Phone.Do("screen");
+    }
+
     [Fact]
     public void AuthorsOpenedAsListItemClicked4ShowTheirPosts()
     {
         app.Phone.Start();
-        Host.Invoke(() => typeof(MainActivity).GetMethod("ListItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .Invoke(Host.Current, [4]));
-        var screen = app.Phone.Do("screen");
+        var screen = ListItemClicked(4);
         Assert.Contains("mRecyclerView RadListView items 4", screen);
         Assert.Contains("authorAvatar CircleImageView image https://secure.gravatar.com/avatar/", screen);
         Assert.DoesNotContain("النشر الآلي", screen);
@@ -46,5 +53,43 @@ public class CategoriesTests(App app)
         Assert.Contains("profileRecyler RadListView items 5", screen);
         Assert.Contains("Botola : le bilan de la mi-saison", screen);
         Assert.DoesNotContain("الفتح الرباطي يواصل صحوته في البطولة", screen);
+    }
+
+    private static void ForgetSavedAuthors()
+    {
+        var key = Host.Invoke(() => Host.Application.GetString(Resource.String.blog_link)) + "/Users";
+        CacheAdapter.Empty(key);
+        while (CacheAdapter.Exists(key).Result) Thread.Sleep(50);
+    }
+
+    [Fact]
+    public void AuthorsPageWithoutDuplicatesAcrossRefreshesAndNewScreens()
+    {
+        ForgetSavedAuthors();
+        string site = Path.Combine(app.Data, "site.json"), posts = Path.Combine(app.Data, "posts.json");
+        string savedSite = File.ReadAllText(site), savedPosts = File.ReadAllText(posts);
+        var ids = Enumerable.Range(20, 9).ToList();
+        try
+        {
+            File.WriteAllText(site, savedSite.Replace("\"users\": [", "\"users\": [" + string.Join("", ids.Select(i => $"{{\"id\": {i}, \"name\": \"Auteur {i}\", \"slug\": \"auteur-{i}\"}},"))));
+            File.WriteAllText(posts, "[" + string.Join("", ids.Select(i => $"{{\"id\": {i}, \"date\": \"2020-01-01T00:00:00\", \"slug\": \"p{i}\", \"title\": \"Article {i}\", \"content\": \"\", \"author\": {i}, \"categories\": [1]}},")) + savedPosts.TrimStart()[1..]);
+            app.Phone.Start();
+            ListItemClicked(4);
+            foreach (var command in new[] { "scroll", "pull", "scroll", "pull" }) app.Phone.Do(command + " mRecyclerView");
+            var names = Regex.Matches(app.Phone.Do("scroll mRecyclerView"), "authorName MaterialTextView \"(.*)\"").Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(13, names.Distinct().Count());
+            Assert.Equal(13, names.Count);
+            Assert.Contains("profilehorizontalList RecyclerView items 13", app.Phone.Do("tap authorName 13"));
+
+            ListItemClicked(5);
+            ListItemClicked(4);
+            Assert.Contains("mRecyclerView RadListView items 13", app.Phone.Do("scroll mRecyclerView"));
+        }
+        finally
+        {
+            File.WriteAllText(site, savedSite);
+            File.WriteAllText(posts, savedPosts);
+            ForgetSavedAuthors();
+        }
     }
 }
