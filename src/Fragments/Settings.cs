@@ -233,10 +233,9 @@ public class Settings : Fragment
             _notificationsBtn.Checked = Helpers.Function.Pref.GetBoolean("INotifications", true);
             _notifSoundBtn.Checked = Helpers.Function.Pref.GetBoolean("INotifSound", true);
             _notifVibrateBtn.Checked = Helpers.Function.Pref.GetBoolean("INotifVibrate", true);
-            // Each sub-toggle is enabled only when notifications are on and its own saved value is
-            // also true.
-            _notifSoundBtn.Enabled = _notificationsBtn.Checked && Helpers.Function.Pref.GetBoolean("INotifSound", true);
-            _notifVibrateBtn.Enabled = _notificationsBtn.Checked && Helpers.Function.Pref.GetBoolean("INotifVibrate", true);
+            // The sound and vibrate toggles are enabled whenever notifications are on.
+            _notifSoundBtn.Enabled = _notificationsBtn.Checked;
+            _notifVibrateBtn.Enabled = _notificationsBtn.Checked;
             _dayNightBtn.Checked = Helpers.Function.Pref.GetBoolean("NightMode", false);
             _wifiOnly.Checked = Helpers.Function.Pref.GetBoolean("IWifiOnly", false);
             _bigCardsBtn.Checked = Helpers.Function.Pref.GetBoolean("IBigCards", false);

@@ -7,9 +7,9 @@ using Wordpress.Activities;
 namespace Wordpress.Helpers;
 
 /// <summary>
-/// The hourly check that MainActivity enqueues: asks the site for its newest post and, when it is
-/// newer than the last one seen ("ArticleID"), posts a notification that opens the app and keeps
-/// the new id.
+/// The hourly check that MainActivity enqueues: while notifications are on, asks the site for its
+/// newest post and, when it is not the last one seen ("ArticleID"), as the feed's own check has
+/// it, posts a notification that opens the app and keeps the new id.
 /// </summary>
 public class BackgroundWorker : Worker
 {
@@ -23,11 +23,13 @@ public class BackgroundWorker : Worker
     {
         try
         {
+            if (!Function.Pref.GetBoolean("INotifications", true)) return Result.InvokeSuccess();
             if (Function.IsNotConnected()) return Result.InvokeRetry();
 
             var newest = GetJson.CheckNewPost(ApplicationContext).GetAwaiter().GetResult();
             var seen = Function.Pref?.GetString("ArticleID", "0");
-            if (long.TryParse(newest, out var newestId) && long.TryParse(seen, out var seenId) && newestId > seenId)
+            // "0" is both "none stored yet" and CheckNewPost's answer when the site gave no post.
+            if (seen != "0" && newest is not (null or "0") && newest != seen)
             {
                 Notify();
                 GetJson.LastArticle(newest);

@@ -19,6 +19,35 @@ public class WorkerTests(App app)
     }
 
     [Fact]
+    public void TheHourlyCheckFollowsTheNotificationsSettingAndTheFeedsRule()
+    {
+        app.Phone.Start();
+        app.Drawer("menu nav_schedule");
+        app.Phone.Do("tap seundNotifButton");
+        app.Drawer("menu nav_home");
+        app.Drawer("menu nav_schedule");
+        Assert.Contains("seundNotifButton ToggleButton [x]", app.Phone.Do("tap seundNotifButton"));
+
+        // Published last, with a lower id than the newest post the feed has seen.
+        var saved = app.AddNewestPost(1100, "Article publié en dernier");
+        try
+        {
+            NotificationManager.Instance.CancelAll();
+            app.Phone.Do("tap notifButton");
+            Assert.DoesNotContain("notification: ", app.Phone.Do("work"));
+            app.Phone.Do("tap notifButton");
+            Assert.Contains("notification: ", app.Phone.Do("work"));
+        }
+        finally
+        {
+            File.WriteAllText(app.Posts, saved);
+            NotificationManager.Instance.CancelAll();
+            GetJson.LastArticle("1226");
+            Function.Pref.Edit()!.PutBoolean("INotifications", true).Apply();
+        }
+    }
+
+    [Fact]
     public void DeepLinkLoadsThatPathOfTheSiteAndBackReturnsToTheMainScreen()
     {
         app.Phone.Start();
