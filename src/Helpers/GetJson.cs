@@ -378,8 +378,8 @@ public static async Task DownloadFeed(
 
             try
             {
-                // Save database
-                if (saveData)
+                // Save database; a page with no posts leaves the saved copy as it was
+                if (saveData && postList is {Count: > 0})
                     await Function.AddToCache($"{_baseUrl}", postList, 5);
 
                 MainThread.BeginInvokeOnMainThread(() =>

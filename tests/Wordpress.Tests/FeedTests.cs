@@ -125,7 +125,19 @@ public class FeedTests(App app)
             File.WriteAllText(app.Posts, saved);
         }
         app.Phone.Do("pull recycler");
-        Assert.DoesNotContain("Nouvel article", app.Phone.Start());
+        var titles = Titles(app.Phone.Start());
+        Assert.DoesNotContain("Nouvel article", titles);
+        // The site refuses a page size above 100: that pull brings no posts and keeps the saved feed.
+        Function.Pref.Edit()!.PutInt("PostLimits", 200).Apply();
+        try
+        {
+            Assert.Contains("txtBtn", app.Phone.Do("pull recycler"));
+        }
+        finally
+        {
+            Function.Pref.Edit()!.Remove("PostLimits")!.Apply();
+        }
+        Assert.Equal(titles, Titles(app.Phone.Start()));
     }
 
     [Fact]
