@@ -603,10 +603,13 @@ public static async Task DownloadFeed(
             // Replacing the shared _adapter means a later paging call in DownloadFeed, which reads
             // the adapter back from its own list view, may briefly see this related list in the
             // field.
-            _adapter = new RecycleAdapter(context, postList, 3, false);
+            var adapter = _adapter = new RecycleAdapter(context, postList, 3, false);
 
-            recycleview?.SetAdapter(_adapter);
-            ((Android.App.Activity) context)?.RunOnUiThread(() => cardview.Visibility = ViewStates.Visible);
+            ((Android.App.Activity) context)?.RunOnUiThread(() =>
+            {
+                recycleview?.SetAdapter(adapter);
+                cardview.Visibility = ViewStates.Visible;
+            });
         } catch (Java.IO.EOFException e){} catch (Java.Lang.IndexOutOfBoundsException e){} catch (UnknownHostException e){}
         catch (Exception e){}
     }

@@ -64,6 +64,7 @@ namespace AndroidX.RecyclerView.Widget
         /// <summary>Binds again on the main looper (as a layout pass would), once for any number of notifications.</summary>
         internal void RequestBind()
         {
+            CheckThread();
             if (_pending) return;
             _pending = true;
             Host.Post(Bind);

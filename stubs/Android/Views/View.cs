@@ -37,7 +37,16 @@ namespace Android.Views
         public virtual ViewStates Visibility
         {
             get => _visibility;
-            set => _visibility = value;
+            set { CheckThread(); _visibility = value; }
+        }
+
+        /// <summary>As Android's view root: a view shown in a window is touched on the main thread only.</summary>
+        protected void CheckThread()
+        {
+            var root = this;
+            while (root.Parent != null) root = root.Parent;
+            if (root is DecorView && !Host.IsMainThread)
+                throw new Java.Lang.RuntimeException("Only the original thread that created a view hierarchy can touch its views.");
         }
 
         public event EventHandler? Click;

@@ -51,6 +51,7 @@ namespace Android.Widget
             get => _text;
             set
             {
+                CheckThread();
                 var old = _text;
                 _text = value ?? "";
                 if (old != _text)
