@@ -36,9 +36,6 @@ public class NewsSliderAdapter : ListViewAdapter
     private static InterstitialAd interstitialAd;
     private static NewsSlider _instance;
     private static FragmentActivity _context;
-    private bool _added;
-    private ReadOnlyMemory<char>? _feedImg;
-    private ReadOnlyMemory<char>? _mDescription;
     private Animation? _mRotate;
 
     public NewsSliderAdapter(FragmentActivity context, List<RootObject> items, NewsSlider instance) : base(items)
@@ -114,7 +111,10 @@ public class NewsSliderAdapter : ListViewAdapter
 
                     try
                     {
-                        holder.MAddFavorite.Click += (c, e) => { AddFavorite(holder, p); };
+                        // One handler per holder, for the post it shows now.
+                        holder.MAddFavorite.Click -= holder.FavoriteClick;
+                        holder.FavoriteClick = (c, e) => { AddFavorite(holder, p); };
+                        holder.MAddFavorite.Click += holder.FavoriteClick;
                     }
                     catch (Exception exception)
                     {
@@ -125,14 +125,14 @@ public class NewsSliderAdapter : ListViewAdapter
                 // Post Feature Image
                 try
                 {
-                    _feedImg = p?.Embedded?.WpFeaturedmedia?[0].MediaDetails?.Sizes?.Medium?.SourceUrl is
+                    holder.FeedImg = p?.Embedded?.WpFeaturedmedia?[0].MediaDetails?.Sizes?.Medium?.SourceUrl is
                         {Length: > 0}
                         ? p.Embedded?.WpFeaturedmedia?[0].MediaDetails?.Sizes?.Medium?.SourceUrl.AsMemory()
                         : p?.Embedded?.WpFeaturedmedia?[0].MediaDetails?.Sizes?.Full?.SourceUrl.AsMemory();
                 }
                 catch (Exception e)
                 {
-                    _feedImg = p?.Embedded?.WpFeaturedmedia?[0].SourceUrl is {Length: > 0}
+                    holder.FeedImg = p?.Embedded?.WpFeaturedmedia?[0].SourceUrl is {Length: > 0}
                         ? p.Embedded.WpFeaturedmedia[0].SourceUrl.AsMemory()
                         : _context?.GetString(Resource.Drawable.AppLogo).AsMemory();
                 }
@@ -147,7 +147,7 @@ public class NewsSliderAdapter : ListViewAdapter
                                 .Placeholder(Resource.Drawable.te)
                                 .Error(Resource.Drawable.AppLogo);
                             Glide.With(Platform.AppContext ?? _context)
-                                .Load(_feedImg.ToString())
+                                .Load(holder.FeedImg.ToString())
                                 .Apply(mOptions)
                                 .Into(holder.MThumbnail);
                         });
@@ -166,24 +166,24 @@ public class NewsSliderAdapter : ListViewAdapter
                     try
                     {
                         // Parse Content
-                        _mDescription = await Parser.ParseLinks(p.Content.Rendered.AsMemory());
+                        holder.Description = await Parser.ParseLinks(p.Content.Rendered.AsMemory());
                     }
                     catch (Exception e)
                     {
                         // if the HTML parser fails, use the raw content
-                        _mDescription = p.Content.Rendered.AsMemory();
+                        holder.Description = p.Content.Rendered.AsMemory();
                     }
                 }
                 else
                 {
-                    _mDescription = _context?.GetString(Resource.String.no_data).AsMemory();
+                    holder.Description = _context?.GetString(Resource.String.no_data).AsMemory();
                 }
 
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     // load view data on UI thread
                     WvSettings(holder.MWebview);
-                    holder.MWebview?.LoadDataWithBaseURL("file:///android_res", string.Concat(header1, _mDescription.ToString(), Footer), "text/html", "utf-8", null);
+                    holder.MWebview?.LoadDataWithBaseURL("file:///android_res", string.Concat(header1, holder.Description.ToString(), Footer), "text/html", "utf-8", null);
                 });
                 // load Favorites Icon on background thread 
                 await Task.Run(() => CheckAdded(holder, p.Id.ToString())).ContinueWith(_ =>
@@ -192,7 +192,8 @@ public class NewsSliderAdapter : ListViewAdapter
                     {
                         MainThread.BeginInvokeOnMainThread(() => { Task.Run(async () =>
                         {
-                            holder.MComments.Text = await GetJson.GetCommentsCount(_context, p?.Id.ToString());
+                            var count = await GetJson.GetCommentsCount(_context, p?.Id.ToString());
+                            MainThread.BeginInvokeOnMainThread(() => { holder.MComments.Text = count; });
                         }).ConfigureAwait(false); });
                     }
                     catch (Exception e)
@@ -220,7 +221,7 @@ public class NewsSliderAdapter : ListViewAdapter
                         {
                         }
 
-                        var count = Function.Pref.GetInt("SwipeAdsCount", 0);
+                        Function.Pref.Edit()?.PutInt("SwipeAdsCount", 0)?.Apply();
                     }).ConfigureAwait(false);
                 }
                 else
@@ -284,13 +285,13 @@ public class NewsSliderAdapter : ListViewAdapter
                 {
                     if (h.MAddFavorite != null) h.MAddFavorite.Animation = _mRotate;
                 });
-                if (!_added)
+                if (!h.Added)
                 {
                     var favorite = new Database.Favorites
                     {
                         Title = WebUtility.HtmlDecode(p?.Title?.Rendered),
-                        Image = _feedImg.ToString(),
-                        Content = _mDescription.ToString()
+                        Image = h.FeedImg.ToString(),
+                        Content = h.Description.ToString()
                     };
 
                     favorite.Author = p?.Embedded?.Author?[0].Name;
@@ -310,7 +311,7 @@ public class NewsSliderAdapter : ListViewAdapter
                         h.MAddFavorite?.SetImageResource(Resource.Drawable.ic_fab_star_on);
                         h.MAddFavorite.ImageTintList = ColorStateList.ValueOf(Color.ParseColor(Platform.AppContext?.GetString(Resource.Color.colorWhite)));
                         h.MAddFavorite.BackgroundTintList = ColorStateList.ValueOf(Color.ParseColor(Platform.AppContext?.GetString(Resource.Color.gold)));
-                        _added = true;
+                        h.Added = true;
                     });
                 }
                 else
@@ -331,7 +332,7 @@ public class NewsSliderAdapter : ListViewAdapter
                             h.MAddFavorite?.SetImageResource(Resource.Drawable.ic_fab_star);
                             h.MAddFavorite.ImageTintList = ColorStateList.ValueOf(Color.ParseColor(_context?.GetString(Resource.Color.gold)));
                             h.MAddFavorite.BackgroundTintList = ColorStateList.ValueOf(Color.ParseColor(_context?.GetString(Resource.Color.colorWhite)));
-                            _added = false;
+                            h.Added = false;
                         });
                     }
                     catch (Exception x)
@@ -373,7 +374,7 @@ public class NewsSliderAdapter : ListViewAdapter
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         // Already Created!
-                        _added = true;
+                        h.Added = true;
                         h.MAddFavorite?.SetImageResource(Resource.Drawable.ic_fab_star_on);
                         h.MAddFavorite.ImageTintList = ColorStateList.ValueOf(Color.ParseColor(_context?.GetString(Resource.Color.colorWhite)));
                         h.MAddFavorite.BackgroundTintList =
@@ -382,7 +383,7 @@ public class NewsSliderAdapter : ListViewAdapter
                 else
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        _added = false;
+                        h.Added = false;
                         h.MAddFavorite?.SetImageResource(Resource.Drawable.ic_fab_star);
                         h.MAddFavorite.ImageTintList = ColorStateList.ValueOf(Color.ParseColor(_context?.GetString(Resource.Color.gold)));
                         h.MAddFavorite.BackgroundTintList = ColorStateList.ValueOf(Color.ParseColor(_context?.GetString(Resource.Color.colorWhite)));
@@ -421,6 +422,10 @@ public class NewsSliderAdapter : ListViewAdapter
         public readonly MaterialCardView adsCardView;
         public readonly FloatingActionButton MAddFavorite;
         public readonly MaterialToolbar MToolbar;
+        // What this holder's page shows, for its favorite button.
+        public ReadOnlyMemory<char>? FeedImg, Description;
+        public bool Added;
+        public EventHandler? FavoriteClick;
 
         public Article(View view) : base(view)
         {

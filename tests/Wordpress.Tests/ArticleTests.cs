@@ -73,11 +73,22 @@ public class ArticleTests(App app)
     {
         try
         {
+            Function.Pref.Edit()!.PutInt("SwipeAdsCount", 8).Apply();
             var slider = Open("click 2", slider: true);
             Assert.StartsWith("== NewsSlider", slider);
             Assert.Contains("news_pager ViewPager2 page 2 of", slider);
             Assert.Contains("tvPostTitle MaterialTextView " + Qualified, slider);
+            Assert.Contains("tvComments MaterialTextView \"3\"", slider);
             Assert.Contains("tvPostTitle MaterialTextView \"حوار مع رئيس الرجاء حول مشروع الأكاديمية\"", app.Phone.Do("pick news_pager 3"));
+            // The page that showed the full-screen ad starts the count again.
+            Assert.Equal(1, Function.Pref.GetInt("SwipeAdsCount", 0));
+
+            // The favourite of a page keeps its own image after the next page is shown.
+            app.Phone.Do("pick news_pager 2");
+            Assert.Contains("ic_fab_star_on", app.Phone.Do("tap fab_favorite"));
+            app.Phone.Do("back");
+            Assert.Contains("thumbnail ImageView image https://news-portal.example/wp-content/uploads/2025/03/lions-victoire-qualif-300x200.jpg", app.Phone.Do("pick slidingTabs 1"));
+            app.Phone.Do("swipe newsRecylerView 1 start");
 
             app.Phone.Start();
             app.Drawer("menu nav_Categories");
