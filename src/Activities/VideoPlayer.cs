@@ -516,8 +516,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
     {
         try
         {
-            // Removed on stop to match the handlers added in OnCreate; they are not added again on
-            // restart.
+            // Removed on stop to match the handlers added in OnCreate; OnRestart adds them again.
             FindViewById<TextView>(Resource.Id.txtshare).Click -= OnClick;
             FindViewById<TextView>(Resource.Id.txtlikedislike).Click -= OnClick;
         }
@@ -527,6 +526,20 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         }
 
         base.OnStop();
+    }
+
+    protected override void OnRestart()
+    {
+        base.OnRestart();
+        try
+        {
+            FindViewById<TextView>(Resource.Id.txtshare).Click += OnClick;
+            FindViewById<TextView>(Resource.Id.txtlikedislike).Click += OnClick;
+        }
+        catch (Exception)
+        {
+            // ignored
+        }
     }
 
     private class MyWebViewClient : WebViewClient
