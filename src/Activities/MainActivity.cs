@@ -29,7 +29,7 @@ namespace Wordpress.Activities;
 /// SingleInstance keeps one copy of the main screen; orientation changes are handled without
 /// recreating it.
 /// </summary>
-[Activity(Label = "@string/app_name", LaunchMode = LaunchMode.SingleInstance, Icon = "@mipmap/ic_launcher", Theme = "@style/Theme.MyTheme.NoActionBar.TransparentStatus", ConfigurationChanges = ConfigChanges.Orientation)]
+[Activity(Label = "@string/app_name", LaunchMode = LaunchMode.SingleInstance, Icon = "@mipmap/ic_launcher", Theme = "@style/Theme.MyTheme.NoActionBar.TransparentStatus", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
 public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemSelectedListener
 {
     private Activity _activity;
@@ -453,6 +453,8 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
     {
         try
         {
+            // The button being unchecked raises this too; only the checked one applies.
+            if (!e.IsChecked) return;
             var radio = sender as RadioButton;
             var edit = Function.Pref?.Edit();
             switch (radio?.Id)
@@ -473,8 +475,6 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
                     }
                     break;
             }
-            // Applied even when the event came from the button being unchecked, in which case
-            // nothing was changed.
             edit?.Apply();
 
             _drawerLayout?.Close();
