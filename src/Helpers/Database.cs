@@ -62,15 +62,14 @@ namespace Wordpress.Helpers
             // Comparison is case-insensitive because both sides are lowered; a stored row whose
             // PostId is null makes the lowered column null, so that row never matches.
             var favorite = await _database?.Table<Favorites>().Where(d => d.PostId.ToLower() == postId.ToLower()).FirstOrDefaultAsync();
-            // No match returns null from FirstOrDefaultAsync, so dereferencing Id throws; call
-            // CheckExist first when a post may not be saved.
-            return favorite.Id;
+            // No match returns key 0, which no row has, so deleting it removes nothing.
+            return favorite?.Id ?? 0;
         }
         public static async Task<int> GetKeyByTitle(string title)
         {
             await CreateTableIfNotExists<Favorites>();
             var favorite = await _database?.Table<Favorites>().Where(d => d.Title.ToLower() == title.ToLower()).FirstOrDefaultAsync();
-            return favorite.Id;
+            return favorite?.Id ?? 0;
         }
 
         public static async Task<int> CheckExist(string postId)
