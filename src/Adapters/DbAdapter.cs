@@ -46,7 +46,36 @@ public class DbAdapter : ListViewAdapter
         // The "IBigCards" preference picks the wide or compact row layout, and is read each time a
         // holder is created.
         var layout = Function.Pref.GetBoolean("IBigCards", false) ? Resource.Layout.RssRowHorizontal : Resource.Layout.RssRow;
-        return new FavoritePost(LayoutInflater.From(parent?.Context)?.Inflate(layout, parent, false));
+        var myHolder = new FavoritePost(LayoutInflater.From(parent?.Context)?.Inflate(layout, parent, false));
+
+        try
+        {
+            // Subscribed once per holder, so a rebound holder still shows one dialog per tap; the
+            // item is read at click time from the holder's current position.
+            myHolder.MOptions.Click += (c, e) =>
+            {
+                try
+                {
+                    var context = new ContextThemeWrapper(_activity, Resource.Style.PopupDark) ?? _activity;
+
+                    Function.ShowDialog(context, _activity?.GetString(Resource.String.dialog_btn_delete_bookmark).AsMemory(),
+                        _activity?.GetString(Resource.String.dialog_btn_delete_bookmark_send).AsMemory(),
+                        new DialogListener(_f, _activity, (Items[myHolder.AbsoluteAdapterPosition] as Favorites)!.Id));
+                }
+                catch (Exception)
+                {
+                }
+            };
+
+            // The position is read when the click happens, so a holder reused for another row
+            // opens that row's post once.
+            myHolder.MCard.Click += (c, e) => ShowDetails(myHolder.AbsoluteAdapterPosition, myHolder.MThumbnail);
+        }
+        catch (Exception)
+        {
+        }
+
+        return myHolder;
     }
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
@@ -77,27 +106,6 @@ public class DbAdapter : ListViewAdapter
 
         try
         {
-            // A new handler is added each time the row is bound, so a recycled holder can run
-            // several handlers and show several dialogs for one tap.
-            myHolder.MOptions.Click += (c, e) =>
-            {
-                try
-                {
-                    var context = new ContextThemeWrapper(_activity, Resource.Style.PopupDark) ?? _activity;
-
-                    Function.ShowDialog(context, _activity?.GetString(Resource.String.dialog_btn_delete_bookmark).AsMemory(),
-                        _activity?.GetString(Resource.String.dialog_btn_delete_bookmark_send).AsMemory(),
-                        new DialogListener(_f, _activity, p!.Id));
-                }
-                catch (Exception)
-                {
-                }
-            };
-
-            // The position is captured at bind time; ShowDetails looks the item up again by that
-            // index.
-            myHolder.MCard.Click += (c, e) => ShowDetails(position, myHolder.MThumbnail);
-
             myHolder.MTitle.Text = WebUtility.HtmlDecode(p?.Title);
             myHolder.MAuthor.Text = WebUtility.HtmlDecode(p?.Author);
             myHolder.MCategory.Text = WebUtility.HtmlDecode(p?.Category);

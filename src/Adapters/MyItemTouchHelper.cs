@@ -39,8 +39,9 @@ public class MyItemTouchHelper : ItemTouchHelper.Callback
         {
             try
             {
-                // The row is found by its title text, so posts sharing a title resolve to one key.
-                await Database.DeleteOne(await Database.GetKeyByTitle(c.MTitle?.Text));
+                // The swiped row's own record is deleted by its Id, so a bookmark sharing its title
+                // with another stays.
+                await Database.DeleteOne(((c.BindingAdapter as DbAdapter)?.Items?[c.AbsoluteAdapterPosition] as Database.Favorites)!.Id);
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     Toast.MakeText(Platform.AppContext ?? _context, Resource.String.toast, ToastLength.Long)
@@ -49,20 +50,13 @@ public class MyItemTouchHelper : ItemTouchHelper.Callback
             }
             catch (System.Exception)
             {
-                try
-                {
-                    // Any failure in the single lookup or delete clears every saved favourite; a
-                    // failure here is swallowed so the list still refreshes.
-                    await Database.DeleteAll();
-                }
-                catch (System.Exception)
-                {
-                }
+                // A failed lookup or delete keeps every bookmark; the list refreshes below and
+                // shows the row again.
             }
         }
 
         // Calls the fragment's OnResume directly so the list reloads from the database; this runs
-        // on every swipe, even when the holder is not a FavoritePost or both deletes failed.
+        // on every swipe, even when the holder is not a FavoritePost or the delete failed.
         _f?.OnResume();
     }
 }

@@ -94,6 +94,30 @@ public class FeedTests(App app)
         screen = app.Phone.Do("swipe newsRecylerView 1 start");
         Assert.Empty(Titles(screen, "title"));
         Assert.Contains($"SecSubTitle MaterialTextView \"{Text(Resource.String.Lbl_NoFav)}\"", screen);
+
+        // Two bookmarks sharing a title: the swiped one goes, the other stays.
+        var saved = app.AddNewestPost(1302, "Résumé de la journée", "<p>Premier résumé.</p>");
+        app.AddNewestPost(1303, "Résumé de la journée", "<p>Second résumé.</p>");
+        try
+        {
+            app.Phone.Do("pick slidingTabs 0");
+            app.Phone.Do("pull recycler");
+            foreach (var n in new[] { 1, 2 })
+            {
+                app.Phone.Do($"tap bookmarkO {n}");
+                app.Phone.Do("menu unmark");
+            }
+            app.Phone.Do("pick slidingTabs 1");
+            Assert.Single(Titles(app.Phone.Do("swipe newsRecylerView 2 start"), "title"));
+            Assert.Contains("Second résumé.", app.Phone.Do("tap card 1"));
+        }
+        finally
+        {
+            File.WriteAllText(app.Posts, saved);
+            app.Phone.Start();
+            ClearFavourites();
+            app.Phone.Do("pull recycler");
+        }
     }
 
     [Fact]

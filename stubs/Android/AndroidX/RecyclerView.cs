@@ -210,7 +210,7 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(View itemView) => ItemView = itemView ?? throw new ArgumentNullException(nameof(itemView), "itemView may not be null");
             public View ItemView { get; }
             internal int Position { get; set; } = NoPosition;
-            internal Adapter? BindingAdapter { get; set; }
+            public Adapter? BindingAdapter { get; internal set; }
             public int ItemViewType { get; internal set; }
             public long ItemId { get; internal set; } = -1;
             public int AbsoluteAdapterPosition => Position;
