@@ -63,6 +63,8 @@ public static class CacheAdapter
             };
             if (IsUpdate == 0)
             {
+                // A row left under the key (an expired one) goes first, so Get finds the new value.
+                await _database!.Table<CacheContent>().Where(d => d.Key == key).DeleteAsync();
                 await _database?.InsertAsync(cont)!;
             }
             else
@@ -167,9 +169,9 @@ public static class CacheAdapter
                 .FirstOrDefaultAsync()!;
             if (cached == null)
                 return true;
-            // The expiry is converted to UTC before it is compared, so a value read back as Local
-            // or Unspecified is still compared on the same clock.
-            return DateTime.UtcNow > cached.ExpirationDate.ToUniversalTime();
+            // The expiry is stored as UTC ticks and read back as Unspecified, so it is compared
+            // as it is: converting it would treat it as local time and shift it by the zone offset.
+            return DateTime.UtcNow > cached.ExpirationDate;
         }
         catch (Exception)
         {
