@@ -4,9 +4,9 @@ namespace Wordpress.Helpers;
 
 public static class Parser
 {
-    private static readonly Regex VimeoVideoRegex = new("vimeo\\.com/(?:.*#|.*/videos/)?([0-9]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
-    private static readonly Regex YoutubeVideoRegex = new("youtu(?:\\.be|be\\.com)/(?:(.*)v(/|=)|(.*/)?)([a-zA-Z0-9-_]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
-    private static readonly Regex HyperlinkRegex = new("\\b(?:https?://|www\\.)\\S+\\b", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
+    private static readonly Regex VimeoVideoRegex = new("vimeo\\.com/(?:.*#|.*/videos/)?([0-9]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
+    private static readonly Regex YoutubeVideoRegex = new("youtu(?:\\.be|be\\.com)/(?:(.*)v(/|=)|(.*/)?)([a-zA-Z0-9-_]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
+    private static readonly Regex HyperlinkRegex = new("\\b(?:https?://|www\\.)[^\\s\"'<>]+\\b", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
     private static readonly Regex ImageTag = new("<img.*?src=\"(.*?)\"[^\\>]+>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
     private static readonly Regex ImageLink = new("(http(s?):)([/|.|\\w|\\s|-]).*?\\.(?:jpg|gif|png)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
     private static readonly Regex Datasrc = new("data-src=.*?\\.(?:jpg|gif|png)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30));
@@ -86,8 +86,8 @@ public static class Parser
                                     }
                                     else
                                     {
-                                        Regex.Replace(str.ToString(), "width=\"([^\"]+)\"", "width=\"960\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20));
-                                        Regex.Replace(str.ToString(), "height=\"([^\"]+)\"", "height=\"700\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20));
+                                        str = Regex.Replace(str.ToString(), "width=\"([^\"]+)\"", "width=\"960\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).AsMemory();
+                                        str = Regex.Replace(str.ToString(), "height=\"([^\"]+)\"", "height=\"700\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).AsMemory();
                                     }
 
                                     if (DateTime.Now.Date > Function.ShowVidsDate)
@@ -117,13 +117,17 @@ public static class Parser
                             }
                             else
                             {
-                                Regex.Replace(str.ToString(), "width=\"([^\"]+)\"", "width=\"960\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20));
-                                Regex.Replace(str.ToString(), "height=\"([^\"]+)\"", "height=\"700\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20));
+                                str = Regex.Replace(str.ToString(), "width=\"([^\"]+)\"", "width=\"960\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).AsMemory();
+                                str = Regex.Replace(str.ToString(), "height=\"([^\"]+)\"", "height=\"700\"", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).AsMemory();
                             }
                         }
                     }
 
-                    return str;
+                    // The plain-link wrapping below would also wrap the URLs in the frames' src, so a
+                    // post with frames stops here unless it has anchors or images left to process.
+                    if (!Regex.IsMatch(str.ToString(), "(<a.*?>.*?</a>)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20))
+                        && !Regex.IsMatch(str.ToString(), "<img.*?src=\"(.*?)\"[^\\>]+>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)))
+                        return str;
                 }
 
                 if (!Regex.IsMatch(str.ToString(), "(<a.*?>.*?</a>)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20))
@@ -131,7 +135,7 @@ public static class Parser
                 {
                     var link = HyperlinkRegex.Matches(str.ToString());
 
-                    foreach (Match match in link.Cast<Match>())
+                    foreach (Match match in link.Cast<Match>().DistinctBy(m => m.Value))
                     {
                         var youtubeLink = YoutubeVideoRegex.Match(match.Value);
                         var vimeoLink = VimeoVideoRegex.Match(match.Value);
@@ -224,7 +228,7 @@ public static class Parser
                                 {
                                     try
                                     {
-                                        var href = Regex.Match(match.Value, "<a [^>]*>(.*?)</a>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).Groups[1].Value.AsMemory();
+                                        var href = Regex.Match(match.Value, "<a [^>]*>(.*?)</a>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).Groups[1].Value.AsMemory();
 
                                         str = str.ToString().Replace(match.Value, "<center><a target='_blank' href='" + match1.Value + "'>" + href + "</a></center>").AsMemory();
                                     }
@@ -252,7 +256,7 @@ public static class Parser
                             {
                                 if (match.Value.Contains("srcset="))
                                 {
-                                    var cLink = ImageLink.Match(SrcSet.Matches(match.Value)[0].Value);
+                                    var cLink = ImageLink.Match(SrcSet.Match(match.Value).Value);
 
                                     if (!string.IsNullOrEmpty(cLink.Value))
                                     {
@@ -262,7 +266,7 @@ public static class Parser
 
                                 if (match.Value.Contains("data-src") && link.Value.Contains("blank."))
                                 {
-                                    var dLink = ImageLink.Match(Datasrc.Matches(match.Value)[0].Value);
+                                    var dLink = ImageLink.Match(Datasrc.Match(match.Value).Value);
 
                                     if (!string.IsNullOrEmpty(dLink.Value))
                                     {
@@ -272,7 +276,7 @@ public static class Parser
 
                                 if (match.Value.Contains("data-orig-file"))
                                 {
-                                    var oLink = ImageLink.Match(OrigFilesrc.Matches(match.Value)[0].Value);
+                                    var oLink = ImageLink.Match(OrigFilesrc.Match(match.Value).Value);
 
                                     if (!string.IsNullOrEmpty(oLink.Value))
                                     {

@@ -1,3 +1,5 @@
+using Android.Webkit;
+using StandIn;
 using Wordpress.Helpers;
 
 namespace Wordpress.Tests;
@@ -6,6 +8,8 @@ namespace Wordpress.Tests;
 public class ArticleTests(App app)
 {
     private const string Qualified = "\"المنتخب المغربي يفوز في التصفيات ويحجز بطاقة التأهل\"";
+
+    private static string Html() => Host.Invoke(() => Host.Current!.FindViewById<WebView>(Resource.Id.webView)!.Data)!;
 
     private string Open(string card, bool slider = false)
     {
@@ -24,6 +28,7 @@ public class ArticleTests(App app)
         Assert.Contains("tvAuthor MaterialTextView \"سارة بنعلي\"", article);
         Assert.Contains("image https://news-portal.example/wp-content/uploads/2025/03/lions-victoire-qualif-768x512.jpg", article);
         Assert.Contains("webView WebView page \"فاز المنتخب المغربي على النيجر", article);
+        Assert.Contains("src=\"https://www.youtube.com/embed/q7Rz2LmKx01\"", Html());
         Assert.Contains("tvComments MaterialTextView \"3\"", article);
 
         if (article.Contains("ic_fab_star_on")) app.Phone.Do("tap fab_favorite");
@@ -100,6 +105,34 @@ public class ArticleTests(App app)
         finally
         {
             Function.Pref.Edit()!.PutBoolean("ISwipeRight", false).Apply();
+        }
+    }
+
+    [Fact]
+    public void ArticleContentKeepsItsLinksImagesAndEmbeds()
+    {
+        var saved = app.AddNewestPost(1301, "Embed, link and image", "<p>Intro.</p><iframe src=\"https://www.dailymotion.com/embed/video/x8abcd\" width=\"640\" height=\"360\"></iframe>" +
+            "<p>Read <a href=\"https://example.org/report\">the full report</a>.</p><p><a href=\"https://www.youtube.com/watch?v=q7Rz2LmKx01\">Goals</a></p>" +
+            "<img src=\"https://news-portal.example/wp-content/uploads/2025/03/fus-supporters.jpg\" srcset=\"https://news-portal.example/wp-content/uploads/2025/03/fus-supporters.webp 1024w\" width=\"1024\" height=\"683\">");
+        app.AddNewestPost(1302, "Same link twice", "<p>Tickets at https://tickets.example.org/match and again https://tickets.example.org/match today.</p>");
+        try
+        {
+            app.Phone.Start();
+            app.Phone.Do("pull recycler");
+            Assert.Contains("page \"Tickets at https://tickets.example.org/match and again https://tickets.example.org/match today.\"", app.Phone.Do("tap postTitle 1"));
+            app.Phone.Do("back");
+            Assert.Contains("page \"Intro. Read the full report.\"", app.Phone.Do("tap click 1"));
+            var html = Html();
+            Assert.Contains("<iframe src=\"https://www.dailymotion.com/embed/video/x8abcd\" width=\"960\" height=\"700\">", html);
+            Assert.Contains("href='https://example.org/report'>the full report</a>", html);
+            Assert.Contains("src=\"https://www.youtube.com/embed/q7Rz2LmKx01\"", html);
+            Assert.Contains("<img height=\"700\" width=\"960\" src=\"https://news-portal.example/wp-content/uploads/2025/03/fus-supporters.jpg\" />", html);
+        }
+        finally
+        {
+            File.WriteAllText(app.Posts, saved);
+            app.Phone.Start();
+            app.Phone.Do("pull recycler");
         }
     }
 }
