@@ -71,12 +71,15 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                 {
                     // Checked inside the posted action because OnDestroy may cancel and dispose
                     // the source between posting and running. Returning here keeps PageIndex from
-                    // advancing after teardown.
-                    if (_cancelManager.Token.IsCancellationRequested) return;
+                    // advancing after teardown. The source's own flag is read, as its Token throws
+                    // once it is disposed.
+                    if (_cancelManager.IsCancellationRequested) return;
 
-                    // The page number is incremented before the download starts. If the download
-                    // fails, the next load-on-demand request skips that page.
-                    PageIndex += 1;
+                    // The page number is incremented before the download starts, but only when the
+                    // list holds posts past the earlier pages. A page that brought none (a failed
+                    // download) is asked for again, not skipped.
+                    if (_mRecyclerView?.GetAdapter()?.ItemCount > (PageIndex - 1) * Function.Pref.GetInt("PostLimits", 10))
+                        PageIndex += 1;
 
                     // Runs the download off the UI thread. The token only stops a task that has
                     // not started yet. Nothing awaits the result, so failures inside DownloadFeed
@@ -115,6 +118,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
+                    if (_cancelManager.IsCancellationRequested) return;
+
                     // EndRefresh runs in the continuation whether the download succeeded, faulted
                     // or was cancelled, so the pull indicator is always dismissed.
                     Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
@@ -231,7 +236,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             }
 
             // Unsubscribed in OnDestroy, not OnDestroyView. This event is static, so the fragment
-            // stays referenced until then.
+            // stays referenced until then; a view made again first drops the earlier handler.
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 
             _reload = view?.FindViewById<MaterialButton>(Resource.Id.btnReload);
@@ -301,6 +307,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 
         MainThread.BeginInvokeOnMainThread(() =>
         {
+            if (_cancelManager.IsCancellationRequested) return;
+
             // Hiding the button before the download means a second tap cannot start a parallel
             // reload.
             _reload.Visibility = ViewStates.Gone;
@@ -336,8 +344,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                     Toast.MakeText(Activity, Resource.String.no_connection, ToastLength.Long)?.Show();
                 }
             });
-            // Reloads the current PageIndex, not page 1. The value is still refresh-style, so with
-            // more than one page loaded only that page is fetched again.
+            // Reloads from page 1, as a pull does, since the download replaces the list.
+            PageIndex = 1;
             GetJson.RunTask(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true), _shimmerText, _mRecyclerView, _cardMessage);
         }
     }
@@ -430,10 +438,11 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             {
                 if (item?.ItemId == Resource.Id.action_search)
                 {
-                    // Subscribes on every selection of the search item, so repeated selections
-                    // attach the submit handler more than once.
+                    // Subscribes on every selection of the search item, dropping the earlier
+                    // handler first, so a submit opens one profile.
                     _mSearchView = item.ActionView as SearchView;
 
+                    if (_mSearchView != null) _mSearchView.QueryTextSubmit -= MSearchView_QueryTextSubmit;
                     if (_mSearchView != null) _mSearchView.QueryTextSubmit += MSearchView_QueryTextSubmit;
 
                     item.SetOnActionExpandListener(new SearchViewListener(_activity));
@@ -464,8 +473,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 
             // The query text is used as both the profile ID and the profile name. "Search" is
             // passed as the adapter hint.
-            bundle.PutString("ProfileID", e.NewText);
-            bundle.PutString("ProfileName", e.NewText);
+            bundle.PutString("ProfileID", e.Query);
+            bundle.PutString("ProfileName", e.Query);
             bundle.PutString("ProfileAdapter", "Search");
 
             try
@@ -492,9 +501,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 public class MovementListener : Java.Lang.Object, RecyclerView.IOnItemTouchListener
 {
     /// <summary>
-    /// Only Move events are ever intercepted. Down and Up always return false, so taps still reach
-    /// the items. Returning true for a Move routes the rest of the gesture to OnTouchEvent, which
-    /// is empty, so the list's own scrolling handles that gesture.
+    /// No event is intercepted, so taps still reach the items and the list's own scrolling handles
+    /// a drag. On a Move the parent is asked not to intercept it while the list can scroll sideways.
     /// </summary>
     public bool OnInterceptTouchEvent(RecyclerView recyclerView, MotionEvent @event)
     {
@@ -507,8 +515,8 @@ public class MovementListener : Java.Lang.Object, RecyclerView.IOnItemTouchListe
                 // Request that the parent not intercept the touch event
                 recyclerView.Parent?.RequestDisallowInterceptTouchEvent(true);
 
-                // Return true to indicate that the touch event was consumed
-                return true;
+                // Return false so the list itself still handles the move
+                return false;
             }
         }
 

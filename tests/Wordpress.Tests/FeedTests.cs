@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using StandIn;
+using Wordpress.Adapters;
 using Wordpress.Helpers;
 
 namespace Wordpress.Tests;
@@ -28,6 +29,18 @@ public class FeedTests(App app)
         Assert.True(all.Count > first.Count, string.Join("\n", all));
         Assert.Equal(first, all.Take(first.Count));
         Assert.DoesNotContain(all.Skip(first.Count), first.Contains);
+        // The site refuses a page size above 100: that page fails, and the next scroll asks for it again.
+        app.Phone.Do("pull recycler");
+        Function.Pref.Edit()!.PutInt("PostLimits", 200).Apply();
+        try
+        {
+            app.Phone.Do("scroll recycler");
+        }
+        finally
+        {
+            Function.Pref.Edit()!.Remove("PostLimits")!.Apply();
+        }
+        Assert.Equal(all, Titles(app.Phone.Do("scroll recycler")));
         app.Phone.Do("offline");
         try
         {
@@ -47,8 +60,11 @@ public class FeedTests(App app)
     {
         app.Phone.Start();
         app.Phone.Do("menu action_search");
+        app.Phone.Do("back");
+        app.Phone.Do("menu action_search");
         var screen = app.Phone.Do("search action_search Zerouali");
         Assert.Contains("profileRecyler RadListView items 1", screen);
+        Assert.Single(Regex.Matches(screen, "profileRecyler"));
         Assert.Contains("Brahim Zerouali nommé pour le Ballon d'or africain", screen);
         Assert.Contains("action_search", app.Phone.Do("back"));
         app.Phone.Do("menu action_search");
@@ -197,6 +213,19 @@ public class FeedTests(App app)
             app.Phone.Start();
             app.Phone.Do("pull recycler");
         }
+    }
+
+    [Fact]
+    public void BackOnlineWithTheSavedFeedExpiredTheFeedReloadsFromTheFirstPage()
+    {
+        var first = Titles(app.Phone.Do("pull recycler"));
+        app.Phone.Start();
+        app.Phone.Do("scroll recycler");
+        var key = Text(Resource.String.api_url);
+        CacheAdapter.Empty(key);
+        while (CacheAdapter.Exists(key).Result) Thread.Sleep(50);
+        app.Phone.Do("offline");
+        Assert.Equal(first, Titles(app.Phone.Do("online")));
     }
 
     [Fact]

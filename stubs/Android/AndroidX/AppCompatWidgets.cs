@@ -141,7 +141,6 @@ namespace AndroidX.AppCompat.Widget
             public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
             public bool Handled { get; set; }
             public string Query { get; }
-            public string NewText => Query;
         }
 
     }
