@@ -272,8 +272,9 @@ public class MailFragment : Fragment
 
         try
         {
-            // The provider is registered on the activity rather than on the fragment.
-            RequireActivity()?.AddMenuProvider(new ShowMenu());
+            // Tied to the view lifecycle, the provider clears the menu only while this screen is the
+            // resumed one.
+            RequireActivity()?.AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
         }
         catch (Exception)
         {

@@ -302,7 +302,9 @@ public class Settings : Fragment
 
         try
         {
-            RequireActivity()?.AddMenuProvider(new ShowMenu());
+            // Tied to the view lifecycle, the provider clears the menu only while this screen is the
+            // resumed one.
+            RequireActivity()?.AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
         }
         catch (Exception)
         {
