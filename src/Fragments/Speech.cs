@@ -113,8 +113,8 @@ public class Speech : BottomSheetDialogFragment
     }
 
     /// <summary>
-    /// Shutting the engine down on pause releases it, but no code here creates it again on resume.
-    /// Start does nothing until the view is created again.
+    /// Shutting the engine down on pause releases it; OnResume creates it again, and it reads from
+    /// the beginning once ready.
     /// </summary>
     public override void OnPause()
     {
@@ -124,6 +124,7 @@ public class Speech : BottomSheetDialogFragment
             {
                 _sp.Stop();
                 _sp.Shutdown();
+                _sp = null;
             }
         }
         catch
@@ -132,6 +133,23 @@ public class Speech : BottomSheetDialogFragment
         }
 
         base.OnPause();
+    }
+
+    public override void OnResume()
+    {
+        base.OnResume();
+        try
+        {
+            if (_sp == null)
+            {
+                _sp = new TextToSpeech(Activity, new SpeakNow());
+                _sp.SetOnUtteranceProgressListener(new SpeakCompleted());
+            }
+        }
+        catch
+        {
+            // ignored
+        }
     }
 
     public override void OnDestroy()

@@ -229,6 +229,20 @@ public class FeedTests(App app)
     }
 
     [Fact]
+    public void ReadAloudStartsAgainAfterTheAppComesBack()
+    {
+        app.Phone.Start();
+        app.Phone.Do("tap bookmarkO 2");
+        app.Phone.Do("menu read");
+        app.Phone.Do("open https://news-portal.example/2025/03/some-post");
+        app.Phone.Do("back");
+        app.Phone.Do("tap pauseBtn");
+        var screen = app.Phone.Do("tap startBtn");
+        Assert.Contains(">> speak: ", screen);
+        Assert.DoesNotContain("-- toast", screen);
+    }
+
+    [Fact]
     public void OfflineTheFeedComesFromTheCache()
     {
         var online = Titles(app.Phone.Start());
