@@ -42,8 +42,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     private static CancellationTokenSource CancelManager = new();
     private LinearLayout? _cardMessage;
     /// <summary>
-    /// Page number sent to GetCategories. It starts at 1, load-more raises it by one, and refresh
-    /// and Retry set it back to 1.
+    /// Page number sent to GetCategories. It starts at 1, load-more raises it by one (and lowers it
+    /// again when that page brings nothing), and refresh, Retry and reconnect set it back to 1.
     /// </summary>
     private int _catIndex = 1;
     private Android.Gms.Ads.AdView? _mAdView;
@@ -61,7 +61,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
 
     /// <summary>
     /// Called in Automatic mode when the user scrolls near the end. A successful start raises
-    /// _catIndex and appends that page (mode 1).
+    /// _catIndex and appends that page (mode 1); a page that brings nothing lowers it again, so the
+    /// next scroll asks for the same page.
     /// </summary>
     void LoadOnDemandBehavior.ILoadOnDemandListener.OnLoadStarted()
     {
@@ -82,7 +83,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
             _catIndex++;
             //Load Data Or Limit Data By 10
             Task.Run(() => DownloadCategories(1, _shimmerText!, _mRecyclerView!, _cardMessage!, _catIndex),
-                CancelManager.Token).ConfigureAwait(false);
+                    CancelManager.Token)
+                .ContinueWith(_ => { if (_categoryList is not { Count: > 0 }) _catIndex--; }, CancelManager.Token).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
@@ -390,10 +392,9 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
 
                     // Fetch blocks this background thread. Only categories whose Count is above 0
                     // are kept, and that filtered list is cached.
+                    var page = GetJson.GetCategories(_context, catIndex, 10).GetAwaiter().GetResult();
                     GetJson.UpdateUi(_context, "C",
-                        _categoryList =
-                            GetJson.GetCategories(_context, catIndex, 10).GetAwaiter().GetResult()?.FindAll(m => m is
-                                { Count: > 0 }),
+                        _categoryList = page?.FindAll(m => m is { Count: > 0 }),
                         shimmerFrameLayout, recycleview, errorMessage);
 
                     //Save to Offline
@@ -402,9 +403,10 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                     //close Load more when get to finish at result and save in offline 
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        // Fewer than 10 categories means there is no next page.
+                        // Fewer than 10 categories on the page, before the filter, means there is no
+                        // next page.
                         if (_categoryList is not null)
-                            if (_categoryList?.Count < 10)
+                            if (page?.Count < 10)
                             {
                                 _loadMore?.EndLoad();
                             }
@@ -471,8 +473,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                 }
             });
 
-            // This uses the current _catIndex, which is above 1 after load-more, unlike Retry and
-            // refresh.
+            // Like Retry and refresh, the list is loaded again from page 1.
+            _catIndex = 1;
             GetJson.RunTask(() => DownloadCategories(0, _shimmerText!, _mRecyclerView!, _cardMessage!, _catIndex),
                 _shimmerText!, _mRecyclerView!, _cardMessage!);
         }

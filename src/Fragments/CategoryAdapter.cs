@@ -40,9 +40,13 @@ public class CategoryAdapter : ListViewAdapter
     {
         var itemView = LayoutInflater.From(parent?.Context)?.Inflate(Resource.Layout.Item_Category, parent, false);
         var vh = new MyView(itemView);
-        // The position is read at click time because holders are reused for other rows.
+        // The position is read at click time because holders are reused for other rows. A row
+        // being laid out again has no position (-1) and the tap is dropped.
         if (itemView is not null)
-            itemView.Click += (_, _) => ShowCategory(vh.AbsoluteAdapterPosition);
+            itemView.Click += (_, _) =>
+            {
+                if (vh.AbsoluteAdapterPosition != RecyclerView.NoPosition) ShowCategory(vh.AbsoluteAdapterPosition);
+            };
 
         return vh;
     }
@@ -97,7 +101,7 @@ public class CategoryAdapter : ListViewAdapter
                         fr.Arguments = b;
                         // Add rather than Replace keeps the grid underneath, and the back stack
                         // entry lets Back return to it.
-                        trans?.Add(2131361812, fr, "DetailProfileTag");
+                        trans?.Add(Resource.Id.content_frame, fr, "DetailProfileTag");
                         trans?.AddToBackStack(null);
                         trans?.Commit();
                     });
@@ -140,11 +144,17 @@ public class CategoryAdapter : ListViewAdapter
                 vh.MName!.Text = WebUtility.HtmlDecode(item.Name);
             }
 
-            // Only the row at _background gets the highlight colours.
+            // Only the row at _background gets the highlight colours; a holder reused for another
+            // row gets the colours of the layout back.
             if (_background != -1 && _background == position)
             {
                 vh.MName?.SetTextColor(_context!.Resources!.GetColor(Resource.Color.trans_white));
                 vh.MName?.SetBackgroundColor(_context!.Resources!.GetColor(Resource.Color.primary));
+            }
+            else if (vh.MName is not null)
+            {
+                vh.MName.SetTextColor(vh.TextColors);
+                vh.MName.Background = vh.Background;
             }
         }
         catch (Exception)
@@ -158,8 +168,12 @@ public class CategoryAdapter : ListViewAdapter
         public MyView(View? view) : base(view!)
         {
             MName = view?.FindViewById<MaterialTextView>(Resource.Id.NameCat);
+            TextColors = MName?.TextColors;
+            Background = MName?.Background;
         }
 
         public MaterialTextView? MName { get; }
+        public Android.Content.Res.ColorStateList? TextColors { get; }
+        public Android.Graphics.Drawables.Drawable? Background { get; }
     }
 }

@@ -40,6 +40,31 @@ public class CategoriesTests(App app)
     }
 
     [Fact]
+    public void CategoriesAskAgainForAFailedPageAndStartAgainFromTheFirstWhenBackOnline()
+    {
+        app.Phone.Start();
+        Function.Pref!.Edit()!.Remove("PostLimits")!.Apply();
+        ForgetSaved("Categories");
+        var site = Path.Combine(app.Data, "site.json");
+        var savedSite = File.ReadAllText(site);
+        try
+        {
+            Assert.Contains("recyler RadListView items 10", app.Drawer("menu nav_Categories"));
+            File.WriteAllText(site, "[");
+            app.Phone.Do("scroll recyler");
+        }
+        finally
+        {
+            File.WriteAllText(site, savedSite);
+        }
+        Assert.Contains("recyler RadListView items 13", app.Phone.Do("scroll recyler"));
+        app.Phone.Do("offline");
+        ForgetSaved("Categories");
+        Assert.Contains("recyler RadListView items 10", app.Phone.Do("online"));
+        Assert.Contains("recyler RadListView items 13", app.Phone.Do("scroll recyler"));
+    }
+
+    [Fact]
     public void AuthorsOpenedAsListItemClicked4ShowTheirPosts()
     {
         app.Phone.Start();
@@ -55,9 +80,9 @@ public class CategoriesTests(App app)
         Assert.DoesNotContain("الفتح الرباطي يواصل صحوته في البطولة", screen);
     }
 
-    private static void ForgetSavedAuthors()
+    private static void ForgetSaved(string what = "Users")
     {
-        var key = Host.Invoke(() => Host.Application.GetString(Resource.String.blog_link)) + "/Users";
+        var key = Host.Invoke(() => Host.Application.GetString(Resource.String.blog_link)) + "/" + what;
         CacheAdapter.Empty(key);
         while (CacheAdapter.Exists(key).Result) Thread.Sleep(50);
     }
@@ -65,7 +90,7 @@ public class CategoriesTests(App app)
     [Fact]
     public void AuthorsPageWithoutDuplicatesAcrossRefreshesAndNewScreens()
     {
-        ForgetSavedAuthors();
+        ForgetSaved();
         string site = Path.Combine(app.Data, "site.json"), posts = Path.Combine(app.Data, "posts.json");
         string savedSite = File.ReadAllText(site), savedPosts = File.ReadAllText(posts);
         var ids = Enumerable.Range(20, 9).ToList();
@@ -89,7 +114,7 @@ public class CategoriesTests(App app)
         {
             File.WriteAllText(site, savedSite);
             File.WriteAllText(posts, savedPosts);
-            ForgetSavedAuthors();
+            ForgetSaved();
         }
     }
 }

@@ -66,11 +66,13 @@ namespace Android.Widget
         public Typeface? Typeface { get; set; }
         public TypefaceStyle TypefaceStyle { get; private set; }
         public int CurrentTextColor { get; private set; }
+        public Android.Content.Res.ColorStateList? TextColors { get; private set; }
         public Android.Content.Res.ColorStateList? CompoundDrawableTintList { get; set; }
         public string? Error { get; set; }
 
         public void SetTypeface(Typeface? tf, TypefaceStyle style) { Typeface = tf; TypefaceStyle = style; }
-        public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
+        public void SetTextColor(Color color) => SetTextColor(Android.Content.Res.ColorStateList.ValueOf(color));
+        public void SetTextColor(Android.Content.Res.ColorStateList? colors) { TextColors = colors; CurrentTextColor = colors?.DefaultColor ?? 0; }
         public void SetError(string? error, Android.Graphics.Drawables.Drawable? icon) => Error = error;
 
         public override void Inflated(XElement e)
