@@ -39,8 +39,8 @@ namespace Wordpress.Fragments
     {
         private readonly CancellationTokenSource cancelManager = new CancellationTokenSource();
         /// <summary>
-        /// Page number passed to the comments request. Starts at 1 for the first load and only
-        /// grows as more pages are requested.
+        /// Page number passed to the comments request. Starts at 1 for the first load, grows as more
+        /// pages are requested and goes back by one when a page brings nothing.
         /// </summary>
         int _coIndex = 1;
 
@@ -177,7 +177,7 @@ namespace Wordpress.Fragments
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
                             GetJson.UIupdater(_shimmerText, ViewStates.Gone, _mRecyclerView, ViewStates.Gone, _cardMessage, ViewStates.Visible);
-                            _txtMessage.Text = GetString(Resource.String.lbl_error);
+                            _txtMessage.Text = _context?.GetString(Resource.String.lbl_error);
                             _txtButton.Visibility = ViewStates.Visible;
                         });
 
@@ -186,11 +186,11 @@ namespace Wordpress.Fragments
 
                     _commentsList = await Task.Run(async () => await GetJson.GetComments(_context, Arguments?.GetString("PostID"), 10, _coIndex), cancelManager.Token).ConfigureAwait(false);
 
-                    // With no comments, the empty-list text is set before UpdateUi, so the card
-                    // shows that text if it is shown.
+                    // With no comments, the empty-list text is set on the main thread before
+                    // UpdateUi, so the card shows that text if it is shown.
                     if (_commentsList.Count == 0)
                     {
-                        _txtMessage.Text = GetString(Resource.String.lbl_EmpetyList);
+                        MainThread.BeginInvokeOnMainThread(() => _txtMessage.Text = _context?.GetString(Resource.String.lbl_EmpetyList));
                     }
 
                     GetJson.UpdateUi(_context, "Pc", _commentsList, _shimmerText, _mRecyclerView, _cardMessage);
@@ -198,8 +198,10 @@ namespace Wordpress.Fragments
                 else
                 {
                     // Appended pages are also requested ten at a time, using the page number that
-                    // OnLoadStarted has raised.
+                    // OnLoadStarted has raised. A page that brings nothing (past the end, or a
+                    // failed request) lowers it again, so the next scroll asks for it once more.
                     _commentsList = await Task.Run(async () => await GetJson.GetComments(_context, Arguments?.GetString("PostID"), 10, _coIndex), cancelManager.Token).ConfigureAwait(false);
+                    if (_commentsList.Count == 0) _coIndex--;
 
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
@@ -229,7 +231,7 @@ namespace Wordpress.Fragments
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     GetJson.UIupdater(_shimmerText, ViewStates.Gone, _mRecyclerView, ViewStates.Gone, _cardMessage, ViewStates.Visible);
-                    _txtMessage.Text = GetString(Resource.String.lbl_error);
+                    _txtMessage.Text = _context?.GetString(Resource.String.lbl_error);
                     _txtButton.Visibility = ViewStates.Visible;
                 });
             }

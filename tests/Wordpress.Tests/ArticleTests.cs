@@ -74,6 +74,29 @@ public class ArticleTests(App app)
     }
 
     [Fact]
+    public void CommentsSheetSaysAPostHasNoneAndAsksAgainForAFailedPage()
+    {
+        Open("click 1");
+        Assert.Contains("SecSubTitle MaterialTextView \"لا توجد تعليقات\"", app.Phone.Do("menu menu_comments"));
+        app.Phone.Do("back");
+        var comments = Path.Combine(app.Data, "comments.json");
+        var saved = File.ReadAllText(comments);
+        try
+        {
+            File.WriteAllText(comments, saved.Replace("\"post\": 1203", "\"post\": 1225"));
+            Assert.Contains("recyler RadListView items 10", app.Phone.Do("menu menu_comments"));
+            File.WriteAllText(comments, "[");
+            app.Phone.Do("scroll recyler");
+            File.WriteAllText(comments, saved.Replace("\"post\": 1203", "\"post\": 1225"));
+            Assert.Contains("recyler RadListView items 14", app.Phone.Do("scroll recyler"));
+        }
+        finally
+        {
+            File.WriteAllText(comments, saved);
+        }
+    }
+
+    [Fact]
     public void SwipeModeOpensTheSliderAtTheTappedPostAndPagesToTheNext()
     {
         try
