@@ -32,11 +32,6 @@ public class LiveScores : Fragment
     private static RelativeLayout? _rootView;
     private static MaterialTextView? _txtMessage, _txtButton;
     private static FragmentActivity? _activity;
-    /// <summary>
-    /// The list is shared across all instances and kept between loads; GetLiveScores clears it
-    /// first.
-    /// </summary>
-    private static readonly List<LiveScoreModel> LiveScoreList = new();
 
     public static LiveScores NewInstance()
     {
@@ -84,9 +79,9 @@ public class LiveScores : Fragment
         var fadeItemAnimator = new FadeItemAnimator();
         _mRecyclerView?.SetItemAnimator(fadeItemAnimator);
         if (_mRecyclerView != null) _mRecyclerView.HasFixedSize = true;
-        // The handler is subscribed each time the view is created but removed only in OnDestroy.
-        // Recreating the view without destroying the fragment adds extra subscriptions, each of
-        // which triggers its own reload.
+        // The handler is removed in OnDestroy. A view created again for the same fragment takes
+        // its earlier subscription off first, so each fragment reloads once per reconnection.
+        Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
         try
         {
@@ -141,12 +136,12 @@ public class LiveScores : Fragment
         List<LiveScoreModel> list;
         try
         {
-            await Task.Run(() =>
+            list = await Task.Run(() =>
             {
-                // The shared static list is emptied at the start of every load. Two loads running
-                // at once, say from a reconnect and a league change, would clear and fill the same
-                // list together.
-                LiveScoreList?.Clear();
+                // Every load fills a list of its own, so two loads running at once (say from a
+                // reconnect and a league change) never clear or fill the same list, nor the one
+                // that the adapter on screen holds.
+                var liveScoreList = new List<LiveScoreModel>();
 
                 // The stored value is an URL path section such as "morocco/botola-pro", which is
                 // also the default. It must match the strings written in OnMenuItemSelected and
@@ -160,39 +155,38 @@ public class LiveScores : Fragment
                 // gives 12, and an empty page gives none.
                 for (int i = 0; i < (elment.Size() > 30 ? 30 : elment.Size()); i++)
                 {
-                    // Each field is picked by its own selector across the whole match set and then
-                    // indexed by i. So a row only lines up if every match block has exactly one of
-                    // each element, and a block missing one shifts that field for every later row.
-                    var element1 = elment.Select("td[class=awayTeam]").Eq(i).Text();
+                    // Each field is picked inside match block i, so a block missing an element
+                    // leaves that field empty in its own row and shifts nothing in later rows.
+                    var element1 = elment.Eq(i).Select("td[class=awayTeam]").Text();
                     var teamOne = element1.AsMemory();
 
-                    var element2 = elment.Select("td[class=homeTeam]").Eq(i).Text();
+                    var element2 = elment.Eq(i).Select("td[class=homeTeam]").Text();
                     var teamTwo = element2.AsMemory();
 
-                    var element3 = elment.Select("div[class=small_display_box]").Eq(i).Text();
+                    var element3 = elment.Eq(i).Select("div[class=small_display_box]").Text();
                     var matchTime = element3.AsMemory();
 
-                    var element4 = elment.Select("span[class=startDate]").Eq(i).Text();
+                    var element4 = elment.Eq(i).Select("span[class=startDate]").Text();
                     var matchDate = element4.AsMemory();
 
-                    var element5 = elment.Select("span[class=Location]").Eq(i).Text();
+                    var element5 = elment.Eq(i).Select("span[class=Location]").Text();
                     var matchStadium = element5.AsMemory();
 
-                    var element6 = elment.Select("span[class^=eventStatus match_time]").Eq(i).Text();
+                    var element6 = elment.Eq(i).Select("span[class^=eventStatus match_time]").Text();
                     var outCome = element6.AsMemory();
 
-                    // If no image sits at index i, Eq(i) gives an empty set and First() gives
-                    // null, so AbsUrl throws. The outer catch then drops the whole list, not just
-                    // this row.
-                    var element7 = elment.Select("img[class=visible-xs]").Eq(i).First();
-                    var teamOnePic = element7.AbsUrl("src").AsMemory();
+                    // If the block has no such image, First() gives null and the picture is left
+                    // empty; the row is still built and kept.
+                    var element7 = elment.Eq(i).Select("img[class=visible-xs]").First();
+                    var teamOnePic = (element7?.AbsUrl("src") ?? "").AsMemory();
 
-                    var element8 = elment.Select("td.homeTeam > a > img").Eq(i).First();
-                    var teamTwoPic = element8.AbsUrl("src").AsMemory();
+                    var element8 = elment.Eq(i).Select("td.homeTeam > a > img").First();
+                    var teamTwoPic = (element8?.AbsUrl("src") ?? "").AsMemory();
 
-                    var element9 = elment.Select("td[class=awayTeam] > a").Eq(i).First();
-                    // An empty href becomes an empty link, so the item is still built and kept.
-                    var detailsLink = (element9.AbsUrl("href") ?? "").AsMemory();
+                    var element9 = elment.Eq(i).Select("td[class=awayTeam] > a").First();
+                    // A missing link or an empty href becomes an empty link, so the item is still
+                    // built and kept.
+                    var detailsLink = (element9?.AbsUrl("href") ?? "").AsMemory();
 
                     var item = new LiveScoreModel
                     {
@@ -208,12 +202,11 @@ public class LiveScores : Fragment
                     };
                     // Contains uses LiveScoreModel's own equality, so whether repeated rows are
                     // dropped depends on how that type compares items.
-                    if (!LiveScoreList!.Contains(item)) LiveScoreList.Add(item);
+                    if (!liveScoreList.Contains(item)) liveScoreList.Add(item);
                 }
+
+                return liveScoreList;
             }).ConfigureAwait(false);
-            // The same static instance is returned each time, so the caller holds the list that
-            // the next load will clear.
-            list = LiveScoreList ?? new List<LiveScoreModel>();
         }
         catch (Exception)
         {
@@ -593,15 +586,15 @@ public class LiveScores : Fragment
     }
 
     /// <summary>
-    /// The menu provider is tied to the activity, not to the view lifecycle. Each view creation
-    /// adds another provider.
+    /// The menu provider follows the view lifecycle: it takes part only while the view is resumed
+    /// and is removed when the view is destroyed.
     /// </summary>
     public override void OnViewCreated(View view, Bundle? savedInstanceState)
     {
         base.OnViewCreated(view, savedInstanceState);
         try
         {
-            ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu());
+            ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
         }
         catch (Exception)
         {

@@ -33,7 +33,6 @@ public class LiveScoresDetails : BottomSheetDialogFragment
     private static LinearLayout acquisitionLayout, cardMessage;
     private static TableLayout tableLayout;
     private static FragmentActivity _activity;
-    private static readonly List<MatchTimeCard> MoreScoreList = new();
     private static ImageView TeamOnePic, TeamTwoPic;
     private static MaterialTextView TeamOne, TeamTwo,
         Outcome,
@@ -240,14 +239,15 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                     .Connect(detailsLink.ToString()).Get();
 
                 var items = doc.Select("li[class=stats_item]");
-                // Possession comes from the first progress bar only. The value keeps its percent
-                // sign, for example "58%", which is stripped before parsing.
+                // Possession comes from the first progress bar only, on both sides. The value keeps
+                // its percent sign, for example "58%", which is stripped before parsing.
                 var pullLeft =
                     doc.Select("div[class=progressbar]")
                         .First()
                         .Select("b[class^=pull-left]").Text().AsMemory();
                 var pullRight =
                     doc.Select("div[class=progressbar]")
+                        .First()
                         .Select("b[class^=pull-right]")
                         .Text().AsMemory();
 
@@ -331,9 +331,10 @@ public class LiveScoresDetails : BottomSheetDialogFragment
             {
                 await Task.Run(() =>
                     {
-                        // The list is cleared first so a reload after reconnecting rebuilds it
-                        // instead of appending to it.
-                        MoreScoreList?.Clear();
+                        // Every load builds a list of its own, so a reload after reconnecting
+                        // rebuilds it instead of appending to it, and no load changes the list
+                        // that another load fills or the adapter on screen holds.
+                        var moreScoreList = new List<MatchTimeCard>();
 
                         var item = doc?.Select("div[class^=cards]");
 
@@ -341,12 +342,14 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                         // null count is false, so the loop does not run.
                         for (var i = 0; i < (item != null && item.Size() > 40 ? 40 : item?.Size()); i++)
                         {
-                            var image = item?.Select("div[class^=symbol] > img").Eq(i).First().AbsUrl("src").AsMemory();
-                            var newItem = item?.Select("div[class^=player_name]").Eq(i);
+                            // Each field is picked inside card i, so a card without a symbol image
+                            // gets no image and the later cards keep their own.
+                            var image = item?.Eq(i).Select("div[class^=symbol] > img").First()?.AbsUrl("src").AsMemory();
+                            var newItem = item?.Eq(i).Select("div[class^=player_name]");
 
                             var nm = ReadOnlyMemory<char>.Empty;
                             // The minute number from the circle is put after a fixed label prefix.
-                            var tc = ("الدقيقة : " + item.Select("div[class=number_circle]").Eq(i).Text()).AsMemory();
+                            var tc = ("الدقيقة : " + item.Eq(i).Select("div[class=number_circle]").Text()).AsMemory();
                             try
                             {
                                 // Two player links are shown on two lines. If building that fails,
@@ -369,7 +372,7 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                                     mTimeCard = tc
                                 };
 
-                                if (!MoreScoreList.Contains(item2)) MoreScoreList.Add(item2);
+                                if (!moreScoreList.Contains(item2)) moreScoreList.Add(item2);
                             }
                         }
 
@@ -377,7 +380,7 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                         // list.
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
-                            var adapter = new ScoreDetailsAdapter(_activity, MoreScoreList);
+                            var adapter = new ScoreDetailsAdapter(_activity, moreScoreList);
                             moreDataRecycler?.SetAdapter(adapter);
                             moreDataRecycler?.SetLayoutManager(new LinearLayoutManager(_activity));
                         });
@@ -547,8 +550,15 @@ public class ScoreDetailsAdapter : RecyclerView.Adapter
                     .Into(vh.Symbol);
 
                 // Goal events are recognised by the symbol's file name. Only those rows get a
-                // green background and white name text.
-                if (!mScoreDetails[position].mSymbol.ToString().Contains("goal.png")) return;
+                // green background and white name text; any other row is set back to the row's
+                // own look (no background, the minute's text colour), as a recycled holder keeps
+                // what an earlier goal row set.
+                if (!mScoreDetails[position].mSymbol.ToString().Contains("goal.png"))
+                {
+                    if (vh?.cardView != null) vh.cardView.Background = null;
+                    vh?.PlayerName?.SetTextColor(new Color(vh.TimeCard.CurrentTextColor));
+                    return;
+                }
 
                 vh?.cardView?.SetBackgroundColor(Color.ForestGreen);
                 vh?.PlayerName?.SetTextColor(_context.Resources.GetColor(Resource.Color.white));

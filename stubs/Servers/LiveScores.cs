@@ -8,9 +8,9 @@ namespace Servers;
 
 public record MatchesData(List<LeagueData> Leagues);
 public record LeagueData(string Path, string Name, List<MatchData> Matches);
-public record MatchData(int Id, string Home, string HomeLogo, string Away, string AwayLogo, string Date, string Time, string Stadium,
+public record MatchData(int Id, string Home, string HomeLogo, string Away, string? AwayLogo, string Date, string Time, string? Stadium,
     string Status, string? Score, List<string[]>? Stats, List<EventData>? Events);
-public record EventData(string Minute, string Type, string[] Players);
+public record EventData(string Minute, string? Type, string[] Players);
 
 public sealed class LiveScores(DataFiles data)
 {
@@ -35,7 +35,7 @@ public sealed class LiveScores(DataFiles data)
 
     private static bool Started(MatchData m) => m.Score != null && m.Status != "تأجلت";
 
-    // Each block has exactly one of every selected element, so the scraper's per-field indexes line up.
+    // A block lacks the away logo or the stadium when the data has none; otherwise it has one of every selected element.
     private static string MatchesPage(LeagueData league) => Layout($"مباريات {league.Name}",
         $"<h1 class=\"league_title\">{Http.Esc(league.Name)}</h1>\n<div class=\"matches_list\">\n" + string.Concat(league.Matches.Select(m =>
             $"<div class=\"match_item {(m.Status == "انتهت" ? "finished" : Started(m) ? "live" : "upcoming")}\" data-id=\"{m.Id}\">\n" +
@@ -43,25 +43,29 @@ public sealed class LiveScores(DataFiles data)
             $"<td class=\"homeTeam\"><a href=\"{Site}/team/{m.HomeLogo}\"><img class=\"team_logo\" src=\"{Logo(m.HomeLogo)}\" alt=\"\">{Http.Esc(m.Home)}</a></td>\n" +
             $"<td class=\"match_result\"><div class=\"small_display_box\">{Http.Esc(Started(m) ? m.Score : m.Time)}</div>" +
             $"<span class=\"eventStatus match_time\">{Http.Esc(m.Status)}</span></td>\n" +
-            $"<td class=\"awayTeam\"><a href=\"{Site}/match/{m.Id}\"><img class=\"visible-xs\" src=\"{Logo(m.AwayLogo)}\" alt=\"\">{Http.Esc(m.Away)}</a></td>\n" +
+            $"<td class=\"awayTeam\"><a href=\"{Site}/match/{m.Id}\">{(m.AwayLogo == null ? "" : $"<img class=\"visible-xs\" src=\"{Logo(m.AwayLogo)}\" alt=\"\">")}{Http.Esc(m.Away)}</a></td>\n" +
             "</tr></table>\n" +
-            $"<div class=\"match_info\"><span class=\"startDate\">{Http.Esc(m.Date)}</span> <span class=\"Location\">{Http.Esc(m.Stadium)}</span></div>\n" +
+            $"<div class=\"match_info\"><span class=\"startDate\">{Http.Esc(m.Date)}</span>{(m.Stadium == null ? "" : $" <span class=\"Location\">{Http.Esc(m.Stadium)}</span>")}</div>\n" +
             "</div>\n")) + "</div>");
 
-    // Left-hand values are the home team's, right-hand the away team's; the first stat is possession.
+    // Left-hand values are the home team's, right-hand the away team's; the first stat is possession. Each later
+    // stat given in percent has a progress bar of its own too; an event without a type has no symbol.
     private static string DetailsPage(LeagueData league, MatchData m)
     {
         var b = new StringBuilder();
         b.Append($"<div class=\"match_header\"><span class=\"league\">{Http.Esc(league.Name)}</span>\n")
          .Append($"<span class=\"team home\"><img src=\"{Logo(m.HomeLogo)}\" alt=\"\">{Http.Esc(m.Home)}</span> ")
          .Append($"<span class=\"score\">{Http.Esc(Started(m) ? m.Score : m.Time)}</span> ")
-         .Append($"<span class=\"team away\"><img src=\"{Logo(m.AwayLogo)}\" alt=\"\">{Http.Esc(m.Away)}</span>\n")
+         .Append($"<span class=\"team away\">{(m.AwayLogo == null ? "" : $"<img src=\"{Logo(m.AwayLogo)}\" alt=\"\">")}{Http.Esc(m.Away)}</span>\n")
          .Append($"<span class=\"status\">{Http.Esc(m.Status)}</span> <span class=\"date\">{Http.Esc(m.Date)} {Http.Esc(m.Time)}</span> ")
          .Append($"<span class=\"stadium\">{Http.Esc(m.Stadium)}</span></div>\n");
         if (m.Stats is { Count: > 0 } stats)
         {
             b.Append($"<div class=\"possession\"><h3>الاستحواذ</h3><div class=\"progressbar\"><b class=\"pull-left\">{Http.Esc(stats[0][1])}</b>")
-             .Append($"<b class=\"pull-right\">{Http.Esc(stats[0][2])}</b></div></div>\n<ul class=\"match_stats\">\n");
+             .Append($"<b class=\"pull-right\">{Http.Esc(stats[0][2])}</b></div></div>\n")
+             .Append(string.Concat(stats.Skip(1).Where(s => s[1].EndsWith('%')).Select(s =>
+                 $"<div class=\"progressbar\"><b class=\"pull-left\">{Http.Esc(s[1])}</b><b class=\"pull-right\">{Http.Esc(s[2])}</b></div>\n")))
+             .Append("<ul class=\"match_stats\">\n");
             foreach (var s in stats)
                 b.Append($"<li class=\"stats_item\"><b class=\"pull-left\">{Http.Esc(s[1])}</b><span class=\"stat_name\">{Http.Esc(s[0])}</span><b class=\"pull-right\">{Http.Esc(s[2])}</b></li>\n");
             b.Append("</ul>\n");
@@ -72,7 +76,8 @@ public sealed class LiveScores(DataFiles data)
             b.Append("<div class=\"match_events\">\n");
             foreach (var e in events)
                 b.Append($"<div class=\"cards {e.Type}\"><div class=\"number_circle\">{Http.Esc(e.Minute)}</div>")
-                 .Append($"<div class=\"symbol\"><img src=\"{Site}/images/events/{e.Type}.png\" alt=\"{e.Type}\"></div><div class=\"player_name\">")
+                 .Append(e.Type == null ? "" : $"<div class=\"symbol\"><img src=\"{Site}/images/events/{e.Type}.png\" alt=\"{e.Type}\"></div>")
+                 .Append("<div class=\"player_name\">")
                  .Append(string.Concat(e.Players.Select(p => $"<a class=\"player\">{Http.Esc(p)}</a>")))
                  .Append("</div></div>\n");
             b.Append("</div>\n");

@@ -42,6 +42,38 @@ public class LiveScoresTests(App app)
     }
 
     [Fact]
+    public void AMatchLackingALogoOrStadiumKeepsItsRowAndItsDetails()
+    {
+        Open();
+        var spain = app.Phone.Do("menu spainMenu");
+        var sheet = app.Phone.Do("tap details 1");
+        app.Phone.Do("back");
+
+        Assert.Contains("recyclerView RadListView items 2", spain);
+        Assert.Matches("sevilla.png\\s+team_one MaterialTextView \"إشبيلية\"[^\\[]*match_stadium MaterialTextView \"ملعب ميتروبوليتانو\"", spain);
+        Assert.Contains("bars ريال مدريد : 42% [42/100] | برشلونة : 58% [58/100]", sheet);
+        Assert.Contains("ScoreDetailRecycler RecyclerView items 4", sheet);
+        Assert.Contains("sdImage ImageView image https://timekora.com/images/events/yellow.png\n        PlayerName MaterialTextView \"بابلو غارسيا\"", sheet);
+    }
+
+    [Fact]
+    public void TheLeagueMenuLeavesWithTheLiveScores()
+    {
+        Open();
+        Assert.DoesNotContain("botolaProMenu", app.Drawer("menu nav_articles"));
+    }
+
+    [Fact]
+    public void AReconnectWithLiveScoresTwiceOnTheBackStackShowsEachMatchOnce()
+    {
+        Open();
+        app.Drawer("menu nav_Categories");
+        app.Drawer("menu nav_LiveScore");
+        app.Phone.Do("offline");
+        Assert.Contains("recyclerView RadListView items 6", app.Phone.Do("online"));
+    }
+
+    [Fact]
     public void OfflineOnlyAChangedLeagueReloadsToTheCardAndOnlineReloadsIt()
     {
         Open();
