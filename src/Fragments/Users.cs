@@ -34,7 +34,8 @@ namespace Wordpress.Fragments
         IOnInitializationCompleteListener
     {
         /// <summary>
-        /// The page position of this screen. Refresh and Retry reset it to 1 before the first load.
+        /// The page position of this screen. Refresh and Retry reset it to 1 before the first load,
+        /// and a cached list moves it to the last page that list holds.
         /// </summary>
         private int _userIndex = 1;
         private readonly CancellationTokenSource cancelManager = new();
@@ -63,8 +64,8 @@ namespace Wordpress.Fragments
         }
 
         /// <summary>
-        /// The page number is advanced before the fetch runs. If that fetch returns nothing,
-        /// EndLoad stops further paging, so no page request is repeated.
+        /// The page number is advanced before the fetch runs. If that fetch returns nothing, it
+        /// steps back and EndLoad ends this load, so the next scroll asks for the same page again.
         /// </summary>
         void ILoadOnDemandListener.OnLoadStarted()
         {
@@ -121,7 +122,7 @@ namespace Wordpress.Fragments
                 // EndRefresh runs after GetUsers whatever its outcome, because the continuation
                 // has no success filter. It is skipped only if the token is cancelled.
                 _ = Task.Run(() => GetUsers(0), cancelManager.Token)
-                    .ContinueWith(_ => { _mRefresher?.EndRefresh(true); },
+                    .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }),
                         cancelManager.Token).ConfigureAwait(false);
             }
             catch (Exception ex)
@@ -324,6 +325,10 @@ namespace Wordpress.Fragments
                                 if (_userResult == null || _userResult.Count == 0)
                                     break;
 
+                                // The cached list holds every page loaded so far, so paging goes on
+                                // after the last of them.
+                                _userIndex = (_userResult.Count + 9) / 10;
+
                                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
                                     _cardMessage, (int)ViewStates.Gone, null, 1);
 
@@ -351,6 +356,9 @@ namespace Wordpress.Fragments
 
                         if (_userResult == null || _userResult.Count == 0)
                         {
+                            // A failed fetch also comes back empty: the page is asked again on the
+                            // next scroll instead of being skipped.
+                            _userIndex -= 1;
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
                                 _loadMore?.EndLoad();
@@ -515,7 +523,7 @@ namespace Wordpress.Fragments
             base.OnViewCreated(view, savedInstanceState);
             try
             {
-                ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu());
+                ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
             }
             catch (Exception)
             {

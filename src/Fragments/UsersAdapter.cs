@@ -107,6 +107,12 @@ public class UsersAdapter : ListViewAdapter
                     user.MAuthorHolder.SetBackgroundColor(_context.Resources.GetColor(Resource.Color.white));
                     user.MName.SetTextColor(_context.Resources.GetColor(Resource.Color.primary_dark));
                 }
+                else
+                {
+                    // Other rows, a recycled highlighted one too, get the row's own colours back.
+                    user.MAuthorHolder.Background = user.DefaultBackground;
+                    user.MName.SetTextColor(new Android.Graphics.Color(user.DefaultTextColor));
+                }
         }
         catch (Exception e)
         {
@@ -161,6 +167,8 @@ public class UsersAdapter : ListViewAdapter
             MAuthorHolder = view?.FindViewById<LinearLayout>(Resource.Id.authorHolder);
             MImage = view?.FindViewById<CircleImageView>(Resource.Id.authorAvatar);
             MName = view?.FindViewById<MaterialTextView>(Resource.Id.authorName);
+            DefaultBackground = MAuthorHolder?.Background;
+            DefaultTextColor = MName?.CurrentTextColor ?? 0;
         }
 
         public LinearLayout MAuthorHolder { get; }
@@ -168,5 +176,9 @@ public class UsersAdapter : ListViewAdapter
         public CircleImageView MImage { get; }
 
         public MaterialTextView MName { get; }
+
+        public Android.Graphics.Drawables.Drawable DefaultBackground { get; }
+
+        public int DefaultTextColor { get; }
     }
 }

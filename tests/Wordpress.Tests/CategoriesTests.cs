@@ -87,28 +87,18 @@ public class CategoriesTests(App app)
         while (CacheAdapter.Exists(key).Result) Thread.Sleep(50);
     }
 
-    [Fact]
-    public void AuthorsPageWithoutDuplicatesAcrossRefreshesAndNewScreens()
+    /// <summary>Runs a test on a site with that many more authors, each with a post, and no saved authors.</summary>
+    private void WithMoreAuthors(int count, Action<string> test)
     {
         ForgetSaved();
         string site = Path.Combine(app.Data, "site.json"), posts = Path.Combine(app.Data, "posts.json");
         string savedSite = File.ReadAllText(site), savedPosts = File.ReadAllText(posts);
-        var ids = Enumerable.Range(20, 9).ToList();
+        var ids = Enumerable.Range(20, count).ToList();
         try
         {
             File.WriteAllText(site, savedSite.Replace("\"users\": [", "\"users\": [" + string.Join("", ids.Select(i => $"{{\"id\": {i}, \"name\": \"Auteur {i}\", \"slug\": \"auteur-{i}\"}},"))));
             File.WriteAllText(posts, "[" + string.Join("", ids.Select(i => $"{{\"id\": {i}, \"date\": \"2020-01-01T00:00:00\", \"slug\": \"p{i}\", \"title\": \"Article {i}\", \"content\": \"\", \"author\": {i}, \"categories\": [1]}},")) + savedPosts.TrimStart()[1..]);
-            app.Phone.Start();
-            ListItemClicked(4);
-            foreach (var command in new[] { "scroll", "pull", "scroll", "pull" }) app.Phone.Do(command + " mRecyclerView");
-            var names = Regex.Matches(app.Phone.Do("scroll mRecyclerView"), "authorName MaterialTextView \"(.*)\"").Select(m => m.Groups[1].Value).ToList();
-            Assert.Equal(13, names.Distinct().Count());
-            Assert.Equal(13, names.Count);
-            Assert.Contains("profilehorizontalList RecyclerView items 13", app.Phone.Do("tap authorName 13"));
-
-            ListItemClicked(5);
-            ListItemClicked(4);
-            Assert.Contains("mRecyclerView RadListView items 13", app.Phone.Do("scroll mRecyclerView"));
+            test(site);
         }
         finally
         {
@@ -117,4 +107,32 @@ public class CategoriesTests(App app)
             ForgetSaved();
         }
     }
+
+    [Fact]
+    public void AuthorsPageWithoutDuplicatesAcrossRefreshesAndNewScreens() => WithMoreAuthors(19, _ =>
+    {
+        app.Phone.Start();
+        ListItemClicked(4);
+        foreach (var command in new[] { "scroll", "pull", "scroll", "pull" }) app.Phone.Do(command + " mRecyclerView");
+        var names = Regex.Matches(app.Phone.Do("scroll mRecyclerView"), "authorName MaterialTextView \"(.*)\"").Select(m => m.Groups[1].Value).ToList();
+        Assert.Equal(23, names.Distinct().Count());
+        Assert.Equal(23, names.Count);
+        Assert.Contains("profilehorizontalList RecyclerView items 23", app.Phone.Do("tap authorName 13"));
+
+        ListItemClicked(5);
+        ListItemClicked(4);
+        Assert.Contains("mRecyclerView RadListView items 23", app.Phone.Do("scroll mRecyclerView"));
+    });
+
+    [Fact]
+    public void AnAuthorsPageThatFailedToLoadComesWithTheNextScroll() => WithMoreAuthors(9, site =>
+    {
+        var withAuthors = File.ReadAllText(site);
+        app.Phone.Start();
+        ListItemClicked(4);
+        File.WriteAllText(site, "{");
+        Assert.Contains("mRecyclerView RadListView items 10", app.Phone.Do("scroll mRecyclerView"));
+        File.WriteAllText(site, withAuthors);
+        Assert.Contains("mRecyclerView RadListView items 13", app.Phone.Do("scroll mRecyclerView"));
+    });
 }
