@@ -65,7 +65,10 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
 
                     // The page is fetched off the UI thread with isFirstLoad set to 1, so the
                     // results are appended to the current adapter rather than replacing it.
+                    // A fetch that fails ends the load, so the list does not stay in the loading state.
                     Task.Run(async () => await GetSubComments(1, _sPastPage.ToString()), cancelManager.Token)
+                        .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => _loadMore.EndLoad()),
+                            TaskContinuationOptions.OnlyOnFaulted)
                         .ConfigureAwait(false);
 
                     // The token is cleared right after it is used; a new one is expected to be set

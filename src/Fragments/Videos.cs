@@ -177,7 +177,7 @@ namespace Wordpress.Fragments
 
                 // EndRefresh also runs in the continuation, but the finally block below ends the
                 // refresh straight away, before the task finishes.
-                var timeConsumingTask = Task.Run(async () => await GetVideos(0), _cancelManager.Token).ContinueWith(_ => { _mRefresher?.EndRefresh(true); }, _cancelManager.Token);
+                var timeConsumingTask = Task.Run(async () => await GetVideos(0), _cancelManager.Token).ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }), _cancelManager.Token);
                 _ = timeConsumingTask.ConfigureAwait(false);
             }
             catch (Exception ex)
@@ -274,7 +274,9 @@ namespace Wordpress.Fragments
                 _mShimmerText?.StartShimmer();
 
                 // Static event subscription; OnDestroy removes it, otherwise the fragment would
-                // stay reachable and keep reloading.
+                // stay reachable and keep reloading. A view made again (back from the back stack)
+                // keeps one subscription.
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
                 Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 
                 //get the videos
@@ -351,12 +353,14 @@ namespace Wordpress.Fragments
                         else
                         {
                             // Adapter is created off the UI thread here because of
-                            // ConfigureAwait(false) above.
+                            // ConfigureAwait(false) above, and set on the UI thread.
                             _vAdapter = new VideosAdapter(_activity, VideoList?.feed.entry);
-                            _mRecyclerView?.SetAdapter(_vAdapter);
 
                             MainThread.BeginInvokeOnMainThread(() =>
-                                GetJson.UIupdater(_mShimmerText, Gone, _mRecyclerView, Visible, _cardMessage, Gone));
+                            {
+                                _mRecyclerView?.SetAdapter(_vAdapter);
+                                GetJson.UIupdater(_mShimmerText, Gone, _mRecyclerView, Visible, _cardMessage, Gone);
+                            });
 
                             try
                             {

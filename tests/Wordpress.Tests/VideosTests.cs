@@ -22,6 +22,18 @@ public class VideosTests(App app)
     }
 
     [Fact]
+    public void VideosLeftThroughTheBackStackNoLongerHearTheNetworkComeBack()
+    {
+        app.Phone.Start();
+        app.Drawer("menu nav_Videos");
+        app.Drawer("menu nav_Categories");
+        Assert.Contains(Derby, app.Phone.Do("back"));
+        app.Phone.Do("back");
+        app.Phone.Do("offline");
+        Assert.DoesNotContain("أنت متصل بالإنترنت", app.Phone.Do("online"));
+    }
+
+    [Fact]
     public void APlayedVideoPagesItsOwnCommentsAndReplies()
     {
         app.Phone.Start();
