@@ -46,36 +46,7 @@ public class DbAdapter : ListViewAdapter
         // The "IBigCards" preference picks the wide or compact row layout, and is read each time a
         // holder is created.
         var layout = Function.Pref.GetBoolean("IBigCards", false) ? Resource.Layout.RssRowHorizontal : Resource.Layout.RssRow;
-        var myHolder = new FavoritePost(LayoutInflater.From(parent?.Context)?.Inflate(layout, parent, false));
-
-        try
-        {
-            // Subscribed once per holder, so a rebound holder still shows one dialog per tap; the
-            // item is read at click time from the holder's current position.
-            myHolder.MOptions.Click += (c, e) =>
-            {
-                try
-                {
-                    var context = new ContextThemeWrapper(_activity, Resource.Style.PopupDark) ?? _activity;
-
-                    Function.ShowDialog(context, _activity?.GetString(Resource.String.dialog_btn_delete_bookmark).AsMemory(),
-                        _activity?.GetString(Resource.String.dialog_btn_delete_bookmark_send).AsMemory(),
-                        new DialogListener(_f, _activity, (Items[myHolder.AbsoluteAdapterPosition] as Favorites)!.Id));
-                }
-                catch (Exception)
-                {
-                }
-            };
-
-            // The position is read when the click happens, so a holder reused for another row
-            // opens that row's post once.
-            myHolder.MCard.Click += (c, e) => ShowDetails(myHolder.AbsoluteAdapterPosition, myHolder.MThumbnail);
-        }
-        catch (Exception)
-        {
-        }
-
-        return myHolder;
+        return new FavoritePost(LayoutInflater.From(parent?.Context)?.Inflate(layout, parent, false));
     }
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
@@ -106,6 +77,31 @@ public class DbAdapter : ListViewAdapter
 
         try
         {
+            // A rebound holder first drops the handlers of the row it showed before, so a tap shows
+            // one dialog, for the row shown now.
+            myHolder.MOptions.Click -= myHolder.OptionsClick;
+            myHolder.OptionsClick = (c, e) =>
+            {
+                try
+                {
+                    var context = new ContextThemeWrapper(_activity, Resource.Style.PopupDark) ?? _activity;
+
+                    Function.ShowDialog(context, _activity?.GetString(Resource.String.dialog_btn_delete_bookmark).AsMemory(),
+                        _activity?.GetString(Resource.String.dialog_btn_delete_bookmark_send).AsMemory(),
+                        new DialogListener(_f, _activity, p!.Id));
+                }
+                catch (Exception)
+                {
+                }
+            };
+            myHolder.MOptions.Click += myHolder.OptionsClick;
+
+            // The position is captured at bind time; ShowDetails looks the item up again by that
+            // index. The earlier row's handler goes first, so a tap opens one post.
+            myHolder.MCard.Click -= myHolder.CardClick;
+            myHolder.CardClick = (c, e) => ShowDetails(position, myHolder.MThumbnail);
+            myHolder.MCard.Click += myHolder.CardClick;
+
             myHolder.MTitle.Text = WebUtility.HtmlDecode(p?.Title);
             myHolder.MAuthor.Text = WebUtility.HtmlDecode(p?.Author);
             myHolder.MCategory.Text = WebUtility.HtmlDecode(p?.Category);
@@ -214,5 +210,7 @@ public class DbAdapter : ListViewAdapter
         public MaterialTextView MPubDate { get; }
         public ImageButton MOptions { get; }
         public MaterialCardView MCard { get; }
+        // The handlers this holder's row has now, dropped when it is bound again.
+        public EventHandler? OptionsClick, CardClick;
     }
 }
