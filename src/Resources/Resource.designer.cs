@@ -93,7 +93,7 @@ public partial class Resource
         public const int bigCardsButton = 0x7F0A0011;
         public const int bookmarkO = 0x7F0A0012;
         public const int botlandIIMenu = 0x7F0A0013;
-        public const int content_frame = 0x7F0A0014;  // 2131361812, written as a number in Fragments/CategoryAdapter.cs
+        public const int content_frame = 0x7F0A0014;  // 2131361812, the value that Fragments/CategoryAdapter.cs once wrote as a number
         public const int botolaProMenu = 0x7F0A0015;
         public const int btnReload = 0x7F0A0016;
         public const int BundMenu = 0x7F0A0017;
