@@ -122,7 +122,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 
                     // EndRefresh runs in the continuation whether the download succeeded, faulted
                     // or was cancelled, so the pull indicator is always dismissed.
-                    Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
+                    Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => _mRefresher?.EndRefresh(true))).ConfigureAwait(false);
                 });
 
             }
@@ -312,7 +312,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             // Hiding the button before the download means a second tap cannot start a parallel
             // reload.
             _reload.Visibility = ViewStates.Gone;
-            Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => _mRefresher?.EndRefresh(true)).ConfigureAwait(false);
+            Task.Run(() => GetJson.DownloadFeed(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true, true), _cancelManager.Token).ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => _mRefresher?.EndRefresh(true))).ConfigureAwait(false);
         });
     }
 

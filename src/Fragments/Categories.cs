@@ -133,7 +133,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
             //Load Data Or Limit Data By 10
             Task.Run(() => DownloadCategories(0, _shimmerText!, _mRecyclerView!, _cardMessage!, _catIndex),
                     CancelManager.Token)
-                .ContinueWith(_ => { _mRefresher?.EndRefresh(true); }, CancelManager.Token).ConfigureAwait(false);
+                .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }), CancelManager.Token).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
