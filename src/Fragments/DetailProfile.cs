@@ -45,7 +45,8 @@ namespace Wordpress.Fragments
         /// </summary>
         private ReadOnlyMemory<char>? ProfileAdapter;
         /// <summary>
-        /// Page number for DownloadFeed. Retry sets it back to 1 and OnLoadStarted raises it.
+        /// Page number for DownloadFeed. Retry sets it back to 1 and OnLoadStarted raises it, unless
+        /// the last page brought nothing.
         /// </summary>
         private int _profileIndex = 1;
 
@@ -63,7 +64,10 @@ namespace Wordpress.Fragments
                 }
                 else
                 {
-                    _profileIndex++;
+                    // Raised only when the list holds posts past the earlier pages, so a page that
+                    // brought none (a failed download) is asked for again, not skipped.
+                    if (_mRecyclerView?.GetAdapter()?.ItemCount > (_profileIndex - 1) * Function.Pref.GetInt("PostLimits", 10))
+                        _profileIndex++;
                     // Mode 1 appends the next page. Posts are sorted by "date", and only the
                     // filter that matches the profile kind gets the ID.
                     Task.Run(() => GetJson.DownloadFeed(_activity, 1,
