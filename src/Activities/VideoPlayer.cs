@@ -436,6 +436,9 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         _myWebView?.LoadUrl(url.ToString());
     }
 
+    // The message card's retry button loads the first page again.
+    private void Retry(object? sender, EventArgs e) => RunTask(() => GetComments(0), _mShimmerText, _mRecyclerView, _errorMessage);
+
     private async Task GetComments(int isFirstLoad, string? pageToken = null)
     {
 
@@ -458,9 +461,9 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
                 }
 
                 _txtButton!.Visibility = ViewStates.Visible;
-                // Each offline attempt adds one more handler, so a single tap can start several
-                // retries.
-                _txtButton.Click += (_, _) => RunTask(() => GetComments(0), _mShimmerText, _mRecyclerView, _errorMessage);
+                // Each offline attempt drops the handler of the one before, so a tap starts one retry.
+                _txtButton.Click -= Retry;
+                _txtButton.Click += Retry;
             });
         }
         else

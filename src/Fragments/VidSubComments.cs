@@ -154,6 +154,10 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
         return view;
     }
 
+    // The message card's retry button loads the first page again.
+    private void Retry(object? sender, EventArgs e) =>
+        GetJson.RunTask(async () => await GetSubComments(0), _mShimmerText, _mRecyclerView, _errorMessage);
+
     private async Task GetSubComments(int isFirstLoad, string pageToken = null)
     {
         // When offline, the error panel with a retry button is shown and nothing is fetched.
@@ -167,13 +171,9 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
                 _txtButton.Visibility = ViewStates.Visible;
 
 
-                // This handler is added on every offline pass, so after several failures one tap
-                // can start several retries.
-                _txtButton.Click += (_, _) =>
-                {
-                    GetJson.RunTask(async () => await GetSubComments(0), _mShimmerText, _mRecyclerView,
-                        _errorMessage);
-                };
+                // Each offline pass drops the handler of the one before, so a tap starts one retry.
+                _txtButton.Click -= Retry;
+                _txtButton.Click += Retry;
             });
             return;
         }
