@@ -32,6 +32,20 @@ public sealed class App : IDisposable
         return saved;
     }
 
+    /// <summary>Runs a command with a page size above 100, which the site refuses, so the posts it asks for fail to load.</summary>
+    public string WithRefusedPageSize(string command)
+    {
+        Wordpress.Helpers.Function.Pref.Edit()!.PutInt("PostLimits", 200).Apply();
+        try
+        {
+            return Phone.Do(command);
+        }
+        finally
+        {
+            Wordpress.Helpers.Function.Pref.Edit()!.Remove("PostLimits")!.Apply();
+        }
+    }
+
     /// <summary>Opens the drawer with the toolbar's home button and runs a command in it.</summary>
     public string Drawer(string command)
     {

@@ -25,15 +25,7 @@ public class CategoriesTests(App app)
         Assert.Contains("الفتح الرباطي يواصل صحوته في البطولة", screen);
         Assert.DoesNotContain("Les Lionnes prêtes pour la Coupe d'Afrique féminine", screen);
         // The site refuses a page size above 100: that page fails, and the next scroll asks for it again.
-        Function.Pref.Edit()!.PutInt("PostLimits", 200).Apply();
-        try
-        {
-            app.Phone.Do("scroll profileRecyler");
-        }
-        finally
-        {
-            Function.Pref.Edit()!.Remove("PostLimits")!.Apply();
-        }
+        app.WithRefusedPageSize("scroll profileRecyler");
         screen = app.Phone.Do("scroll profileRecyler");
         Assert.Contains("profileRecyler RadListView items 11", screen);
         Assert.Contains("حصيلة مرحلة الذهاب في البطولة الاحترافية", screen);

@@ -31,15 +31,7 @@ public class FeedTests(App app)
         Assert.DoesNotContain(all.Skip(first.Count), first.Contains);
         // The site refuses a page size above 100: that page fails, and the next scroll asks for it again.
         app.Phone.Do("pull recycler");
-        Function.Pref.Edit()!.PutInt("PostLimits", 200).Apply();
-        try
-        {
-            app.Phone.Do("scroll recycler");
-        }
-        finally
-        {
-            Function.Pref.Edit()!.Remove("PostLimits")!.Apply();
-        }
+        app.WithRefusedPageSize("scroll recycler");
         Assert.Equal(all, Titles(app.Phone.Do("scroll recycler")));
         app.Phone.Do("offline");
         try
@@ -168,15 +160,7 @@ public class FeedTests(App app)
         var titles = Titles(app.Phone.Start());
         Assert.DoesNotContain("Nouvel article", titles);
         // The site refuses a page size above 100: that pull brings no posts and keeps the saved feed.
-        Function.Pref.Edit()!.PutInt("PostLimits", 200).Apply();
-        try
-        {
-            Assert.Contains("txtBtn", app.Phone.Do("pull recycler"));
-        }
-        finally
-        {
-            Function.Pref.Edit()!.Remove("PostLimits")!.Apply();
-        }
+        Assert.Contains("txtBtn", app.WithRefusedPageSize("pull recycler"));
         Assert.Equal(titles, Titles(app.Phone.Start()));
     }
 
