@@ -43,7 +43,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     private LinearLayout? _cardMessage;
     /// <summary>
     /// Page number sent to GetCategories. It starts at 1, load-more raises it by one (and lowers it
-    /// again when that page brings nothing), and refresh, Retry and reconnect set it back to 1.
+    /// again when that page brings nothing), and the view's first load, refresh, Retry and reconnect
+    /// set it back to 1.
     /// </summary>
     private int _catIndex = 1;
     private Android.Gms.Ads.AdView? _mAdView;
@@ -234,6 +235,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                 _txtButton.Click += Retry;
 
             //Run Code
+            _catIndex = 1;
             GetJson.RunTask(() => DownloadCategories(0, _shimmerText!, _mRecyclerView, _cardMessage!, _catIndex),
                 _shimmerText!, _mRecyclerView, _cardMessage!);
         }

@@ -45,8 +45,8 @@ namespace Wordpress.Fragments
         /// </summary>
         private ReadOnlyMemory<char>? ProfileAdapter;
         /// <summary>
-        /// Page number for DownloadFeed. Retry sets it back to 1 and OnLoadStarted raises it, unless
-        /// the last page brought nothing.
+        /// Page number for DownloadFeed. The view's first load and Retry set it back to 1, and
+        /// OnLoadStarted raises it, unless the last page brought nothing.
         /// </summary>
         private int _profileIndex = 1;
 
@@ -172,6 +172,7 @@ namespace Wordpress.Fragments
                 // user presses Retry.
                 if (Arguments?.GetString("ProfileID") != null)
                 {
+                    _profileIndex = 1;
                     Task.Run(() => GetJson.DownloadFeed(_activity, 0, _shimmerText,
                         _mRecyclerView, _cardMessage, _profileIndex, false, false, "date",
                         ProfileAdapter.ToString().Equals("Categories") ? Arguments?.GetString("ProfileID") : null,

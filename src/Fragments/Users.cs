@@ -34,7 +34,7 @@ namespace Wordpress.Fragments
         IOnInitializationCompleteListener
     {
         /// <summary>
-        /// The page position of this screen. Refresh and Retry reset it to 1 before the first load,
+        /// The page position of this screen. The view's first load, Refresh and Retry reset it to 1,
         /// and a cached list moves it to the last page that list holds.
         /// </summary>
         private int _userIndex = 1;
@@ -239,8 +239,9 @@ namespace Wordpress.Fragments
 
                 if (_txtButton != null) _txtButton.Click += Retry;
 
-                // The first load goes through the mode 0 path, which can be served from a fresh
-                // cache without a network request.
+                // The first load goes through the mode 0 path from page 1, which can be served from
+                // a fresh cache without a network request.
+                _userIndex = 1;
                 GetJson.RunTask(() => GetUsers(0), _shimmerText, _mRecyclerView, _cardMessage);
             }
 

@@ -29,6 +29,9 @@ public class CategoriesTests(App app)
         screen = app.Phone.Do("scroll profileRecyler");
         Assert.Contains("profileRecyler RadListView items 11", screen);
         Assert.Contains("حصيلة مرحلة الذهاب في البطولة الاحترافية", screen);
+        // Back from another section makes the view again, from the first page.
+        app.Drawer("menu nav_schedule");
+        Assert.Contains("profileRecyler RadListView items 10", app.Phone.Do("back"));
         screen = app.Phone.Do("back");
         Assert.DoesNotContain("profileRecyler", screen);
         Assert.Contains("recyler RadListView items 13", screen);
@@ -64,6 +67,9 @@ public class CategoriesTests(App app)
         ForgetSaved("Categories");
         Assert.Contains("recyler RadListView items 10", app.Phone.Do("online"));
         Assert.Contains("recyler RadListView items 13", app.Phone.Do("scroll recyler"));
+        app.Drawer("menu nav_schedule");
+        ForgetSaved("Categories");
+        Assert.Contains("recyler RadListView items 10", app.Phone.Do("back"));
     }
 
     [Fact]
@@ -124,6 +130,18 @@ public class CategoriesTests(App app)
         ListItemClicked(5);
         ListItemClicked(4);
         Assert.Contains("mRecyclerView RadListView items 23", app.Phone.Do("scroll mRecyclerView"));
+    });
+
+    [Fact]
+    public void AuthorsShownAgainThroughBackWithNoSavedListStartFromTheFirstPage() => WithMoreAuthors(19, _ =>
+    {
+        app.Phone.Start();
+        ListItemClicked(4);
+        app.Phone.Do("scroll mRecyclerView");
+        Assert.Contains("mRecyclerView RadListView items 23", app.Phone.Do("scroll mRecyclerView"));
+        app.Drawer("menu nav_Categories");
+        ForgetSaved();
+        Assert.Contains("mRecyclerView RadListView items 10", app.Phone.Do("back"));
     });
 
     [Fact]
