@@ -7,7 +7,6 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using Google.Android.Material.Navigation;
 using Wordpress.Helpers;
-using String = System.String;
 
 namespace Wordpress.Activities;
 

@@ -21,7 +21,6 @@ using Wordpress.Fragments;
 using Wordpress.Helpers;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
-using String = System.String;
 
 namespace Wordpress.Activities;
 

@@ -8,7 +8,6 @@ using Android.Views.Animations;
 using AndroidX.AppCompat.App;
 using Google.Android.Material.TextView;
 using Wordpress.Helpers;
-using Object = Java.Lang.Object;
 
 namespace Wordpress.Activities;
 

@@ -28,10 +28,8 @@ using Wordpress.Adapters;
 using Wordpress.Fragments;
 using Wordpress.Helpers;
 using Wordpress.Models;
-using static Android.Gms.Ads.Interstitial.InterstitialAdLoadCallback;
 using static System.Threading.Tasks.Task;
 using static Wordpress.Helpers.GetJson;
-using Object = Java.Lang.Object;
 
 namespace Wordpress.Activities;
 

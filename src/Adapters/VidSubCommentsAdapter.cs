@@ -7,7 +7,6 @@ using Com.Telerik.Widget.List;
 using Microsoft.Maui.ApplicationModel;
 using Wordpress.Helpers;
 using Wordpress.Models;
-using String = System.String;
 
 namespace Wordpress.Adapters;
 

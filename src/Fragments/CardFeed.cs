@@ -22,7 +22,6 @@ using Wordpress.Activities;
 using AndroidX.Core.OS;
 using AndroidX.Lifecycle;
 using Microsoft.Maui.ApplicationModel;
-using Color = Android.Graphics.Color;
 
 
 namespace Wordpress.Fragments;

@@ -17,7 +17,6 @@ using Microsoft.Maui.ApplicationModel;
 using Wordpress.Adapters;
 using Wordpress.Helpers;
 using Exception = System.Exception;
-using InputMethodManager = Android.Views.InputMethods.InputMethodManager;
 using Com.Telerik.Widget.List;
 
 namespace Wordpress.Fragments

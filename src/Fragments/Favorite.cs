@@ -34,7 +34,6 @@ using Wordpress.Adapters;
 using Wordpress.Helpers;
 using Exception = System.Exception;
 using System;
-using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using SearchView = AndroidX.AppCompat.Widget.SearchView;
 

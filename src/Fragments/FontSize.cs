@@ -10,7 +10,6 @@ using Google.Android.Material.Button;
 using Google.Android.Material.TextView;
 using Wordpress.Activities;
 using static Wordpress.Activities.RssDetails;
-using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 
 namespace Wordpress.Fragments;

@@ -12,7 +12,6 @@ using System.Net;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextView;
 using Bundle = Android.OS.Bundle;
-using AlertDialog = Android.App.AlertDialog;
 using AndroidX.Fragment.App;
 
 namespace Wordpress.Fragments;

@@ -16,7 +16,6 @@ using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.Snackbar;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
-using MaterialTextAlignment = Android.Views.TextAlignment;
 
 namespace Wordpress.Fragments;
 

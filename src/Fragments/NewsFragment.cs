@@ -11,7 +11,6 @@ using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
 using Google.Android.Material.Tabs;
 using Microsoft.Maui.ApplicationModel;
-using RecyclerView = AndroidX.RecyclerView.Widget.RecyclerView;
 
 namespace Wordpress.Fragments;
 

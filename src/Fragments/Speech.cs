@@ -8,7 +8,6 @@ using Google.Android.Material.TextView;
 using Microsoft.Maui.ApplicationModel;
 using System;
 using Wordpress.Helpers;
-using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Object = Java.Lang.Object;
 
 namespace Wordpress.Fragments;

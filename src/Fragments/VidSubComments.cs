@@ -14,7 +14,6 @@ using Microsoft.Maui.ApplicationModel;
 using Wordpress.Adapters;
 using Wordpress.Helpers;
 using Wordpress.Models;
-using Console = System.Console;
 using System;
 using Com.Telerik.Widget.List;
 

@@ -13,31 +13,15 @@ using Com.Telerik.Widget.List;
 using Wordpress.Activities;
 using Wordpress.Helpers;
 using Wordpress.Models;
-using static Android.Runtime.JniHandleOwnership;
-using static Android.Views.MenuInflater;
-using static Android.Views.View;
-using static Android.Widget.ImageView.ScaleType;
-using static Android.Views.ViewGroup.LayoutParams;
 using static Android.Graphics.TypefaceStyle;
-using static Android.OS.AsyncTask;
-using static Android.Widget.Toast;
 using static Android.Views.LayoutInflater;
 using static AndroidX.RecyclerView.Widget.RecyclerView;
-using static AndroidX.RecyclerView.Widget.RecyclerView.Adapter;
-using static Google.Android.Material.TextView.MaterialTextView;
-using static Android.Views.ViewStates;
 using Google.Android.Material.Snackbar;
 using Microsoft.Maui.ApplicationModel;
-using static Microsoft.Maui.Storage.FileSystem;
-using static Microsoft.Maui.Networking.Connectivity;
-using static Microsoft.Maui.ApplicationModel.Platform;
 using System.Text.Json;
 using Microsoft.Maui.Networking;
 using Google.Android.Material.TextView;
 using Android.Gms.Ads;
-using static Android.Gms.Ads.BaseAdView;
-using static Android.Graphics.Color;
-using ZString = System.MemoryExtensions;
 #pragma warning disable CS4014
 
 namespace Wordpress.Fragments

@@ -283,15 +283,6 @@ namespace AndroidX.RecyclerView.Widget
         }
     }
 
-    public class StaggeredGridLayoutManager : RecyclerView.LayoutManager
-    {
-        public const int Horizontal = 0;
-        public int SpanCount { get; set; }
-        public int Orientation { get; set; }
-        internal override int Window => 5 * Math.Max(1, SpanCount);
-        public override bool CanScrollHorizontally() => Orientation == Horizontal;
-    }
-
     /// <summary>Drag and swipe for a RecyclerView; the stand-in only swipes, when the device asks (RecyclerView.SwipeRow).</summary>
     public class ItemTouchHelper : RecyclerView.ItemDecoration
     {

@@ -151,8 +151,6 @@ namespace Android.Runtime
 {
     public interface IJavaObject { }
 
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
-
     [AttributeUsage(AttributeTargets.All)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 }

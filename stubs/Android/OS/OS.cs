@@ -59,6 +59,4 @@ namespace Android.OS
         public static string Manufacturer => "StandIn";
         public static string Model => "Device";
     }
-
-    public abstract class AsyncTask : Java.Lang.Object { }
 }

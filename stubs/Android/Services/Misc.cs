@@ -1,14 +1,9 @@
-// Stand-in for small parts of Mono.Android and its Java libraries: Android.Views.InputMethods (the soft keyboard, registered
-// as the "input_method" system service), Android.Icu.Text number formats, Android.Text.Html / ISpanned (HTML to plain
-// text), Android.Text.Style spans, Android.Text.Util.Linkify, Org.Json, Javax.Net.Ssl and Java.Util.Concurrent.TimeUnit.
+// Stand-in for small parts of Mono.Android and its Java libraries: Android.Icu.Text number formats, Android.Text.Html /
+// ISpanned (HTML to plain text), Android.Text.Style spans, Android.Text.Util.Linkify, Org.Json, Javax.Net.Ssl and
+// Java.Util.Concurrent.TimeUnit.
 using System.Globalization;
 using System.Net;
 using System.Text.RegularExpressions;
-
-namespace Android.Views.InputMethods
-{
-    public class InputMethodManager : Java.Lang.Object { }
-}
 
 namespace Android.Icu.Text
 {

@@ -29,11 +29,6 @@ namespace Android.Widget
         }
     }
 
-    public class GridLayout : ViewGroup
-    {
-        public GridLayout(Context? context) : base(context) { }
-    }
-
     public class HorizontalScrollView : FrameLayout
     {
         public HorizontalScrollView(Context? context) : base(context) { }
@@ -183,8 +178,6 @@ namespace Android.Widget
         }
 
         public override string? Describe() => ImageSource == null ? null : "image " + ImageSource;
-
-        public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitEnd, FitStart, FitXy, Matrix }
     }
 
     public class ImageButton : ImageView { public ImageButton(Context? context) : base(context) { } }
