@@ -940,7 +940,7 @@ namespace Wordpress.Adapters
                     // element name "PicImage". If building it fails, the page opens without the
                     // animation.
                     var options = ActivityOptionsCompat.MakeSceneTransitionAnimation(
-                        (Activity)_context,
+                        _context,
                         transImage, "PicImage");
                     _context?.StartActivity(intent, options.ToBundle());
                 }
@@ -976,19 +976,19 @@ namespace Wordpress.Adapters
                 case "الفيديوهات":
                 case "Vidéos":
                     fr = new Videos();
-                    ((Activity)_context).Title = _context?.GetString(Resource.String.n7);
+                    _context.Title = _context?.GetString(Resource.String.n7);
                     break;
                 case "التصنيفات":
                 case "Categories":
                 case "Catégories":
                     fr = new Categories();
-                    ((Activity)_context).Title = _context?.GetString(Resource.String.n4);
+                    _context.Title = _context?.GetString(Resource.String.n4);
                     break;
                 case "الكتاب":
                 case "Authors":
                 case "Auteurs":
                     fr = new Users();
-                    ((Activity)_context).Title = _context?.GetString(Resource.String.n6);
+                    _context.Title = _context?.GetString(Resource.String.n6);
                     break;
             }
 

@@ -328,9 +328,8 @@ namespace Wordpress.Fragments
 
             try
             {
-                var menuHost = RequireActivity() as IMenuHost;
                 // Adds a menu provider that clears the host's menu while this view exists.
-                menuHost.AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
+                RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
             }
             catch (Exception)
             {

@@ -594,7 +594,7 @@ public class LiveScores : Fragment
         base.OnViewCreated(view, savedInstanceState);
         try
         {
-            ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
+            RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
         }
         catch (Exception)
         {

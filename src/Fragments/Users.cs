@@ -524,7 +524,7 @@ namespace Wordpress.Fragments
             base.OnViewCreated(view, savedInstanceState);
             try
             {
-                ((IMenuHost)RequireActivity()).AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
+                RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, AndroidX.Lifecycle.Lifecycle.State.Resumed);
             }
             catch (Exception)
             {

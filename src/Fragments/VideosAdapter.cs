@@ -69,7 +69,7 @@ namespace Wordpress.Fragments
 				view?.MViews?.SetTypeface(Function.GetFont(_context, "Omar".AsMemory(), "ar"), Normal);
 
 				// The compound drawable tint API needs API level 23 (M).
-				if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.M)
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
 					view.MPubDate.CompoundDrawableTintList = Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.ParseColor(_context?.GetString(Resource.Color.orange)));
 
                 view.MTitle.Text = post?.title;
@@ -85,7 +85,7 @@ namespace Wordpress.Fragments
 
             try
             {
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     var option = new RequestOptions().CenterCrop().Placeholder(Resource.Drawable.no_icon).Error(Resource.Drawable.no_icon);
                     // When the Wi-Fi-only setting is on and the device is not on Wi-Fi, a

@@ -275,7 +275,7 @@ public static async Task DownloadFeed(
                 {
                     UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview, ViewStates.Gone,
                         cardMessage, ViewStates.Visible);
-                    ((TextView)cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle))
+                    cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)
                         .Text = context.GetString(Resource.String.Lbl_ErrorNetWorkMessage);
                     cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton).Visibility = ViewStates.Visible;
                 });
@@ -410,7 +410,7 @@ public static async Task DownloadFeed(
         {
             UIupdater(shimmerFrameLayout, ViewStates.Gone, 
                 recycleview, ViewStates.Gone, cardMessage, ViewStates.Visible);
-            ((TextView)cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)).Text =
+            cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle).Text =
                 context.GetString(Resource.String.Lbl_ErrorSsl);
         });
     }
@@ -420,7 +420,7 @@ public static async Task DownloadFeed(
         {
             UIupdater(shimmerFrameLayout, ViewStates.Gone, 
                 recycleview, ViewStates.Gone, cardMessage, ViewStates.Visible);
-            ((TextView)cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)).Text =
+            cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle).Text =
                 context.GetString(Resource.String.Lbl_ErrorSsl);
         });
     }
@@ -449,7 +449,7 @@ public static async Task DownloadFeed(
 
             UIupdater(shimmerFrameLayout, ViewStates.Gone, 
                 recycleview, ViewStates.Gone, cardMessage, ViewStates.Visible);
-            ((TextView)cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)).Text =
+            cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle).Text =
                 context.GetString(Resource.String.Lbl_ErrorNetWorkMessage);
             cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton).Visibility = ViewStates.Visible;
         });
@@ -467,11 +467,11 @@ public static async Task DownloadFeed(
         MainThread.BeginInvokeOnMainThread(() =>
         {
             UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview, ViewStates.Gone, cardMessage, ViewStates.Visible);
-            ((TextView) cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)).Text =
+            cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle).Text =
                 context.GetString(Resource.String.Lbl_ErrorConnection);
 
             cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton).Visibility = ViewStates.Visible;
-            ((TextView) cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton)).Text =
+            cardMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton).Text =
                 context.GetString(Resource.String.Lbl_SendMessage);
 
         });
@@ -605,7 +605,7 @@ public static async Task DownloadFeed(
             // field.
             var adapter = _adapter = new RecycleAdapter(context, postList, 3, false);
 
-            ((Android.App.Activity) context)?.RunOnUiThread(() =>
+            context?.RunOnUiThread(() =>
             {
                 recycleview?.SetAdapter(adapter);
                 cardview.Visibility = ViewStates.Visible;
@@ -931,7 +931,7 @@ public static async Task DownloadFeed(
                             GetJson.UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview, ViewStates.Gone, errorMessage, ViewStates.Visible);
                             errorMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton).Visibility = ViewStates.Gone;
 
-                            ((TextView)errorMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)).Text = context?.GetString(Resource.String.Lbl_ErrorConnection);
+                            errorMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle).Text = context?.GetString(Resource.String.Lbl_ErrorConnection);
                             return;
                         }
                     }
@@ -942,7 +942,7 @@ public static async Task DownloadFeed(
                 GetJson.UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview, ViewStates.Gone, errorMessage, ViewStates.Visible);
                 // Only the "P" post feed shows the retry/action button on an empty result.
                 errorMessage.FindViewById<MaterialTextView>(Resource.Id.SecActionButton).Visibility = adapterType is "P" ? ViewStates.Visible : ViewStates.Gone;
-                ((TextView) errorMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle)).Text =
+                errorMessage.FindViewById<MaterialTextView>(Resource.Id.SecSubTitle).Text =
                     adapterType switch
                     {
                         "Pc" => context?.GetString(Resource.String.Lbl_NoComment),
