@@ -49,7 +49,7 @@ public class DeepLink : AppCompatActivity
 
         // Without a path or a VIEW action the app's main screen is opened instead; if starting it
         // throws, execution falls through to the check below.
-        if (string.IsNullOrEmpty(path) || !"android.intent.action.VIEW".Equals(action))
+        if (string.IsNullOrEmpty(path) || !Intent.ActionView.Equals(action))
         {
             var intent = new Intent(this, typeof(MainActivity));
             intent.AddFlags(ActivityFlags.ClearTop);
@@ -61,7 +61,7 @@ public class DeepLink : AppCompatActivity
         }
 
         // Stops here when the fall-through case above did not return.
-        if (!"android.intent.action.VIEW".Equals(action) || path == null) return;
+        if (!Intent.ActionView.Equals(action) || path == null) return;
         
         var webView = FindViewById<WebView>(Resource.Id.webView);
         WebSettings? settings = webView?.Settings;

@@ -425,7 +425,7 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
         {
             // Notification permission exists only from API 33; 1002 is the request code for that
             // prompt.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 33 && ContextCompat.CheckSelfPermission(_activity, Manifest.Permission.PostNotifications) != Permission.Granted)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Tiramisu && ContextCompat.CheckSelfPermission(_activity, Manifest.Permission.PostNotifications) != Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, new[] { Manifest.Permission.PostNotifications }, 1002);
             }

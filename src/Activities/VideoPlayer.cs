@@ -197,7 +197,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         {
             // CompoundDrawableTintList needs API 24, so on older devices the icons keep their
             // default tint.
-            if (((int)Build.VERSION.SdkInt) >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 FindViewById<TextView>(Resource.Id.txtlike).CompoundDrawableTintList = ColorStateList.ValueOf(Color.ParseColor(Resources?.GetString(Resource.Color.colorRed)));
                 FindViewById<TextView>(Resource.Id.txtshare).CompoundDrawableTintList = ColorStateList.ValueOf(Color.ParseColor(Resources?.GetString(Resource.Color.colorRed)));

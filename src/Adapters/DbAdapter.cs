@@ -67,7 +67,7 @@ public class DbAdapter : ListViewAdapter
 
         // CompoundDrawableTintList needs API 23 or higher, so older devices keep the default icon
         // tint.
-        if ((int)Build.VERSION.SdkInt >= 23)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
         {
             myHolder.MPubDate.CompoundDrawableTintList = ColorStateList.ValueOf(Color.ParseColor(_activity?.GetString(Resource.Color.gray_900)));
             myHolder.MAuthor.CompoundDrawableTintList = ColorStateList.ValueOf(Color.ParseColor(_activity?.GetString(Resource.Color.accent)));

@@ -26,8 +26,8 @@ public class DialogListener : Java.Lang.Object, IDialogInterfaceOnClickListener
 
     public async void OnClick(IDialogInterface dialog, int which)
     {
-        // -1 is DialogInterface.BUTTON_POSITIVE; every other button leaves the bookmark in place.
-        if (which != -1) return;
+        // Every button but the positive one leaves the bookmark in place.
+        if (which != DialogInterface.ButtonPositive) return;
         try
         {
             

@@ -252,7 +252,7 @@ namespace Wordpress.Adapters
 #pragma warning disable CS0618
                         // CompoundDrawableTintList exists only from API 23, so older devices keep
                         // the icons untinted.
-                        if ((int)Build.VERSION.SdkInt >= 23)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                         {
                             vh.MPubDate.CompoundDrawableTintList =
                                 ColorStateList.ValueOf(Color.ParseColor(_context?.GetString(Resource.Color.colorAccent)));
@@ -458,11 +458,10 @@ namespace Wordpress.Adapters
                             };
 
                             // Videos use a two-column vertically laid-out grid. The other lists
-                            // use a single-row grid with orientation 0, which is horizontal, so
-                            // they scroll sideways.
+                            // use a single-row horizontal grid, so they scroll sideways.
                             var sLm = adapterType == "V"
                                 ? new GridLayoutManager(_context ?? Platform.AppContext, 2)
-                                    : new GridLayoutManager(_context ?? Platform.AppContext, 1, 0, false);
+                                    : new GridLayoutManager(_context ?? Platform.AppContext, 1, LinearLayoutManager.Horizontal, false);
 
                             // Only the sideways lists need the touch interceptor, because only
                             // they fight the outer vertical list over move gestures.

@@ -62,7 +62,7 @@ public class VidCommentsAdapter : ListViewAdapter
 
             // CompoundDrawableTintList is only set from API 24 here; older devices keep the
             // default drawable colour.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
             {
                 viewHolder.MCommentCount!.CompoundDrawableTintList = ColorStateList.ValueOf(Color.ParseColor(_context.GetString(Resource.Color.colorAccent)));
             }

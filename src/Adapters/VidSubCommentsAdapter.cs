@@ -55,7 +55,7 @@ public class VidSubCommentsAdapter : ListViewAdapter
             viewHolder.MLikeCount!.Text = (item.Snippet.LikeCount).ToString();
 
             // Tint is applied from API 23 in this list.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
             {
                 viewHolder.MCommentCount!.CompoundDrawableTintList = ColorStateList.ValueOf(Color.ParseColor(_context.GetString(Resource.Color.colorAccent)));
             }

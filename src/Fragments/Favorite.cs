@@ -78,7 +78,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
             {
                 // Binds the freshly loaded list on the UI thread; "F" and the trailing 1 are
                 // passed through unchanged from GetFavorite.
-                GetJson.UpdateUi<Database.Favorites>(_activity, "F", _favList, _shimmerText, _mRecyclerView, _cardMessage, (int)ViewStates.Gone, this, 1);
+                GetJson.UpdateUi<Database.Favorites>(_activity, "F", _favList, _shimmerText, _mRecyclerView, _cardMessage, 8, this, 1);
                 _mFavRefres.EndRefresh(true);
             });
         }
@@ -189,7 +189,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
 
             _activity.RunOnUiThread(() =>
             {
-                GetJson.UpdateUi<Database.Favorites>(_activity, "F", _favList, _shimmerText, _mRecyclerView, _cardMessage, (int)ViewStates.Gone, this, 1);
+                GetJson.UpdateUi<Database.Favorites>(_activity, "F", _favList, _shimmerText, _mRecyclerView, _cardMessage, 8, this, 1);
             });
         }
         catch (Exception e)

@@ -176,7 +176,7 @@ public class OnPageSelect : ViewPager2.OnPageChangeCallback
 
             // API 29 and above use BlendModeColorFilter. Older versions use the PorterDuff
             // overload.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                 _tabs?.GetTabAt(position)?.Icon?.SetColorFilter(new BlendModeColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), BlendMode.SrcAtop));
             else
                 _tabs?.GetTabAt(position)?.Icon?.SetColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), PorterDuff.Mode.SrcIn);
@@ -229,7 +229,7 @@ public class TabConfigurationStrategy : Java.Lang.Object, TabLayoutMediator.ITab
                 // tint once another tab is chosen.
                 case 0:
                     tab?.SetIcon(Resource.Drawable.ic_home_black_24dp);
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                     {
                         tab?.Icon?.SetColorFilter(new BlendModeColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), BlendMode.SrcAtop));
                     }

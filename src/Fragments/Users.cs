@@ -284,7 +284,7 @@ namespace Wordpress.Fragments
                             _userResult = await CacheAdapter.Get<List<EmbeddedAuthor>>($"{userData}");
 
                             GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
-                                _cardMessage, (int)ViewStates.Gone, null, 1);
+                                _cardMessage, 8, null, 1);
                             return;
                         }
                         catch (Exception)
@@ -331,7 +331,7 @@ namespace Wordpress.Fragments
                                 _userIndex = (_userResult.Count + 9) / 10;
 
                                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
-                                    _cardMessage, (int)ViewStates.Gone, null, 1);
+                                    _cardMessage, 8, null, 1);
 
                                 // Fewer than 10 cached items means there is no further page, so
                                 // paging stops.
@@ -407,7 +407,7 @@ namespace Wordpress.Fragments
                     .ConfigureAwait(false);
 
                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView, _cardMessage,
-                    (int)ViewStates.Gone, null, 1);
+                    8, null, 1);
 
                 try
                 {

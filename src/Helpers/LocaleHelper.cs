@@ -31,7 +31,7 @@ namespace Wordpress.Helpers
         {
             Persist(context, language);
 
-            if ((int) Build.VERSION.SdkInt >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 return UpdateResources(context, language);
             }

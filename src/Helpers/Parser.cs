@@ -242,7 +242,7 @@ public static class Parser
                     }
                 }
 
-                if (Regex.IsMatch(str.ToString(), "<img.*?src=\"(.*?)\"[^\\>]+>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(30)))
+                if (ImageTag.IsMatch(str.ToString()))
                 {
                     var imgs = ImageTag.Matches(str.ToString());
 
