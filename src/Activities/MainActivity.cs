@@ -258,7 +258,7 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
                     {
                         // The review request is not awaited, so the catch below only sees errors
                         // thrown while starting the task, not failures inside RequestReview.
-                        var task = Task.Run(async () => { await CrossStoreReview.Current.RequestReview(false); }).ConfigureAwait(false);
+                        _ = Task.Run(async () => { await CrossStoreReview.Current.RequestReview(false); }).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {

@@ -88,8 +88,7 @@ public class NewsSlider : AppCompatActivity
 
         // The posts are the list the row was tapped in, else the cache stored under the site
         // string key; no network request is made here.
-        var list = Posts ?? await CacheAdapter.Get<List<Models.RootObject>>($"{site}");
-        var posts = list;
+        var posts = Posts ?? await CacheAdapter.Get<List<Models.RootObject>>($"{site}");
 
         MainThread.BeginInvokeOnMainThread(() =>
         {

@@ -338,7 +338,6 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             case DisplayOrientation.Unknown:
             default:
                 // An unknown orientation keeps the current height.
-                parameter.Height = parameter.Height;
                 break;
         }
 

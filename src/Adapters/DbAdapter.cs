@@ -84,7 +84,7 @@ public class DbAdapter : ListViewAdapter
             {
                 try
                 {
-                    var context = new ContextThemeWrapper(_activity, Resource.Style.PopupDark) ?? _activity;
+                    var context = new ContextThemeWrapper(_activity, Resource.Style.PopupDark);
 
                     Function.ShowDialog(context, _activity?.GetString(Resource.String.dialog_btn_delete_bookmark).AsMemory(),
                         _activity?.GetString(Resource.String.dialog_btn_delete_bookmark_send).AsMemory(),

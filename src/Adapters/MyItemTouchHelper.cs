@@ -20,8 +20,7 @@ public class MyItemTouchHelper : ItemTouchHelper.Callback
 
     public override int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder)
     {
-        int swipeFlags = ItemTouchHelper.Start;
-        return ItemTouchHelper.Callback.MakeMovementFlags(dragFlags: ItemTouchHelper.Up | ItemTouchHelper.Down, swipeFlags: swipeFlags);
+        return ItemTouchHelper.Callback.MakeMovementFlags(dragFlags: ItemTouchHelper.Up | ItemTouchHelper.Down, swipeFlags: ItemTouchHelper.Start);
     }
 
     public override bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target)

@@ -90,11 +90,7 @@ namespace Wordpress.Adapters
                             : Resource.Layout.post_card_small, parent, false)
             };
 
-            var vh = viewType switch
-            {
-                1 => new MyPost(v) { },
-                _ => new MyPost(v) { }
-            };
+            var vh = new MyPost(v);
 
             // Subscribed once per holder, so a rebind does not add a second popup per tap.
             vh.MOptions.Click += (_, _) => ShowOptions(vh.MOptions, Items[vh.AbsoluteAdapterPosition] as RootObject);
@@ -1046,10 +1042,9 @@ namespace Wordpress.Adapters
                             }
                             catch (Exception e)
                             {
-                                var x = e;
                                 MainThread.BeginInvokeOnMainThread(() =>
                                 {
-                                    Toast.MakeText(_context ?? Platform.AppContext, x.Message, ToastLength.Long)
+                                    Toast.MakeText(_context ?? Platform.AppContext, e.Message, ToastLength.Long)
                                         ?.Show();
                                 });
                             }
@@ -1229,10 +1224,9 @@ namespace Wordpress.Adapters
                             }
                             catch (Exception ex)
                             {
-                                var x = ex;
                                 MainThread.BeginInvokeOnMainThread(() =>
                                 {
-                                    Toast.MakeText(_context ?? Platform.AppContext, x.Message, ToastLength.Long)
+                                    Toast.MakeText(_context ?? Platform.AppContext, ex.Message, ToastLength.Long)
                                         ?.Show();
                                 });
                             }
@@ -1249,10 +1243,9 @@ namespace Wordpress.Adapters
                             }
                             catch (Exception ex)
                             {
-                                var x = ex;
                                 MainThread.BeginInvokeOnMainThread(() =>
                                 {
-                                    Toast.MakeText(_context ?? Platform.AppContext, x.Message, ToastLength.Long)
+                                    Toast.MakeText(_context ?? Platform.AppContext, ex.Message, ToastLength.Long)
                                         ?.Show();
                                 });
                             }
@@ -1267,10 +1260,9 @@ namespace Wordpress.Adapters
                             }
                             catch (Exception ex)
                             {
-                                var x = ex;
                                 MainThread.BeginInvokeOnMainThread(() =>
                                 {
-                                    Toast.MakeText(_context ?? Platform.AppContext, x.Message, ToastLength.Long)
+                                    Toast.MakeText(_context ?? Platform.AppContext, ex.Message, ToastLength.Long)
                                         ?.Show();
                                 });
                             }

@@ -35,8 +35,7 @@ public class VidCommentsAdapter : ListViewAdapter
     {
         var itemView = Android.Views.LayoutInflater.From(parent?.Context)?.Inflate(Resource.Layout.feedsnewsrecyclerview_item, parent, false);
 
-        var vh = new CView(itemView);
-        return vh;
+        return new CView(itemView);
     }
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
@@ -58,7 +57,7 @@ public class VidCommentsAdapter : ListViewAdapter
             viewHolder!.MName!.Text = text;
             viewHolder.MDate!.Text = Function.TimeAgo(item.Snippet.TopLevelComment.Snippet.PublishedAt).ToString();
             viewHolder.MContent!.Text = item.Snippet.TopLevelComment.Snippet.TextOriginal;
-            viewHolder.MLikeCount!.Text = (item.Snippet.TopLevelComment.Snippet.LikeCount).ToString();
+            viewHolder.MLikeCount!.Text = item.Snippet.TopLevelComment.Snippet.LikeCount.ToString();
 
             // CompoundDrawableTintList is only set from API 24 here; older devices keep the
             // default drawable colour.

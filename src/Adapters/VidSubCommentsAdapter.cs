@@ -31,8 +31,7 @@ public class VidSubCommentsAdapter : ListViewAdapter
     {
         var itemView = Android.Views.LayoutInflater.From(parent?.Context)?.Inflate(Resource.Layout.feedsnewsrecyclerview_item, parent, false);
 
-        var vh = new VidCommentsAdapter.CView(itemView);
-        return vh;
+        return new VidCommentsAdapter.CView(itemView);
     }
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
@@ -52,7 +51,7 @@ public class VidSubCommentsAdapter : ListViewAdapter
             viewHolder!.MName!.Text = text;
             viewHolder.MDate!.Text = Function.TimeAgo(item.Snippet.PublishedAt).ToString();
             viewHolder.MContent!.Text = item.Snippet.TextOriginal;
-            viewHolder.MLikeCount!.Text = (item.Snippet.LikeCount).ToString();
+            viewHolder.MLikeCount!.Text = item.Snippet.LikeCount.ToString();
 
             // Tint is applied from API 23 in this list.
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)

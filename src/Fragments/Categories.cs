@@ -29,7 +29,7 @@ namespace Wordpress.Fragments;
 /// Grid of blog categories that pages in 10 at a time on scroll, reloads on pull-down, falls back
 /// to the offline cache and reloads when the connection returns.
 /// </summary>
-public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, IJavaObject, IDisposable, SwipeRefreshBehavior.ISwipeRefreshListener, Android.Gms.Ads.Initialization.IOnInitializationCompleteListener
+public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, SwipeRefreshBehavior.ISwipeRefreshListener, Android.Gms.Ads.Initialization.IOnInitializationCompleteListener
 {
     /// <summary>
     /// These fields are static so the static DownloadCategories can reach them; every instance of
@@ -266,8 +266,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
         try
         {
             // The token is checked only here, not after the awaits below.
-            var c = CancelManager.Token;
-            if (c.IsCancellationRequested)
+            if (CancelManager.Token.IsCancellationRequested)
                 return;
 
             //Cache Directory

@@ -86,8 +86,7 @@ public class CategoryAdapter : ListViewAdapter
                 var fr = new DetailProfile();
                 //order type                     
                 var b = new Bundle();
-                var ff = _context?.SupportFragmentManager;
-                var trans = ff?.BeginTransaction();
+                var trans = _context?.SupportFragmentManager?.BeginTransaction();
 
                 // DetailProfile receives these arguments: the category id, the source name
                 // "Categories" and the tapped position.

@@ -111,7 +111,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
     }
 
@@ -149,7 +149,6 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
                 _mRecyclerView?.SetItemAnimator(_mSlideItemAnimator);
                 var fadeItemAnimator = new FadeItemAnimator();
                 _mRecyclerView?.SetItemAnimator(fadeItemAnimator);
-                if (_mRecyclerView != null) _mRecyclerView.HasFixedSize = true;
                 // Swipe gestures on list items are handled through MyItemTouchHelper.
                 var touchHelper = new ItemTouchHelper(new MyItemTouchHelper(this, _activity));
                 touchHelper.AttachToRecyclerView(_mRecyclerView);
@@ -164,7 +163,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
 
         return view;
@@ -194,7 +193,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
     }
     
@@ -217,7 +216,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception exception)
         {
-           ;
+           // ignored
         }
     }
 
@@ -239,7 +238,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
             }
             catch (Exception e)
             {
-                ;
+                // ignored
             }
         }
 
@@ -258,7 +257,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
 
 
@@ -270,7 +269,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
     }
 
@@ -284,7 +283,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
     }
 
@@ -311,7 +310,7 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
         }
         catch (Exception e)
         {
-           ;
+           // ignored
         }
     }
 }

@@ -63,7 +63,7 @@ public class FontSize : DialogFragment
         }
         catch (Exception exception)
         {
-            ;
+            // ignored
         }
     }
 
@@ -95,7 +95,7 @@ public class FontSize : DialogFragment
         }
         catch (Exception e)
         {
-            ;
+            // ignored
         }
     }
 
@@ -109,7 +109,7 @@ public class FontSize : DialogFragment
         }
         catch (Exception e)
         {
-           ;
+           // ignored
         }
     }
 }

@@ -65,8 +65,6 @@ public class LiveScores : Fragment
         _cardMessage = view.FindViewById<LinearLayout>(Resource.Id.cardMessage);
         _txtMessage = view.FindViewById<MaterialTextView>(Resource.Id.txtMessage);
         _txtButton = view.FindViewById<MaterialTextView>(Resource.Id.txtButton);
-        // This repeats the lookup two lines above and yields the same view.
-        _mAdView = view.FindViewById<AdView>(Resource.Id.adView);
 
         _txtMessage?.SetTypeface(Function.GetFont(_activity, "Omar".AsMemory(), _activity?.GetString(Resource.String.font_end)), TypefaceStyle.Bold);
         _txtButton?.SetTypeface(Function.GetFont(_activity, "Omar".AsMemory(), _activity?.GetString(Resource.String.font_end)), TypefaceStyle.Bold);
@@ -157,36 +155,27 @@ public class LiveScores : Fragment
                 {
                     // Each field is picked inside match block i, so a block missing an element
                     // leaves that field empty in its own row and shifts nothing in later rows.
-                    var element1 = elment.Eq(i).Select("td[class=awayTeam]").Text();
-                    var teamOne = element1.AsMemory();
+                    var teamOne = elment.Eq(i).Select("td[class=awayTeam]").Text().AsMemory();
 
-                    var element2 = elment.Eq(i).Select("td[class=homeTeam]").Text();
-                    var teamTwo = element2.AsMemory();
+                    var teamTwo = elment.Eq(i).Select("td[class=homeTeam]").Text().AsMemory();
 
-                    var element3 = elment.Eq(i).Select("div[class=small_display_box]").Text();
-                    var matchTime = element3.AsMemory();
+                    var matchTime = elment.Eq(i).Select("div[class=small_display_box]").Text().AsMemory();
 
-                    var element4 = elment.Eq(i).Select("span[class=startDate]").Text();
-                    var matchDate = element4.AsMemory();
+                    var matchDate = elment.Eq(i).Select("span[class=startDate]").Text().AsMemory();
 
-                    var element5 = elment.Eq(i).Select("span[class=Location]").Text();
-                    var matchStadium = element5.AsMemory();
+                    var matchStadium = elment.Eq(i).Select("span[class=Location]").Text().AsMemory();
 
-                    var element6 = elment.Eq(i).Select("span[class^=eventStatus match_time]").Text();
-                    var outCome = element6.AsMemory();
+                    var outCome = elment.Eq(i).Select("span[class^=eventStatus match_time]").Text().AsMemory();
 
                     // If the block has no such image, First() gives null and the picture is left
                     // empty; the row is still built and kept.
-                    var element7 = elment.Eq(i).Select("img[class=visible-xs]").First();
-                    var teamOnePic = (element7?.AbsUrl("src") ?? "").AsMemory();
+                    var teamOnePic = (elment.Eq(i).Select("img[class=visible-xs]").First()?.AbsUrl("src") ?? "").AsMemory();
 
-                    var element8 = elment.Eq(i).Select("td.homeTeam > a > img").First();
-                    var teamTwoPic = (element8?.AbsUrl("src") ?? "").AsMemory();
+                    var teamTwoPic = (elment.Eq(i).Select("td.homeTeam > a > img").First()?.AbsUrl("src") ?? "").AsMemory();
 
-                    var element9 = elment.Eq(i).Select("td[class=awayTeam] > a").First();
                     // A missing link or an empty href becomes an empty link, so the item is still
                     // built and kept.
-                    var detailsLink = (element9?.AbsUrl("href") ?? "").AsMemory();
+                    var detailsLink = (elment.Eq(i).Select("td[class=awayTeam] > a").First()?.AbsUrl("href") ?? "").AsMemory();
 
                     var item = new LiveScoreModel
                     {

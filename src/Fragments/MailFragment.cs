@@ -64,8 +64,8 @@ public class MailFragment : Fragment
 
         try
         {
-            _subject?.SetTypeface(Helpers.Function.GetFont(_activity, "Omar"!.AsMemory(), _activity?.GetString(Resource.String.path_omar_light)), TypefaceStyle.Bold);
-            _emailBody?.SetTypeface(Helpers.Function.GetFont(_activity, "Omar"!.AsMemory(), _activity?.GetString(Resource.String.path_omar_regular)), TypefaceStyle.Bold);
+            _subject?.SetTypeface(Helpers.Function.GetFont(_activity, "Omar".AsMemory(), _activity?.GetString(Resource.String.path_omar_light)), TypefaceStyle.Bold);
+            _emailBody?.SetTypeface(Helpers.Function.GetFont(_activity, "Omar".AsMemory(), _activity?.GetString(Resource.String.path_omar_regular)), TypefaceStyle.Bold);
         }
         catch (Exception)
         {

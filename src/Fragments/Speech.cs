@@ -54,7 +54,7 @@ public class Speech : BottomSheetDialogFragment
         // The filtered title comes first and the raw content is appended right after it with no
         // separator. ExtractText then runs over the combined string. Arguments must contain both
         // keys.
-        ISpeech = (Function.ExtractText(($"{eng.Filter(Arguments.GetString("postTitle").AsMemory())}" + Arguments.GetString("postContent")).AsMemory()).AsMemory());
+        ISpeech = Function.ExtractText((eng.Filter(Arguments.GetString("postTitle").AsMemory()) + Arguments.GetString("postContent")).AsMemory()).AsMemory();
 
         if (_startBtn != null)
             _startBtn.Click += (_, _) => SpeakOut();

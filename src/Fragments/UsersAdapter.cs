@@ -48,7 +48,7 @@ public class UsersAdapter : ListViewAdapter
         {
             var fr = new DetailProfile();
             var bundle = new Bundle();
-            var item = Items[position] is EmbeddedAuthor { } author ? author : null;
+            var item = Items[position] as EmbeddedAuthor;
             var ft = _context?.SupportFragmentManager?.BeginTransaction();
 
             bundle.PutString("ProfileID", item is { Id: var id } ? id.ToString() : null);
@@ -80,7 +80,7 @@ public class UsersAdapter : ListViewAdapter
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
     {
-        var item = Items[position] is EmbeddedAuthor { } author ? author : null;
+        var item = Items[position] as EmbeddedAuthor;
 
         if (string.IsNullOrWhiteSpace(item?.Name))
             return;

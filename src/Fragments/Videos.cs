@@ -98,8 +98,7 @@ namespace Wordpress.Fragments
                 {
                     // GetVideos(1) is fire-and-forget, and its non-first-load branch posts EndLoad
                     // back to the UI thread.
-                    var t = Task.Run(async () => await GetVideos(1), _cancelManager.Token);
-                    _ = t.ConfigureAwait(false);
+                    _ = Task.Run(async () => await GetVideos(1), _cancelManager.Token).ConfigureAwait(false);
                 }
                 else
                     _loadMore?.EndLoad();
@@ -151,8 +150,7 @@ namespace Wordpress.Fragments
 
                 // EndRefresh also runs in the continuation, but the finally block below ends the
                 // refresh straight away, before the task finishes.
-                var timeConsumingTask = Task.Run(async () => await GetVideos(0), _cancelManager.Token).ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }), _cancelManager.Token);
-                _ = timeConsumingTask.ConfigureAwait(false);
+                _ = Task.Run(async () => await GetVideos(0), _cancelManager.Token).ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }), _cancelManager.Token).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -276,9 +274,8 @@ namespace Wordpress.Fragments
                 // The cache key is the "ads" string resource plus "/Videos", so the same key is
                 // shared by every read and write below.
                 ReadOnlyMemory<char> vidData = (_activity?.GetString(Resource.String.ads) + "/Videos").AsMemory();
-                var exist = await CacheAdapter.Exists($"{vidData}");
-                if (!exist) exist = !await CacheAdapter.IsExpired($"{vidData}");
-                var isCached = exist;
+                var isCached = await CacheAdapter.Exists($"{vidData}");
+                if (!isCached) isCached = !await CacheAdapter.IsExpired($"{vidData}");
                 // Offline path: show cached entries if any exist, else show the no-internet card
                 // with a retry button.
                 if (Function.IsNotConnected())
@@ -358,10 +355,9 @@ namespace Wordpress.Fragments
                 {
 #pragma warning disable CA1416
                     VideoList = await GetJson.GetVideos(_activity ?? Activity).ConfigureAwait(false);
-                    exist = !await CacheAdapter.Exists($"{vidData}");
-                    if (!exist)
-                        exist = await CacheAdapter.IsExpired($"{vidData}");
-                    var isValid = exist;
+                    var isValid = !await CacheAdapter.Exists($"{vidData}");
+                    if (!isValid)
+                        isValid = await CacheAdapter.IsExpired($"{vidData}");
 
                     // The UI update, the adapter swap and the cache write all run on the main
                     // thread, in that order.
@@ -374,7 +370,7 @@ namespace Wordpress.Fragments
                                 {
                                     GetJson.UIupdater(_mShimmerText, Gone, _mRecyclerView, Gone, _cardMessage, Visible);
                                     _txtMessage.Visibility = Visible;
-                                    _txtMessage.Text = _activity?.GetString(Resource.String.cant_load);;
+                                    _txtMessage.Text = _activity?.GetString(Resource.String.cant_load);
                                 });
 
                                 return;
@@ -419,7 +415,7 @@ namespace Wordpress.Fragments
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     GetJson.UIupdater(_mShimmerText, Gone, _mRecyclerView, Gone, _cardMessage, Visible);
-                    _txtMessage.Text = _activity?.GetString(Resource.String.cant_load);;
+                    _txtMessage.Text = _activity?.GetString(Resource.String.cant_load);
                     _txtButton.Visibility = Visible;
                 });
             }

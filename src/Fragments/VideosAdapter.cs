@@ -90,7 +90,7 @@ namespace Wordpress.Fragments
                     var option = new RequestOptions().CenterCrop().Placeholder(Resource.Drawable.no_icon).Error(Resource.Drawable.no_icon);
                     // When the Wi-Fi-only setting is on and the device is not on Wi-Fi, a
                     // placeholder is loaded instead of the thumbnail URL, to save mobile data.
-                    Glide.With(Platform.AppContext ?? _context).Load(Function.Pref.GetBoolean("IWifiOnly", false) && Function.Pref.GetBoolean("IWifiOnly", false) && Function.IsWifi() == false ? _context?.GetString(Resource.Drawable.no_icon) : post?.MediaGroup.MediaThumbnail.url).Apply(option.Clone()).Into(view?.MThumbnail);
+                    Glide.With(Platform.AppContext ?? _context).Load(Function.Pref.GetBoolean("IWifiOnly", false) && Function.IsWifi() == false ? _context?.GetString(Resource.Drawable.no_icon) : post?.MediaGroup.MediaThumbnail.url).Apply(option.Clone()).Into(view?.MThumbnail);
                 }
             }
             catch (Exception)

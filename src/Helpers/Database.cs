@@ -77,8 +77,7 @@ namespace Wordpress.Helpers
             await CreateTableIfNotExists<Favorites>();
             // Returns a count, not a flag; zero means not saved, and duplicates count separately
             // because nothing stops the same post being added twice.
-            var exist = await _database?.Table<Favorites>().Where(d => d.PostId.ToLower() == postId.ToLower()).CountAsync();
-            return exist;
+            return await _database?.Table<Favorites>().Where(d => d.PostId.ToLower() == postId.ToLower()).CountAsync();
         }
 
 

@@ -89,7 +89,7 @@ public static class Function{
     public static string ExtractText(ReadOnlyMemory<char> html)
     {
         var reg = new Regex("<[^>]+>", RegexOptions.IgnoreCase | RegexOptions.NonBacktracking | RegexOptions.Compiled, TimeSpan.FromMilliseconds(20));
-        return WebUtility.HtmlDecode(reg.Replace((html).ToString(), " "));
+        return WebUtility.HtmlDecode(reg.Replace(html.ToString(), " "));
     }
         
     /// <summary>

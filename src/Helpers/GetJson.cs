@@ -134,12 +134,6 @@ public static class GetJson
             // The returned task is not awaited, so the retries run in the background and this
             // lambda finishes at once. Failures that outlast the retries are never observed here.
             policy.ExecuteAsync(action);
-
-            // This only calls Cancel when cancellation was already requested, so it never cancels
-            // anything by itself.
-            if (cancelManager.Token.IsCancellationRequested)
-                cancelManager.Cancel();
-
         }, cancelManager.Token).ConfigureAwait(false);
     }
 
@@ -769,9 +763,7 @@ public static async Task DownloadFeed(
         }
         catch (Exception e)
         {
-            // This builds an object and drops it. Control falls to the return below, so the caller
-            // still gets an empty YoutubeRoot.
-            new YoutubeRoot();
+            // ignored
         }
         return new YoutubeRoot();
     }
@@ -873,8 +865,7 @@ public static async Task DownloadFeed(
         }
         catch (Exception e)
         {
-             // The list is built and dropped. The method still returns an empty list below.
-             Enumerable.Empty<Sentence>().ToList();
+            // ignored
         }
 
         return Enumerable.Empty<Sentence>().ToList();
