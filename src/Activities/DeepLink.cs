@@ -33,7 +33,7 @@ public class DeepLink : AppCompatActivity
         try
         {
             base.OnCreate(savedInstanceState);
-            Function.GetLayoutDirection(this);
+            Function.ApplyLayoutDirection(this);
         }
         catch (Exception)
         {

@@ -48,7 +48,7 @@ public class MainActivity : AppCompatActivity, NavigationView.IOnNavigationItemS
         try
         {
             base.OnCreate(savedInstanceState);
-            Function.GetLayoutDirection(this);
+            Function.ApplyLayoutDirection(this);
         }
         catch (Exception)
         {

@@ -42,7 +42,7 @@ public class NewsSlider : AppCompatActivity
 
         try
         {
-            Function.GetLayoutDirection(this);
+            Function.ApplyLayoutDirection(this);
             // Essentials needs this Init for MainThread and other platform calls made by this
             // screen.
             Platform.Init(this, savedInstanceState);

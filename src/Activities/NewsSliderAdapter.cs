@@ -158,9 +158,9 @@ public class NewsSliderAdapter : ListViewAdapter
                     }
                 }
                 
-                var header = Function.IsRtl(p?.Content?.Rendered.AsMemory()) ? "RTL" : "LTR";
+                var direction = Function.IsRtl(p?.Content?.Rendered.AsMemory()) ? "RTL" : "LTR";
                 var color = Function.Pref.GetBoolean("NightMode", false) ? "#FFFFFF".AsMemory() : "#000000".AsMemory();
-                var header1 = $"<html><head><style type =\"text/css\">@font-face {{font-family: 'Hacen Algeria Bd'; src: url('file:///{Platform.AppContext.GetString(Resource.Font.Hacen_Algeria_Light)}');}}body{{color:{color};font-family: 'Hacen Algeria Bd';}}</style></head><body dir=\"{header}\"></br><b><p style='font-family:Hacen Algeria Bd;'><center>";
+                var header = $"<html><head><style type =\"text/css\">@font-face {{font-family: 'Hacen Algeria Bd'; src: url('file:///{Platform.AppContext.GetString(Resource.Font.Hacen_Algeria_Light)}');}}body{{color:{color};font-family: 'Hacen Algeria Bd';}}</style></head><body dir=\"{direction}\"></br><b><p style='font-family:Hacen Algeria Bd;'><center>";
                 if (p?.Content?.Rendered is not null)
                 {
                     try
@@ -183,7 +183,7 @@ public class NewsSliderAdapter : ListViewAdapter
                 {
                     // load view data on UI thread
                     WvSettings(holder.MWebview);
-                    holder.MWebview?.LoadDataWithBaseURL("file:///android_res", string.Concat(header1, holder.Description.ToString(), Footer), "text/html", "utf-8", null);
+                    holder.MWebview?.LoadDataWithBaseURL("file:///android_res", string.Concat(header, holder.Description.ToString(), Footer), "text/html", "utf-8", null);
                 });
                 // load Favorites Icon on background thread 
                 await Task.Run(() => CheckAdded(holder, p.Id.ToString())).ContinueWith(_ =>

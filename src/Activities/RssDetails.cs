@@ -49,7 +49,7 @@ public class RssDetails : AppCompatActivity, RssDetails.IDialogDismiss
         try
         {
             base.OnCreate(savedInstanceState);
-            Function.GetLayoutDirection(this);
+            Function.ApplyLayoutDirection(this);
             SetContentView(Resource.Layout.article_detail);
             var toolbar = FindViewById<MaterialToolbar>(Resource.Id.toolbar);
             if (toolbar != null) SetSupportActionBar(toolbar);

@@ -38,7 +38,7 @@ public class SplashScreen : AppCompatActivity
 
         try
         {
-            Function.GetLayoutDirection(this);
+            Function.ApplyLayoutDirection(this);
         }
         catch (Exception)
         {

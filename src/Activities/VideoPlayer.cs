@@ -73,7 +73,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             if (!string.IsNullOrEmpty(GetJson.CNextPage.ToString()) && !GetJson.CNextPage!.ToString().Equals(_cPastPage.ToString()))
             {
                 _cPastPage = GetJson.CNextPage;
-                // isFirstLoad 1 appends to the current adapter instead of replacing it.
+                // isNextPage 1 appends to the current adapter instead of replacing it.
                 Run(() => GetComments(1, _cPastPage.ToString())).ConfigureAwait(false);
                 // Cleared straight away so that a second scroll event before the request returns
                 // sees no token and ends loading instead of asking again.
@@ -110,7 +110,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         try
         {
             base.OnCreate(savedInstanceState);
-            Function.GetLayoutDirection(this);
+            Function.ApplyLayoutDirection(this);
         }
         catch (Exception)
         {
@@ -327,9 +327,9 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         switch (orientation)
         {
             case DisplayOrientation.Portrait:
-                // In portrait the player takes the height from Function.ScreenHeight; in landscape
+                // In portrait the player takes the height from Function.HalfScreenHeight; in landscape
                 // it fills the parent.
-                parameter.Height = Function.ScreenHeight(this);
+                parameter.Height = Function.HalfScreenHeight(this);
                 break;
             case DisplayOrientation.Landscape:
                 parameter.Height = ViewGroup.LayoutParams.MatchParent;
@@ -411,8 +411,8 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             // sheet opens.
             bundle.PutString("VidDescription", string.IsNullOrEmpty(Intent?.GetStringExtra("VidDescription")) ? GetString(Resource.String.empty_description) : Intent.GetStringExtra("VidDescription"));
 
-            var exampleBottomSheetDialog = new VidDescription { Arguments = bundle };
-            exampleBottomSheetDialog.Show(SupportFragmentManager, exampleBottomSheetDialog.Tag);
+            var descriptionSheet = new VidDescription { Arguments = bundle };
+            descriptionSheet.Show(SupportFragmentManager, descriptionSheet.Tag);
         }
         else if (action == Resource.Id.txtshare)
         {
@@ -436,7 +436,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
     // The message card's retry button loads the first page again.
     private void Retry(object? sender, EventArgs e) => RunTask(() => GetComments(0), _mShimmerText, _mRecyclerView, _errorMessage);
 
-    private async Task GetComments(int isFirstLoad, string? pageToken = null)
+    private async Task GetComments(int isNextPage, string? pageToken = null)
     {
 
         // The offline panel appears only when there is a video ID; with no ID it goes on to fetch
@@ -466,7 +466,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         else
         {
             _commentList = null!;
-            if (isFirstLoad == 0)
+            if (isNextPage == 0)
             {
                 _commentList = await GetJson.GetVideoComments(this, _id.ToString(), pageToken).ConfigureAwait(false);
                 MainThread.BeginInvokeOnMainThread(() =>

@@ -167,13 +167,13 @@ namespace Wordpress.Adapters
                 {
                     try
                     {
-                        if (holder is MyPost h6)
+                        if (holder is MyPost vh)
                         {
                             var options = new RequestOptions()
                                 .CenterCrop().Placeholder(Resource.Mipmap.profile_icon)
                                 .Error(Resource.Mipmap.profile_icon);
                             Glide.With(_context ?? Platform.AppContext)
-                                .Load(_authorImg.ToString()).Apply(options).Into(h6.MAvatar);
+                                .Load(_authorImg.ToString()).Apply(options).Into(vh.MAvatar);
                         }
                     }
                     catch (Exception)
@@ -1084,7 +1084,7 @@ namespace Wordpress.Adapters
                                                             _feedImg = p?.Embedded?.WpFeaturedmedia?[0].SourceUrl
                                                                 ?.AsMemory();
                                                             // A missing category name is stored as "-".
-                                                            var x = p?.Embedded?.WpTerm?[0][0].Name?.AsMemory() ??
+                                                            var category = p?.Embedded?.WpTerm?[0][0].Name?.AsMemory() ??
                                                                     "-".AsMemory();
                                                             var catId = p?.Embedded?.WpTerm?[0][0].Id.ToString().AsMemory();
                                                             _authorName = (WebUtility.HtmlDecode(p?.Embedded?.Author?[0]
@@ -1110,19 +1110,19 @@ namespace Wordpress.Adapters
                                                                     .AsMemory();
                                                             }
 
-                                                            Database.Favorites o = new()
+                                                            Database.Favorites favorite = new()
                                                             {
                                                                 Title = WebUtility.HtmlDecode(p?.Title?.Rendered),
                                                                 Image = _feedImg.ToString(),
                                                                 Content = p?.Content?.Rendered,
                                                                 Author = _authorName.ToString(),
                                                                 AuthorPic = _authorImg.ToString(),
-                                                                Category = x.ToString(),
+                                                                Category = category.ToString(),
                                                                 CategoryId = catId.ToString(),
                                                                 PostId = p.Id.ToString(),
                                                                 Published = p.Date
                                                             };
-                                                            await Database.AddFavorite(o);
+                                                            await Database.AddFavorite(favorite);
                                                             MainThread.BeginInvokeOnMainThread(() =>
                                                             {
                                                                 Toast.MakeText(_context ?? Platform.AppContext,
@@ -1195,13 +1195,13 @@ namespace Wordpress.Adapters
                                             case Resource.Id.read:
                                                 try
                                                 {
-                                                    var o = new Bundle();
-                                                    o.PutString("postTitle", p?.Title?.Rendered);
-                                                    o.PutString("postContent", p?.Content?.Rendered);
+                                                    var arguments = new Bundle();
+                                                    arguments.PutString("postTitle", p?.Title?.Rendered);
+                                                    arguments.PutString("postContent", p?.Content?.Rendered);
                                                     // The reader dialog gets the raw rendered title and
                                                     // content. It does not receive the tag-stripped
                                                     // versions.
-                                                    var dialog = new Speech { Arguments = o };
+                                                    var dialog = new Speech { Arguments = arguments };
                                                     dialog.Show(_context?.SupportFragmentManager, dialog.Tag);
                                                 }
                                                 catch (Exception)
@@ -1303,21 +1303,21 @@ namespace Wordpress.Adapters
         /// </summary>
         private async Task<List<EmbeddedWpTerm>> FetchCategories()
         {
-            var _cachedResultCategory = await CacheAdapter.Get<List<EmbeddedWpTerm>>(
+            var cached = await CacheAdapter.Get<List<EmbeddedWpTerm>>(
                 _context?.GetString(Resource.String.staticDb) + "/Categories").ConfigureAwait(false);
 
-            if (_cachedResultCategory != null)
-                if (_cachedResultCategory.Count > 0)
-                    return _cachedResultCategory;
-            var _categoryList = await GetJson.GetCategories(_context,
+            if (cached != null)
+                if (cached.Count > 0)
+                    return cached;
+            var categories = await GetJson.GetCategories(_context,
                 1,
                 Function.Pref?.GetInt("PostLimits", 10),
                 null,
                 null).ConfigureAwait(false);
             await Function.AddToCache<List<EmbeddedWpTerm>>(_context?.GetString(Resource.String.staticDb) + "/Categories",
-                _categoryList,
+                categories,
                 15);
-            return _categoryList;
+            return categories;
         }
 
         /// <summary>
@@ -1325,20 +1325,20 @@ namespace Wordpress.Adapters
         /// </summary>
         private async Task<List<EmbeddedAuthor>> FetchUsers()
         {
-            var _cachedResultUsers = await CacheAdapter.Get<List<EmbeddedAuthor>>(
+            var cached = await CacheAdapter.Get<List<EmbeddedAuthor>>(
                 _context?.GetString(Resource.String.staticDb) + "/Users").ConfigureAwait(false);
 
-            if (_cachedResultUsers != null)
-                if (_cachedResultUsers.Count > 0)
-                    return _cachedResultUsers;
-            var _userResult = await GetJson.GetUsers(_context,
+            if (cached != null)
+                if (cached.Count > 0)
+                    return cached;
+            var users = await GetJson.GetUsers(_context,
                 1,
                 Function.Pref?.GetInt("PostLimits", 10), "id",
                 null, "238").ConfigureAwait(false);
             await Function.AddToCache<List<EmbeddedAuthor>>(_context?.GetString(Resource.String.staticDb) + "/Users",
-                _userResult,
+                users,
                 15);
-            return _userResult;
+            return users;
         }
 
         /// <summary>
@@ -1354,14 +1354,14 @@ namespace Wordpress.Adapters
                 YoutubeRoot videos;
                 ReadOnlyMemory<char>? directoryName =
                     (_context?.GetString(Resource.String.staticDb) + "/Videos").AsMemory();
-                var _cachedResult = await CacheAdapter.Get<YoutubeRoot>($"{directoryName}")
+                var cached = await CacheAdapter.Get<YoutubeRoot>($"{directoryName}")
                     .ConfigureAwait(false);
 
-                if (_cachedResult != null)
-                    if (_cachedResult.feed?.entry?.Count > 0)
-                        return _cachedResult?.feed?.entry?.Take(5).ToList();
+                if (cached != null)
+                    if (cached.feed?.entry?.Count > 0)
+                        return cached?.feed?.entry?.Take(5).ToList();
 
-                videos = await Task.Run(() => nextcall()).ConfigureAwait(false);
+                videos = await Task.Run(() => DownloadVideos()).ConfigureAwait(false);
 
                 try
                 {
@@ -1389,7 +1389,7 @@ namespace Wordpress.Adapters
             return null;
         }
 
-        private Task<YoutubeRoot> nextcall()
+        private Task<YoutubeRoot> DownloadVideos()
         {
             return GetJson.GetVideos(_context);
         }

@@ -83,7 +83,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                     // Runs the download off the UI thread. The token only stops a task that has
                     // not started yet. Nothing awaits the result, so failures inside DownloadFeed
                     // never reach the catch below.
-                    Task.Run(() => GetJson.DownloadFeed(context: _activity, isFirstLoad: 1, shimmerFrameLayout: _shimmerText, recycleview: _mRecyclerView, cardMessage: _cardMessage, pageIndex: PageIndex, saveData: true), _cancelManager.Token).ConfigureAwait(false);
+                    Task.Run(() => GetJson.DownloadFeed(context: _activity, isNextPage: 1, shimmerFrameLayout: _shimmerText, recycleview: _mRecyclerView, cardMessage: _cardMessage, pageIndex: PageIndex, saveData: true), _cancelManager.Token).ConfigureAwait(false);
                 });
 
             }
@@ -318,18 +318,18 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
     // Handle the event of Connectivity change
     private async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
     {
-        var articleId = GetString(Resource.String.api_url).AsMemory();
+        var apiUrl = GetString(Resource.String.api_url).AsMemory();
 
         // The snackbar and reload are skipped when there is no internet access, or when the cache
         // entry keyed by the api_url string has not expired.
-        bool isMessage = Connectivity.NetworkAccess == NetworkAccess.Internet;
+        bool shouldReload = Connectivity.NetworkAccess == NetworkAccess.Internet;
 
-        if (isMessage)
+        if (shouldReload)
         {
-            isMessage = await CacheAdapter.IsExpired(articleId.ToString());
+            shouldReload = await CacheAdapter.IsExpired(apiUrl.ToString());
         }
 
-        if (isMessage)
+        if (shouldReload)
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {

@@ -19,7 +19,6 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;
 using Wordpress.Adapters;
 using Wordpress.Helpers;
-using Methods = Wordpress.Helpers.Function;
 using Wordpress.Models;
 using Task = System.Threading.Tasks.Task;
 
@@ -73,7 +72,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
             if (CancelManager.Token.IsCancellationRequested)
                 return;
 
-            if (Methods.IsNotConnected())
+            if (Function.IsNotConnected())
             {
                 // Offline there is nothing to fetch, so the pending load is ended at once.
                 _loadMore?.EndLoad();
@@ -116,7 +115,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     /// </summary>
     void SwipeRefreshBehavior.ISwipeRefreshListener.OnRefreshRequested()
     {
-        if (Methods.IsNotConnected())
+        if (Function.IsNotConnected())
         {
             _mRefresher?.EndRefresh(true);
             return;
@@ -190,10 +189,10 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
         try
         {
             _txtMessage?.SetTypeface(
-                Methods.GetFont(_context, "Evsanor".AsMemory(), _context?.GetString(Resource.String.font_name)),
+                Function.GetFont(_context, "Evsanor".AsMemory(), _context?.GetString(Resource.String.font_name)),
                 TypefaceStyle.Bold);
             _txtButton?.SetTypeface(
-                Methods.GetFont(_context, "Evsanor".AsMemory(), _context?.GetString(Resource.String.font_name)),
+                Function.GetFont(_context, "Evsanor".AsMemory(), _context?.GetString(Resource.String.font_name)),
                 TypefaceStyle.Bold);
         }
         catch (Exception)
@@ -203,8 +202,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
 
         _mAdView = view?.FindViewById<Android.Gms.Ads.AdView>(Resource.Id.adView);
 
-        // Wide screens (width above 800 by Methods.ScreenWidth) get 5 columns, all others 3.
-        _mLayoutManager = Methods.ScreenWidth(_context) > 800
+        // Wide screens (width above 800 by Function.ScreenWidth) get 5 columns, all others 3.
+        _mLayoutManager = Function.ScreenWidth(_context) > 800
             ? new GridLayoutManager(Context, 5)
             : new GridLayoutManager(Context, 3);
         _mRecyclerView?.SetLayoutManager(_mLayoutManager);
@@ -241,7 +240,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
         }
 
         //Ads
-        Methods.AddBannerAd(_mAdView);
+        Function.AddBannerAd(_mAdView);
 
         //Show Ads
         _context?.RunOnUiThread(() =>
@@ -257,10 +256,10 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     }
 
     /// <summary>
-    /// isFirstLoad 1 appends page catIndex to the adapter. 0 replaces the list, taking a fresh
+    /// isNextPage 1 appends page catIndex to the adapter. 0 replaces the list, taking a fresh
     /// cache before the network.
     /// </summary>
-    private static async Task DownloadCategories(int isFirstLoad, ShimmerFrameLayout shimmerFrameLayout,
+    private static async Task DownloadCategories(int isNextPage, ShimmerFrameLayout shimmerFrameLayout,
         RadListView recycleview, LinearLayout errorMessage, int catIndex)
     {
         try
@@ -270,12 +269,12 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                 return;
 
             //Cache Directory
-            var catData = $"{_context?.GetString(Resource.String.folder_name)}/Categories".AsMemory();
+            var cacheKey = $"{_context?.GetString(Resource.String.folder_name)}/Categories".AsMemory();
             // false with 1 means online load-more, true means offline, and default means online
             // with mode 0.
-            switch (Methods.IsNotConnected())
+            switch (Function.IsNotConnected())
             {
-                case false when isFirstLoad == 1:
+                case false when isNextPage == 1:
                 {
                     try
                     {
@@ -316,7 +315,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                             // The whole adapter list is cached, not just this page, so going
                             // offline later shows every page loaded so far. The page is joined in
                             // here on the main thread, where AddItems adds it later.
-                            await Methods.AddToCache($"{catData}", await MainThread.InvokeOnMainThreadAsync(() =>
+                            await Function.AddToCache($"{cacheKey}", await MainThread.InvokeOnMainThreadAsync(() =>
                                 _cAdapter?.Items?.Cast<EmbeddedWpTerm>().UnionBy(_categoryList, t => t.Id).ToList()));
                         }
                         catch (Exception)
@@ -337,11 +336,11 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                     // The shimmer is hidden again by UpdateUi or UIupdater below.
                     MainThread.BeginInvokeOnMainThread(shimmerFrameLayout.StartShimmer);
 
-                    if (await CacheAdapter.Exists($"{catData}") && !await CacheAdapter.IsExpired($"{catData}"))
+                    if (await CacheAdapter.Exists($"{cacheKey}") && !await CacheAdapter.IsExpired($"{cacheKey}"))
                     {
                         _categoryList =
                             await CacheAdapter
-                                .Get<List<EmbeddedWpTerm>>($"{catData}");
+                                .Get<List<EmbeddedWpTerm>>($"{cacheKey}");
 
                         // Update UI and data
                         MainThread.BeginInvokeOnMainThread(() =>
@@ -368,14 +367,14 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                 default:
                     // While the cache is fresh, the first load, refresh, Retry and reconnect all
                     // show the cached list with no network request.
-                    if (isFirstLoad == 0 && await CacheAdapter.Exists($"{catData}") &&
-                        !await CacheAdapter.IsExpired($"{catData}"))
+                    if (isNextPage == 0 && await CacheAdapter.Exists($"{cacheKey}") &&
+                        !await CacheAdapter.IsExpired($"{cacheKey}"))
                     {
                         try
                         {
                             _categoryList =
                                 await CacheAdapter
-                                    .Get<List<EmbeddedWpTerm>>($"{catData}")
+                                    .Get<List<EmbeddedWpTerm>>($"{cacheKey}")
                                     .ConfigureAwait(false);
 
                             // Update UI and data
@@ -399,7 +398,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                         shimmerFrameLayout, recycleview, errorMessage);
 
                     //Save to Offline
-                    await Methods.AddToCache($"{catData}", _categoryList);
+                    await Function.AddToCache($"{cacheKey}", _categoryList);
 
                     //close Load more when get to finish at result and save in offline 
                     MainThread.BeginInvokeOnMainThread(() =>
@@ -446,7 +445,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
                     ?.FindAll(m => m.Count > 0), shimmerFrameLayout, recycleview, errorMessage);
 
             //Save to Offline
-            await Methods.AddToCache(
+            await Function.AddToCache(
                 $"{_context?.GetString(Resource.String.folder_name)}/Categories",
                 _categoryList);
         }
@@ -458,8 +457,8 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     /// </summary>
     private async void Connectivity_ConnectivityChanged(object? sender, ConnectivityChangedEventArgs e)
     {
-        var catData = $"{GetString(Resource.String.folder_name)}/Categories".AsMemory();
-        if (Connectivity.NetworkAccess == NetworkAccess.Internet && await CacheAdapter.IsExpired($"{catData}"))
+        var cacheKey = $"{GetString(Resource.String.folder_name)}/Categories".AsMemory();
+        if (Connectivity.NetworkAccess == NetworkAccess.Internet && await CacheAdapter.IsExpired($"{cacheKey}"))
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
@@ -536,7 +535,7 @@ public class Categories : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, 
     /// </summary>
     private void Retry(object? sender, EventArgs e)
     {
-        if (Methods.IsNotConnected())
+        if (Function.IsNotConnected())
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {

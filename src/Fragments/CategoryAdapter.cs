@@ -11,24 +11,24 @@ using Com.Telerik.Widget.List;
 using Google.Android.Material.Card;
 using Google.Android.Material.TextView;
 using Microsoft.Maui.ApplicationModel;
-using Methods = Wordpress.Helpers.Function;
+using Wordpress.Helpers;
 using Wordpress.Models;
 using Task = System.Threading.Tasks.Task;
 
 namespace Wordpress.Fragments;
 
 /// <summary>
-/// Category list adapter. _background marks one position to highlight, and -1 means none.
+/// Category list adapter. _selectedPosition marks one position to highlight, and -1 means none.
 /// </summary>
 public class CategoryAdapter : ListViewAdapter
 {
-    private readonly int _background;
+    private readonly int _selectedPosition;
     private readonly FragmentActivity? _context;
 
-    public CategoryAdapter(FragmentActivity? context, IList items, int background = -1) : base(items)
+    public CategoryAdapter(FragmentActivity? context, IList items, int selectedPosition = -1) : base(items)
     {
         _context = context;
-        _background = background;
+        _selectedPosition = selectedPosition;
     }
 
     /// <summary>
@@ -85,19 +85,19 @@ public class CategoryAdapter : ListViewAdapter
             {
                 var fr = new DetailProfile();
                 //order type                     
-                var b = new Bundle();
+                var bundle = new Bundle();
                 var trans = _context?.SupportFragmentManager?.BeginTransaction();
 
                 // DetailProfile receives these arguments: the category id, the source name
                 // "Categories" and the tapped position.
-                b.PutString("ProfileID", item.Id.ToString());
-                b.PutString("ProfileAdapter", "Categories");
-                b.PutInt("ProfilePosition", position);
+                bundle.PutString("ProfileID", item.Id.ToString());
+                bundle.PutString("ProfileAdapter", "Categories");
+                bundle.PutInt("ProfilePosition", position);
                 try
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        fr.Arguments = b;
+                        fr.Arguments = bundle;
                         // Add rather than Replace keeps the grid underneath, and the back stack
                         // entry lets Back return to it.
                         trans?.Add(Resource.Id.content_frame, fr, "DetailProfileTag");
@@ -138,14 +138,14 @@ public class CategoryAdapter : ListViewAdapter
         {
             if (!string.IsNullOrWhiteSpace(item?.Name))
             {
-                vh.MName?.SetTypeface(Methods.GetFont(_context, "Evsanor".AsMemory(), item.Name), TypefaceStyle.Bold);
+                vh.MName?.SetTypeface(Function.GetFont(_context, "Evsanor".AsMemory(), item.Name), TypefaceStyle.Bold);
                 // Names are HTML-decoded, so "Tips &amp; Tricks" shows as "Tips & Tricks".
                 vh.MName!.Text = WebUtility.HtmlDecode(item.Name);
             }
 
-            // Only the row at _background gets the highlight colours; a holder reused for another
+            // Only the row at _selectedPosition gets the highlight colours; a holder reused for another
             // row gets the colours of the layout back.
-            if (_background != -1 && _background == position)
+            if (_selectedPosition != -1 && _selectedPosition == position)
             {
                 vh.MName?.SetTextColor(_context!.Resources!.GetColor(Resource.Color.trans_white));
                 vh.MName?.SetBackgroundColor(_context!.Resources!.GetColor(Resource.Color.primary));

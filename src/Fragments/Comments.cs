@@ -154,10 +154,10 @@ namespace Wordpress.Fragments
         }
 
         /// <summary>
-        /// isFirstLoad is 0 for the first page and any other value to append. The token check
+        /// isNextPage is 0 for the first page and any other value to append. The token check
         /// returns early once OnDestroy has cancelled.
         /// </summary>
-        private async Task GetComments(int isFirstLoad)
+        private async Task GetComments(int isNextPage)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace Wordpress.Fragments
 
                 // The offline check runs only on the first load. Appends get their offline check
                 // in OnLoadStarted.
-                if (isFirstLoad == 0)
+                if (isNextPage == 0)
                 {
                     if (Function.IsNotConnected())
                     {

@@ -138,7 +138,7 @@ namespace Wordpress.Fragments
                     Mode = LoadOnDemandBehavior.LoadOnDemandMode.Automatic
                 };
 
-                var mfadeItemAnimator = new Com.Telerik.Widget.List.FadeItemAnimator();
+                var fadeItemAnimator = new Com.Telerik.Widget.List.FadeItemAnimator();
 
                 _loadMore.AddListener(this);
                 _mRecyclerView?.AddBehavior(_loadMore);
@@ -146,7 +146,7 @@ namespace Wordpress.Fragments
                 // the list or the message card.
                 _shimmerText.Visibility = ViewStates.Visible;
                 _shimmerText.StartShimmer();
-                _mRecyclerView?.SetItemAnimator(mfadeItemAnimator);
+                _mRecyclerView?.SetItemAnimator(fadeItemAnimator);
             }
             catch (Exception)
             {
@@ -161,7 +161,7 @@ namespace Wordpress.Fragments
 
                 // Builds the horizontal selector in the background while the first page of posts
                 // loads.
-                Task.Run(Getlist);
+                Task.Run(BuildSelector);
 
                 // Must be set before the first DownloadFeed below, because that call reads it to
                 // choose the filter slot.
@@ -188,7 +188,7 @@ namespace Wordpress.Fragments
             return view;
         }
 
-        private async Task Getlist()
+        private async Task BuildSelector()
         {
             await Task.Run(async () =>
              {

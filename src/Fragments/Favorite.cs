@@ -206,8 +206,8 @@ public class Favorite : Fragment, SwipeRefreshBehavior.ISwipeRefreshListener, An
     {
         try
         {
-            var items = _favList.Where(nl
-                => nl.Title.ToLower().Contains(e?.NewText?.ToLower())).ToList();
+            var items = _favList.Where(favorite
+                => favorite.Title.ToLower().Contains(e?.NewText?.ToLower())).ToList();
             
             _mAdapter = new DbAdapter(_fragment, _activity, items);
             _mRecyclerView.SetAdapter(_mAdapter);

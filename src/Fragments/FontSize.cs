@@ -19,14 +19,14 @@ namespace Wordpress.Fragments;
 /// </summary>
 public class FontSize : DialogFragment
 {
-    private IDialogDismiss _mIReminderAdded;
+    private IDialogDismiss _dismissListener;
     private MaterialButton _saveSize;
     private SeekBar _sizeBar;
     private MaterialTextView _sizeValue;
 
     public void SetListener(IDialogDismiss listener)
     {
-        _mIReminderAdded = listener;
+        _dismissListener = listener;
     }
 
     public override void OnCreate(Bundle savedInstanceState)
@@ -77,7 +77,7 @@ public class FontSize : DialogFragment
             editor?.Apply();
             // Notifies the listener so the caller can reapply the size; any failure still closes
             // the dialog.
-            _mIReminderAdded.OnDismisClick();
+            _dismissListener.OnDismisClick();
             Dismiss();
         }
         catch (Exception exception)

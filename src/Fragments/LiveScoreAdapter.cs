@@ -69,7 +69,7 @@ public class LiveScoreAdapter : ListViewAdapter
             myHolder.MatchStadium.Text = WebUtility.HtmlDecode(ls.MatchStadium.ToString());
             // The colour is set from the model's OutCome, so it does not depend on OutCome.Text
             // being assigned first.
-            ChangeBackground(myHolder, ls);
+            SetOutcomeColor(myHolder, ls);
 
             myHolder.OutCome.Text = WebUtility.HtmlDecode(ls.OutCome.ToString());
 
@@ -90,7 +90,7 @@ public class LiveScoreAdapter : ListViewAdapter
                 try
                 {
                     // Compares the decoded text, so this only matches when the raw OutCome decodes
-                    // to exactly this word, the same one ChangeBackground colours red.
+                    // to exactly this word, the same one SetOutcomeColor colours red.
                     if (myHolder.OutCome.Text.Equals("انتهت") && myHolder.MatchDetails is not null)
                     {
                         myHolder.MatchDetails.Visibility = Android.Views.ViewStates.Visible;
@@ -122,8 +122,8 @@ public class LiveScoreAdapter : ListViewAdapter
                                         // The "Outcome" key carries MatchTime, not OutCome.
                                         arguments.PutString("Outcome", ls.MatchTime.ToString());
 
-                                        var d = new LiveScoresDetails { Arguments = arguments };
-                                        d.Show(_context?.SupportFragmentManager, d.Tag);
+                                        var detailsSheet = new LiveScoresDetails { Arguments = arguments };
+                                        detailsSheet.Show(_context?.SupportFragmentManager, detailsSheet.Tag);
                                     });
                                 }
                                 catch (Exception) { }
@@ -159,12 +159,12 @@ public class LiveScoreAdapter : ListViewAdapter
     /// Red for finished, yellow for postponed, white otherwise. Every status sets a colour because
     /// recycled rows keep the previous colour.
     /// </summary>
-    private static void ChangeBackground(ScoreView holder, LiveScoreModel text)
+    private static void SetOutcomeColor(ScoreView holder, LiveScoreModel score)
     {
         // Ensure UI changes run on Main thread
         MainThread.BeginInvokeOnMainThread(() =>
         {
-            switch (text?.OutCome.ToString())
+            switch (score?.OutCome.ToString())
             {
                 case "انتهت":
                     holder?.OutCome?.SetTextColor(Android.Graphics.Color.Red);

@@ -145,37 +145,37 @@ public class LiveScores : Fragment
                 // also the default. It must match the strings written in OnMenuItemSelected and
                 // tested in SetChecked.
                 var league = Function.Pref?.GetString(AppInfo.Name + "LeagueName", "morocco/botola-pro");
-                var elment = Jsoup.Connect($"https://timekora.com/{league}/matches")
+                var matchItems = Jsoup.Connect($"https://timekora.com/{league}/matches")
                             .Get()
                             .Select("div[class^=match_item]");
 
                 // Reads at most 30 match blocks: a page with 45 gives 30 items, a page with 12
                 // gives 12, and an empty page gives none.
-                for (int i = 0; i < (elment.Size() > 30 ? 30 : elment.Size()); i++)
+                for (int i = 0; i < (matchItems.Size() > 30 ? 30 : matchItems.Size()); i++)
                 {
                     // Each field is picked inside match block i, so a block missing an element
                     // leaves that field empty in its own row and shifts nothing in later rows.
-                    var teamOne = elment.Eq(i).Select("td[class=awayTeam]").Text().AsMemory();
+                    var teamOne = matchItems.Eq(i).Select("td[class=awayTeam]").Text().AsMemory();
 
-                    var teamTwo = elment.Eq(i).Select("td[class=homeTeam]").Text().AsMemory();
+                    var teamTwo = matchItems.Eq(i).Select("td[class=homeTeam]").Text().AsMemory();
 
-                    var matchTime = elment.Eq(i).Select("div[class=small_display_box]").Text().AsMemory();
+                    var matchTime = matchItems.Eq(i).Select("div[class=small_display_box]").Text().AsMemory();
 
-                    var matchDate = elment.Eq(i).Select("span[class=startDate]").Text().AsMemory();
+                    var matchDate = matchItems.Eq(i).Select("span[class=startDate]").Text().AsMemory();
 
-                    var matchStadium = elment.Eq(i).Select("span[class=Location]").Text().AsMemory();
+                    var matchStadium = matchItems.Eq(i).Select("span[class=Location]").Text().AsMemory();
 
-                    var outCome = elment.Eq(i).Select("span[class^=eventStatus match_time]").Text().AsMemory();
+                    var outCome = matchItems.Eq(i).Select("span[class^=eventStatus match_time]").Text().AsMemory();
 
                     // If the block has no such image, First() gives null and the picture is left
                     // empty; the row is still built and kept.
-                    var teamOnePic = (elment.Eq(i).Select("img[class=visible-xs]").First()?.AbsUrl("src") ?? "").AsMemory();
+                    var teamOnePic = (matchItems.Eq(i).Select("img[class=visible-xs]").First()?.AbsUrl("src") ?? "").AsMemory();
 
-                    var teamTwoPic = (elment.Eq(i).Select("td.homeTeam > a > img").First()?.AbsUrl("src") ?? "").AsMemory();
+                    var teamTwoPic = (matchItems.Eq(i).Select("td.homeTeam > a > img").First()?.AbsUrl("src") ?? "").AsMemory();
 
                     // A missing link or an empty href becomes an empty link, so the item is still
                     // built and kept.
-                    var detailsLink = (elment.Eq(i).Select("td[class=awayTeam] > a").First()?.AbsUrl("href") ?? "").AsMemory();
+                    var detailsLink = (matchItems.Eq(i).Select("td[class=awayTeam] > a").First()?.AbsUrl("href") ?? "").AsMemory();
 
                     var item = new LiveScoreModel
                     {
@@ -373,11 +373,11 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.MOROCCO_CUP);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "morocco/cup");
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "morocco/cup");
                         // Apply writes the in-memory preferences at once, so the read below
                         // already sees the new value even though the disk write is asynchronous.
-                        mEditor1?.Apply();
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -389,9 +389,9 @@ public class LiveScores : Fragment
 
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "morocco/botola-pro");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "morocco/botola-pro");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -401,9 +401,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.MOROCCO_BOTOLA_2);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "morocco/botola-2");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "morocco/botola-2");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -414,9 +414,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.Europe_uefa_champions_league);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "europe/uefa-champions-league");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "europe/uefa-champions-league");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -427,9 +427,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.English_premier_league);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "england/premier-league");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "england/premier-league");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -440,9 +440,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.Spain_la_liga);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "spain/la-liga");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "spain/la-liga");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -453,9 +453,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.Italy_serie_a);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "italy/serie-a");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "italy/serie-a");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -466,9 +466,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.Germany_bundesliga);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "germany/bundesliga");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "germany/bundesliga");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -479,9 +479,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.France_ligue_1);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "france/ligue-1");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "france/ligue-1");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -492,9 +492,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.Netherlands_eredivisie);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "netherlands/eredivisie");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "netherlands/eredivisie");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -505,9 +505,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.World_world_cup);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "world/world-cup");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "world/world-cup");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -518,9 +518,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.World_fifa_club_world_cup);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "world/fifa-club-world-cup");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "world/fifa-club-world-cup");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -531,9 +531,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.World_arab_club_champions_cup);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "world/arab-club-champions-cup");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "world/arab-club-champions-cup");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -544,9 +544,9 @@ public class LiveScores : Fragment
                     _activity.Title = _activity?.GetString(Resource.String.Africa_africa_cup_of_nations);
                     try
                     {
-                        var mEditor1 = Function.Pref?.Edit();
-                        mEditor1?.PutString(AppInfo.Name + "LeagueName", "africa/africa-cup-of-nations");
-                        mEditor1?.Apply();
+                        var editor = Function.Pref?.Edit();
+                        editor?.PutString(AppInfo.Name + "LeagueName", "africa/africa-cup-of-nations");
+                        editor?.Apply();
                     }
                     catch (Exception)
                     {
@@ -559,8 +559,8 @@ public class LiveScores : Fragment
             item?.SetChecked(true);
             try
             {
-                var league2 = Function.Pref?.GetString(AppInfo.Name + "LeagueName", "morocco/botola-pro");
-                if (!(league2 ?? "").Equals(league ?? ""))
+                var newLeague = Function.Pref?.GetString(AppInfo.Name + "LeagueName", "morocco/botola-pro");
+                if (!(newLeague ?? "").Equals(league ?? ""))
                     GetJson.RunTask(LiveScoresData, _shimmerText, _mRecyclerView, _cardMessage);
             }
 

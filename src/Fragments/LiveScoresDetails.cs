@@ -336,43 +336,43 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                         // that another load fills or the adapter on screen holds.
                         var moreScoreList = new List<MatchTimeCard>();
 
-                        var item = doc?.Select("div[class^=cards]");
+                        var cards = doc?.Select("div[class^=cards]");
 
-                        // At most 40 event cards are read. When item is null, comparing with the
+                        // At most 40 event cards are read. When cards is null, comparing with the
                         // null count is false, so the loop does not run.
-                        for (var i = 0; i < (item != null && item.Size() > 40 ? 40 : item?.Size()); i++)
+                        for (var i = 0; i < (cards != null && cards.Size() > 40 ? 40 : cards?.Size()); i++)
                         {
                             // Each field is picked inside card i, so a card without a symbol image
                             // gets no image and the later cards keep their own.
-                            var image = item?.Eq(i).Select("div[class^=symbol] > img").First()?.AbsUrl("src").AsMemory();
-                            var newItem = item?.Eq(i).Select("div[class^=player_name]");
+                            var image = cards?.Eq(i).Select("div[class^=symbol] > img").First()?.AbsUrl("src").AsMemory();
+                            var playerName = cards?.Eq(i).Select("div[class^=player_name]");
 
-                            var nm = ReadOnlyMemory<char>.Empty;
+                            var playerNames = ReadOnlyMemory<char>.Empty;
                             // The minute number from the circle is put after a fixed label prefix.
-                            var tc = ("الدقيقة : " + item.Eq(i).Select("div[class=number_circle]").Text()).AsMemory();
+                            var minute = ("الدقيقة : " + cards.Eq(i).Select("div[class=number_circle]").Text()).AsMemory();
                             try
                             {
                                 // Two player links are shown on two lines. If building that fails,
                                 // only the first link is used.
-                                nm = (newItem.Select("a").Eq(0).Text() + "\n" + newItem.Select("a").Eq(1).Text())
+                                playerNames = (playerName.Select("a").Eq(0).Text() + "\n" + playerName.Select("a").Eq(1).Text())
                                     .AsMemory();
                             }
                             catch (Exception e)
                             {
-                                nm = newItem.Select("a").Eq(0).Text().AsMemory();
+                                playerNames = playerName.Select("a").Eq(0).Text().AsMemory();
                             }
                             finally
                             {
                                 // The row is built in finally, so each card still gets an entry
                                 // even when building the name failed.
-                                var item2 = new MatchTimeCard
+                                var card = new MatchTimeCard
                                 {
                                     mSymbol = image,
-                                    mPlayerName = nm.ToString().AsMemory(),
-                                    mTimeCard = tc
+                                    mPlayerName = playerNames.ToString().AsMemory(),
+                                    mTimeCard = minute
                                 };
 
-                                if (!moreScoreList.Contains(item2)) moreScoreList.Add(item2);
+                                if (!moreScoreList.Contains(card)) moreScoreList.Add(card);
                             }
                         }
 

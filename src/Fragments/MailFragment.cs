@@ -83,7 +83,7 @@ public class MailFragment : Fragment
 
     private void SendFab_Click(object sender, EventArgs e)
     {
-        LinearLayout mLinearLayout;
+        LinearLayout hiddenView;
         try
         {
             // After OnDestroy has cancelled the token, further taps return here and send nothing.
@@ -100,12 +100,12 @@ public class MailFragment : Fragment
         {
             // Errors appear in a Snackbar anchored on hidden_view. If that view is missing and the
             // Snackbar cannot be made, a Toast shows the same text.
-            mLinearLayout = View?.FindViewById<LinearLayout>(Resource.Id.hidden_view);
+            hiddenView = View?.FindViewById<LinearLayout>(Resource.Id.hidden_view);
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 try
                 {
-                    Snackbar.Make(mLinearLayout, exception.Message, Snackbar.LengthLong).Show();
+                    Snackbar.Make(hiddenView, exception.Message, Snackbar.LengthLong).Show();
                 }
                 catch (Exception)
                 {

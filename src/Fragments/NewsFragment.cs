@@ -108,21 +108,21 @@ public class OnPageSelect : ViewPager2.OnPageChangeCallback
 {
     readonly int _othertab;
     readonly TabLayout _tabs;
-    readonly Fragment _that;
+    readonly Fragment _fragment;
     readonly string[] _titles;
-    readonly Context _intent;
+    readonly Context _context;
     private int _oldPosition;
 
-    public OnPageSelect(Fragment t, TabLayout tab, Context ctx)
+    public OnPageSelect(Fragment fragment, TabLayout tab, Context ctx)
     {
         try
         {   
-            _that = t;
-            _intent = ctx;
+            _fragment = fragment;
+            _context = ctx;
             _tabs = tab;
             // Titles are indexed by page position, so the array needs one entry per page in
             // fragmentList.
-            _titles = t?.Resources.GetTextArray(Resource.Array.titles);
+            _titles = fragment?.Resources.GetTextArray(Resource.Array.titles);
         }
         catch (Exception)
         {
@@ -144,9 +144,9 @@ public class OnPageSelect : ViewPager2.OnPageChangeCallback
 
         try
         {
-            if (_that != null)
+            if (_fragment != null)
             {
-                _that.Activity.Title = _titles?[position];
+                _fragment.Activity.Title = _titles?[position];
                 // _othertab is never assigned, so this compares against 0.
                 if (position == _othertab && Helpers.Function.BookmarkAdded)
                 {
@@ -156,7 +156,7 @@ public class OnPageSelect : ViewPager2.OnPageChangeCallback
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
-                            _that.Activity.Recreate();
+                            _fragment.Activity.Recreate();
                         });
                     });
 
@@ -177,9 +177,9 @@ public class OnPageSelect : ViewPager2.OnPageChangeCallback
             // API 29 and above use BlendModeColorFilter. Older versions use the PorterDuff
             // overload.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
-                _tabs?.GetTabAt(position)?.Icon?.SetColorFilter(new BlendModeColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), BlendMode.SrcAtop));
+                _tabs?.GetTabAt(position)?.Icon?.SetColorFilter(new BlendModeColorFilter(new Color(ContextCompat.GetColor(_context ?? Platform.AppContext, Resource.Color.accent)), BlendMode.SrcAtop));
             else
-                _tabs?.GetTabAt(position)?.Icon?.SetColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), PorterDuff.Mode.SrcIn);
+                _tabs?.GetTabAt(position)?.Icon?.SetColorFilter(new Color(ContextCompat.GetColor(_context ?? Platform.AppContext, Resource.Color.accent)), PorterDuff.Mode.SrcIn);
         }
         catch (Exception)
         {
@@ -214,10 +214,10 @@ public class ViewpagerAdapter : FragmentStateAdapter
 
 public class TabConfigurationStrategy : Java.Lang.Object, TabLayoutMediator.ITabConfigurationStrategy
 {
-    readonly Context _intent;
+    readonly Context _context;
     public TabConfigurationStrategy(Context context)
     {
-        _intent = context;
+        _context = context;
     }
     public void OnConfigureTab(TabLayout.Tab tab, int position)
     {
@@ -231,11 +231,11 @@ public class TabConfigurationStrategy : Java.Lang.Object, TabLayoutMediator.ITab
                     tab?.SetIcon(Resource.Drawable.ic_home_black_24dp);
                     if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                     {
-                        tab?.Icon?.SetColorFilter(new BlendModeColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), BlendMode.SrcAtop));
+                        tab?.Icon?.SetColorFilter(new BlendModeColorFilter(new Color(ContextCompat.GetColor(_context ?? Platform.AppContext, Resource.Color.accent)), BlendMode.SrcAtop));
                     }
                     else
                     {
-                        tab?.Icon?.SetColorFilter(new Color(ContextCompat.GetColor(_intent ?? Platform.AppContext, Resource.Color.accent)), PorterDuff.Mode.SrcIn);
+                        tab?.Icon?.SetColorFilter(new Color(ContextCompat.GetColor(_context ?? Platform.AppContext, Resource.Color.accent)), PorterDuff.Mode.SrcIn);
                     }
                     break;
                 case 1:

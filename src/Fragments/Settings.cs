@@ -125,7 +125,7 @@ public class Settings : Fragment
         }
     }
 
-    private void _SwipeRight_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+    private void SwipeRight_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
     {
         try
         {
@@ -259,7 +259,7 @@ public class Settings : Fragment
             _dayNightBtn.CheckedChange -= DayNightBtn_CheckedChange;
             _wifiOnly.CheckedChange -= WifiOnly_CheckedChange;
             _bigCardsBtn.CheckedChange -= BigCardsBtn_CheckedChange;
-            _swipeRight.CheckedChange -= _SwipeRight_CheckedChange;
+            _swipeRight.CheckedChange -= SwipeRight_CheckedChange;
             _plusBtn.Click -= PlusBtn_Click;
             _minusBtn.Click -= MinusBtn_Click;
         }
@@ -290,7 +290,7 @@ public class Settings : Fragment
             _dayNightBtn.CheckedChange += DayNightBtn_CheckedChange;
             _wifiOnly.CheckedChange += WifiOnly_CheckedChange;
             _bigCardsBtn.CheckedChange += BigCardsBtn_CheckedChange;
-            _swipeRight.CheckedChange += _SwipeRight_CheckedChange;
+            _swipeRight.CheckedChange += SwipeRight_CheckedChange;
             _plusBtn.Click += PlusBtn_Click;
             _minusBtn.Click += MinusBtn_Click;
             _postLimit.ClearFocus();

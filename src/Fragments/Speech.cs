@@ -22,12 +22,12 @@ public class Speech : BottomSheetDialogFragment
     private static MaterialTextView _pauseBtn;
     private static MaterialTextView _exitBtn;
     private static ProgressBar _progress;
-    private static TextToSpeech _sp;
+    private static TextToSpeech _tts;
     /// <summary>
     /// Holds the text to speak, built once in OnViewCreated and reused on every press of start
     /// after a pause.
     /// </summary>
-    private static ReadOnlyMemory<char> ISpeech;
+    private static ReadOnlyMemory<char> _speechText;
 
     public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
     {
@@ -46,15 +46,15 @@ public class Speech : BottomSheetDialogFragment
 
         // Speech cannot start until the engine calls SpeakNow.OnInit. OnInit starts reading on its
         // own once English is set, so the sheet speaks as soon as it opens.
-        _sp = new TextToSpeech(Activity, new SpeakNow());
-        _sp?.SetOnUtteranceProgressListener(new SpeakCompleted());
+        _tts = new TextToSpeech(Activity, new SpeakNow());
+        _tts?.SetOnUtteranceProgressListener(new SpeakCompleted());
 
         ArabicToEnglish eng = new();
 
         // The filtered title comes first and the raw content is appended right after it with no
         // separator. ExtractText then runs over the combined string. Arguments must contain both
         // keys.
-        ISpeech = Function.ExtractText((eng.Filter(Arguments.GetString("postTitle").AsMemory()) + Arguments.GetString("postContent")).AsMemory()).AsMemory();
+        _speechText = Function.ExtractText((eng.Filter(Arguments.GetString("postTitle").AsMemory()) + Arguments.GetString("postContent")).AsMemory()).AsMemory();
 
         if (_startBtn != null)
             _startBtn.Click += (_, _) => SpeakOut();
@@ -76,7 +76,7 @@ public class Speech : BottomSheetDialogFragment
             _startBtn.Visibility = ViewStates.Visible;
             _pauseBtn.Visibility = ViewStates.Gone;
 
-            _sp?.Stop();
+            _tts?.Stop();
         }
         catch
         {
@@ -97,7 +97,7 @@ public class Speech : BottomSheetDialogFragment
 
             Bundle bundle = new();
             bundle.PutString(TextToSpeech.Engine.KeyParamUtteranceId, "");
-            var result = _sp?.Speak(ISpeech.ToString(), QueueMode.Flush, bundle, "voice player");
+            var result = _tts?.Speak(_speechText.ToString(), QueueMode.Flush, bundle, "voice player");
 
             if (result is OperationResult.Error)
                 MainThread.BeginInvokeOnMainThread(() =>
@@ -119,11 +119,11 @@ public class Speech : BottomSheetDialogFragment
     {
         try
         {
-            if (_sp != null)
+            if (_tts != null)
             {
-                _sp.Stop();
-                _sp.Shutdown();
-                _sp = null;
+                _tts.Stop();
+                _tts.Shutdown();
+                _tts = null;
             }
         }
         catch
@@ -139,10 +139,10 @@ public class Speech : BottomSheetDialogFragment
         base.OnResume();
         try
         {
-            if (_sp == null)
+            if (_tts == null)
             {
-                _sp = new TextToSpeech(Activity, new SpeakNow());
-                _sp.SetOnUtteranceProgressListener(new SpeakCompleted());
+                _tts = new TextToSpeech(Activity, new SpeakNow());
+                _tts.SetOnUtteranceProgressListener(new SpeakCompleted());
             }
         }
         catch
@@ -156,13 +156,13 @@ public class Speech : BottomSheetDialogFragment
         base.OnDestroy();
         try
         {
-            if (_sp == null)
+            if (_tts == null)
             {
                 return;
             }
 
-            _sp.Stop();
-            _sp.Shutdown();
+            _tts.Stop();
+            _tts.Shutdown();
         }
         catch
         {
@@ -183,7 +183,7 @@ public class Speech : BottomSheetDialogFragment
                 if (status == OperationResult.Success)
                 {
                     // Set language
-                    var res = _sp?.SetLanguage(Java.Util.Locale.English);
+                    var res = _tts?.SetLanguage(Java.Util.Locale.English);
                     if (res == LanguageAvailableResult.MissingData || res == LanguageAvailableResult.NotSupported)
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
@@ -193,7 +193,7 @@ public class Speech : BottomSheetDialogFragment
                     }
                     else
                     {
-                        _sp.SetLanguage(Java.Util.Locale.English);
+                        _tts.SetLanguage(Java.Util.Locale.English);
                         SpeakOut();
                     }
                 }

@@ -37,7 +37,7 @@ namespace Wordpress.Fragments
         /// The page position of this screen. The view's first load, Refresh and Retry reset it to 1,
         /// and a cached list moves it to the last page that list holds.
         /// </summary>
-        private int _userIndex = 1;
+        private int _pageIndex = 1;
         private readonly CancellationTokenSource cancelManager = new();
         private LinearLayout _cardMessage;
         private FragmentActivity _context;
@@ -82,7 +82,7 @@ namespace Wordpress.Fragments
                     return;
                 }
 
-                _userIndex += 1;
+                _pageIndex += 1;
 
                 // Mode 1 appends to the adapter. Mode 0 would replace the whole list.
                 _ = Task.Run(() => GetUsers(1)
@@ -117,7 +117,7 @@ namespace Wordpress.Fragments
                 //  If token is cancelled
                 if (cancelManager.Token.IsCancellationRequested) return;
 
-                _userIndex = 1;
+                _pageIndex = 1;
 
                 // EndRefresh runs after GetUsers whatever its outcome, because the continuation
                 // has no success filter. It is skipped only if the token is cancelled.
@@ -241,7 +241,7 @@ namespace Wordpress.Fragments
 
                 // The first load goes through the mode 0 path from page 1, which can be served from
                 // a fresh cache without a network request.
-                _userIndex = 1;
+                _pageIndex = 1;
                 GetJson.RunTask(() => GetUsers(0), _shimmerText, _mRecyclerView, _cardMessage);
             }
 
@@ -256,10 +256,10 @@ namespace Wordpress.Fragments
         }
 
         /// <summary>
-        /// isFirstLoad 0 fills the list from the cache or page 1. 1 appends the next page. Any
+        /// isNextPage 0 fills the list from the cache or page 1. 1 appends the next page. Any
         /// failure is swallowed, so the UI keeps its current state.
         /// </summary>
-        private async Task GetUsers(int isFirstLoad)
+        private async Task GetUsers(int isNextPage)
         {
             try
             {
@@ -268,20 +268,20 @@ namespace Wordpress.Fragments
                 if (token.IsCancellationRequested) return;
                 
                 // The users endpoint URL also serves as the cache key.
-                var userData = (GetString(Resource.String.blog_link) + "/Users").AsMemory();
+                var cacheKey = (GetString(Resource.String.blog_link) + "/Users").AsMemory();
 
                 // Offline, only an existing cache entry that has not expired is shown. Otherwise
                 // the error card with a retry button appears.
                 if (Function.IsNotConnected())    //  Not Connected
                 {
-                    var isFoundCache = await CacheAdapter.Exists($"{userData}");
+                    var isFoundCache = await CacheAdapter.Exists($"{cacheKey}");
                     if (isFoundCache)
-                        isFoundCache = !(await CacheAdapter.IsExpired($"{userData}"));
+                        isFoundCache = !(await CacheAdapter.IsExpired($"{cacheKey}"));
 
                     if (isFoundCache) // Found and Active
                         try
                         {
-                            _userResult = await CacheAdapter.Get<List<EmbeddedAuthor>>($"{userData}");
+                            _userResult = await CacheAdapter.Get<List<EmbeddedAuthor>>($"{cacheKey}");
 
                             GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
                                 _cardMessage, 8, null, 1);
@@ -309,17 +309,17 @@ namespace Wordpress.Fragments
                     return;
                 }
 
-                switch (isFirstLoad)
+                switch (isNextPage)
                 {
                     case 0:
-                        var isFound = await CacheAdapter.Exists($"{userData}");
+                        var isFound = await CacheAdapter.Exists($"{cacheKey}");
                         if (isFound)
-                            isFound = !(await CacheAdapter.IsExpired($"{userData}"));
+                            isFound = !(await CacheAdapter.IsExpired($"{cacheKey}"));
 
                         if (isFound) // Found and Active
                             try
                             {
-                                _userResult = await CacheAdapter.Get<List<EmbeddedAuthor>>($"{userData}");
+                                _userResult = await CacheAdapter.Get<List<EmbeddedAuthor>>($"{cacheKey}");
 
                                 // An empty or missing cache entry falls through to a network fetch
                                 // instead of showing an empty grid.
@@ -328,7 +328,7 @@ namespace Wordpress.Fragments
 
                                 // The cached list holds every page loaded so far, so paging goes on
                                 // after the last of them.
-                                _userIndex = (_userResult.Count + 9) / 10;
+                                _pageIndex = (_userResult.Count + 9) / 10;
 
                                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView,
                                     _cardMessage, 8, null, 1);
@@ -349,17 +349,17 @@ namespace Wordpress.Fragments
 
                         break;
                     case 1:
-                        // _userIndex was already incremented by OnLoadStarted, so this fetches the
+                        // _pageIndex was already incremented by OnLoadStarted, so this fetches the
                         // next page.
                         _userResult = await Task.Run(()
-                                => GetJson.GetUsers(_context, _userIndex, 10, "id", null, "238"), cancelManager.Token)
+                                => GetJson.GetUsers(_context, _pageIndex, 10, "id", null, "238"), cancelManager.Token)
                             .ConfigureAwait(false);
 
                         if (_userResult == null || _userResult.Count == 0)
                         {
                             // A failed fetch also comes back empty: the page is asked again on the
                             // next scroll instead of being skipped.
-                            _userIndex -= 1;
+                            _pageIndex -= 1;
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
                                 _loadMore?.EndLoad();
@@ -381,7 +381,7 @@ namespace Wordpress.Fragments
                             // mode restores every loaded page. The page is joined in here on the
                             // main thread, where AddItems adds it later. The value 15 is passed
                             // through to AddToCache unchanged.
-                            await Function.AddToCache($"{userData}", await MainThread.InvokeOnMainThreadAsync(() =>
+                            await Function.AddToCache($"{cacheKey}", await MainThread.InvokeOnMainThreadAsync(() =>
                                 _uAdapter?.Items?.Cast<EmbeddedAuthor>().UnionBy(_userResult, a => a.Id).ToList()), 15);
 
                             // A short page, below the page size of 10, is taken as the last one.
@@ -400,10 +400,10 @@ namespace Wordpress.Fragments
 
                 }
 
-                // Reached on the mode 0 path when no usable cache entry exists. Page _userIndex,
+                // Reached on the mode 0 path when no usable cache entry exists. Page _pageIndex,
                 // reset to 1 by its callers, replaces the list.
                 _userResult = await Task.Run<List<EmbeddedAuthor>>(()
-                        => GetJson.GetUsers(_context, _userIndex, 10, "id", null, "238"), token)
+                        => GetJson.GetUsers(_context, _pageIndex, 10, "id", null, "238"), token)
                     .ConfigureAwait(false);
 
                 GetJson.UpdateUi(_context, "U", _userResult, _shimmerText, _mRecyclerView, _cardMessage,
@@ -411,7 +411,7 @@ namespace Wordpress.Fragments
 
                 try
                 {
-                    await Function.AddToCache($"{userData}", _userResult, 15);
+                    await Function.AddToCache($"{cacheKey}", _userResult, 15);
 
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
@@ -512,7 +512,7 @@ namespace Wordpress.Fragments
                 return;
             }
 
-            _userIndex = 1;
+            _pageIndex = 1;
             GetJson.RunTask(() => GetUsers(0), _shimmerText, _mRecyclerView, _cardMessage);
         }
 

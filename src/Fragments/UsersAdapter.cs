@@ -21,14 +21,14 @@ namespace Wordpress.Fragments;
 
 public class UsersAdapter : ListViewAdapter
 {
-    private readonly int _background;
+    private readonly int _selectedPosition;
 
     private readonly FragmentActivity _context;
 
-    public UsersAdapter(FragmentActivity context, IList items, int background = -1) : base(items)
+    public UsersAdapter(FragmentActivity context, IList items, int selectedPosition = -1) : base(items)
     {
         _context = context;
-        _background = background;
+        _selectedPosition = selectedPosition;
     }
 
     public override int ItemCount => Items?.Count ?? 0;
@@ -101,8 +101,8 @@ public class UsersAdapter : ListViewAdapter
         try
         {
             user.MName.Text = string.IsNullOrEmpty(item.Name) ? "-" : WebUtility.HtmlDecode(item.Name.Replace("_", " "));
-            if (_background != -1)
-                if (_background == position)
+            if (_selectedPosition != -1)
+                if (_selectedPosition == position)
                 {
                     user.MAuthorHolder.SetBackgroundColor(_context.Resources.GetColor(Resource.Color.white));
                     user.MName.SetTextColor(_context.Resources.GetColor(Resource.Color.primary_dark));

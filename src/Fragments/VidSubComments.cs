@@ -62,7 +62,7 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
                 {
                     _sPastPage = GetJson.SNextPage;
 
-                    // The page is fetched off the UI thread with isFirstLoad set to 1, so the
+                    // The page is fetched off the UI thread with isNextPage set to 1, so the
                     // results are appended to the current adapter rather than replacing it.
                     // A fetch that fails ends the load, so the list does not stay in the loading state.
                     Task.Run(async () => await GetSubComments(1, _sPastPage.ToString()), cancelManager.Token)
@@ -145,7 +145,7 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
         {
             _mRecyclerView.HasFixedSize = true;
 
-            // The first page is fetched with isFirstLoad 0, which builds a new adapter; RunTask
+            // The first page is fetched with isNextPage 0, which builds a new adapter; RunTask
             // also receives the shimmer, list and error views.
             GetJson.RunTask(async () => await GetSubComments(0), _mShimmerText, _mRecyclerView, _errorMessage);
         }
@@ -157,7 +157,7 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
     private void Retry(object? sender, EventArgs e) =>
         GetJson.RunTask(async () => await GetSubComments(0), _mShimmerText, _mRecyclerView, _errorMessage);
 
-    private async Task GetSubComments(int isFirstLoad, string pageToken = null)
+    private async Task GetSubComments(int isNextPage, string pageToken = null)
     {
         // When offline, the error panel with a retry button is shown and nothing is fetched.
         if (Function.IsNotConnected() && !string.IsNullOrEmpty(Arguments.GetString("ParentID")))
@@ -181,7 +181,7 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
 
         // Zero means first load: an empty result shows the empty message with no retry button,
         // otherwise a fresh adapter replaces the list.
-        if (isFirstLoad == 0)
+        if (isNextPage == 0)
         {
             _sList = await GetJson.GetVideoSubComments(Activity, Arguments.GetString("ParentID"), pageToken);
 
@@ -211,9 +211,9 @@ public class VidSubComments : BottomSheetDialogFragment, LoadOnDemandBehavior.IL
                 _sAdapter = (VidSubCommentsAdapter)_mRecyclerView.GetAdapter();
                 // Replies the adapter already holds are skipped so overlapping pages add no
                 // duplicates; Contains depends on TopLevelComment equality.
-                foreach (var h in _sList.Where(v => !_sAdapter.Items.Contains(v)))
+                foreach (var reply in _sList.Where(v => !_sAdapter.Items.Contains(v)))
                 {
-                    _sAdapter.Add(h);
+                    _sAdapter.Add(reply);
                 }
 
                 _sAdapter.NotifyLoadingFinished();

@@ -264,25 +264,25 @@ namespace Wordpress.Fragments
         }
 
         /// <summary>
-        /// isFirstLoad 0 means a full reload, which may show the cache first and then the network;
+        /// isNextPage 0 means a full reload, which may show the cache first and then the network;
         /// any other value takes the load-more path, which only ends the load.
         /// </summary>
-        private async Task GetVideos(int isFirstLoad)
+        private async Task GetVideos(int isNextPage)
         {
             try
             {
                 // The cache key is the "ads" string resource plus "/Videos", so the same key is
                 // shared by every read and write below.
-                ReadOnlyMemory<char> vidData = (_activity?.GetString(Resource.String.ads) + "/Videos").AsMemory();
-                var isCached = await CacheAdapter.Exists($"{vidData}");
-                if (!isCached) isCached = !await CacheAdapter.IsExpired($"{vidData}");
+                ReadOnlyMemory<char> cacheKey = (_activity?.GetString(Resource.String.ads) + "/Videos").AsMemory();
+                var isCached = await CacheAdapter.Exists($"{cacheKey}");
+                if (!isCached) isCached = !await CacheAdapter.IsExpired($"{cacheKey}");
                 // Offline path: show cached entries if any exist, else show the no-internet card
                 // with a retry button.
                 if (Function.IsNotConnected())
                 {
                     if (isCached)
                     {
-                        VideoList = await CacheAdapter.Get<YoutubeRoot>($"{vidData}").ConfigureAwait(false);
+                        VideoList = await CacheAdapter.Get<YoutubeRoot>($"{cacheKey}").ConfigureAwait(false);
 
                         MainThread.BeginInvokeOnMainThread(() =>
                             GetJson.UpdateUi(_activity ?? Activity, "V", VideoList?.feed?.entry, _mShimmerText, _mRecyclerView, _cardMessage, 8, null, 1));
@@ -305,11 +305,11 @@ namespace Wordpress.Fragments
                 VideoList = new YoutubeRoot();
                 // Cached data is shown first so the list fills before the network call completes;
                 // the fetch below then replaces it.
-                if (isFirstLoad == 0 && isCached)
+                if (isNextPage == 0 && isCached)
                 {
                     try
                     {
-                        VideoList = await CacheAdapter.Get<YoutubeRoot>($"{vidData}").ConfigureAwait(false);
+                        VideoList = await CacheAdapter.Get<YoutubeRoot>($"{cacheKey}").ConfigureAwait(false);
                         // An empty cached feed shows the "can't load" card instead of an empty
                         // list.
                         if (VideoList != null && VideoList?.feed?.entry?.Count == 0)
@@ -337,7 +337,7 @@ namespace Wordpress.Fragments
                             {
                                 // Re-stores the cached feed; a failed cache write is ignored so it
                                 // never hides the already shown list.
-                                await Function.AddToCache($"{vidData}", VideoList, 15);
+                                await Function.AddToCache($"{cacheKey}", VideoList, 15);
                             }
                             catch (Exception)
                             {
@@ -351,13 +351,13 @@ namespace Wordpress.Fragments
 
                 // The network fetch always follows on a full reload, even after the cache was
                 // shown.
-                if (isFirstLoad == 0)
+                if (isNextPage == 0)
                 {
 #pragma warning disable CA1416
                     VideoList = await GetJson.GetVideos(_activity ?? Activity).ConfigureAwait(false);
-                    var isValid = !await CacheAdapter.Exists($"{vidData}");
+                    var isValid = !await CacheAdapter.Exists($"{cacheKey}");
                     if (!isValid)
-                        isValid = await CacheAdapter.IsExpired($"{vidData}");
+                        isValid = await CacheAdapter.IsExpired($"{cacheKey}");
 
                     // The UI update, the adapter swap and the cache write all run on the main
                     // thread, in that order.
@@ -389,7 +389,7 @@ namespace Wordpress.Fragments
                             // is kept for 10 days, and expired entries are purged afterwards.
                             if (isValid)
                             {
-                                CacheAdapter.Add($"{vidData}", VideoList, TimeSpan.FromDays(10));
+                                CacheAdapter.Add($"{cacheKey}", VideoList, TimeSpan.FromDays(10));
                                 CacheAdapter.EmptyExpired();
                             }
                         }

@@ -107,7 +107,7 @@ public static class Function{
         return langage == "ar" || langage != Language && CultureInfo.CurrentUICulture.TwoLetterISOLanguageName != Language;
     }
 
-    public static void GetLayoutDirection(Activity act)
+    public static void ApplyLayoutDirection(Activity act)
     {
         var langage = Pref?.GetString("ILanguage", CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
         // Uses the same rule as IsLayoutArabic. Only the RTL case is set, so a French layout keeps
@@ -149,7 +149,7 @@ public static class Function{
         return displayMetrics is null ? 0 : (int)(displayMetrics.WidthPixels / displayMetrics.Density);
     }
 
-    public static int ScreenHeight(Activity context)
+    public static int HalfScreenHeight(Activity context)
     {
         var displayMetrics = context?.Resources?.DisplayMetrics;
         // Returns half the height in raw pixels, not dp. For example, 2400 px gives 1200.
@@ -157,20 +157,20 @@ public static class Function{
     }
 
 
-    public static void SetLayoutManager(Activity context, FragmentActivity frag, RecyclerView mRecyclerView)
+    public static void SetLayoutManager(Activity context, FragmentActivity activity, RecyclerView mRecyclerView)
     {
         // A width over 1200 dp gets three columns, 800 to 1200 dp gets two, and anything narrower
         // gets a linear list. TabletSpanSize decides how many columns each item spans.
         if (ScreenWidth(context) > 1200)
         {
             var manager = new GridLayoutManager(context, 3);
-            manager.SetSpanSizeLookup(new TabletSpanSize(frag));
+            manager.SetSpanSizeLookup(new TabletSpanSize(activity));
             mRecyclerView?.SetLayoutManager(manager);
         }
         else if (ScreenWidth(context) >= 800)
         {
             var manager = new GridLayoutManager(context, 2);
-            manager.SetSpanSizeLookup(new TabletSpanSize(frag));
+            manager.SetSpanSizeLookup(new TabletSpanSize(activity));
             mRecyclerView?.SetLayoutManager(manager);
         }
         else

@@ -210,13 +210,13 @@ public static class GetJson
     #region DownloadTaskAsync
 
 /// <summary>
-/// isFirstLoad chooses the path. With 1, the next page is appended to the adapter already in the
+/// isNextPage chooses the path. With 1, the next page is appended to the adapter already in the
 /// list. With 0 and getSaved, a live, unexpired cache is shown. Otherwise a fresh page is fetched
 /// and replaces the adapter. With no connection, only the cache is tried.
 /// </summary>
 public static async Task DownloadFeed(
     FragmentActivity context, 
-    int isFirstLoad, 
+    int isNextPage, 
     ShimmerFrameLayout shimmerFrameLayout, 
     RadListView recycleview,
     LinearLayout cardMessage, 
@@ -288,7 +288,7 @@ public static async Task DownloadFeed(
         List<RootObject> postList = null;
         // Paging path: the fetched page is appended to the adapter already on the list, not
         // swapped in.
-        if (isFirstLoad is 1)
+        if (isNextPage is 1)
         {
             try
             {
@@ -349,7 +349,7 @@ public static async Task DownloadFeed(
                 // ignored
             }
         }
-        else if (isFirstLoad is 0
+        else if (isNextPage is 0
                  && await CacheAdapter.Exists(_baseUrl.ToString())
                  && await CacheAdapter.IsExpired(_baseUrl.ToString()) is false
                  && getSaved)
@@ -366,7 +366,7 @@ public static async Task DownloadFeed(
                     author, search, exclude).ConfigureAwait(false);
             }
 
-            // isFirstLoad is passed as 0 here, so an empty result makes UpdateUi check whether the
+            // isNextPage is passed as 0 here, so an empty result makes UpdateUi check whether the
             // website is down.
             UpdateUi(context, adapterType, postList, shimmerFrameLayout, recycleview, cardMessage, spaceBetweenAds, null, 0);
 
@@ -439,7 +439,7 @@ public static async Task DownloadFeed(
         {
             // During paging, a lost host is ignored so the list already shown stays visible. Only
             // an initial load shows the error card.
-            if (isFirstLoad is not 0) return;
+            if (isNextPage is not 0) return;
 
             UIupdater(shimmerFrameLayout, ViewStates.Gone, 
                 recycleview, ViewStates.Gone, cardMessage, ViewStates.Visible);
@@ -453,7 +453,7 @@ public static async Task DownloadFeed(
         // Retries the whole call with only the positional arguments. Filters, ordering, saving and
         // getSaved fall back to their defaults. An IOException that keeps recurring recurses with
         // no limit.
-        await DownloadFeed(context, isFirstLoad, shimmerFrameLayout, recycleview, cardMessage, pageIndex,
+        await DownloadFeed(context, isNextPage, shimmerFrameLayout, recycleview, cardMessage, pageIndex,
             cancellationToken: cancellationToken);
     }
     catch (Exception x)
@@ -785,14 +785,14 @@ public static async Task DownloadFeed(
             };
 
 
-            var postList =
+            var commentPages =
                 await FetchJsonAsync<CommentsRoot>(RequestUriUtil.GetUriWithQueryString("https://www.googleapis.com" + ClientLinks.VideoComments, dictionary)).ConfigureAwait(false);
 
             // The last page has no nextPageToken, so CNextPage becomes null there.
-            if (postList is {Count: > 0})
+            if (commentPages is {Count: > 0})
             {
-                CNextPage = postList[0]?.NextPageToken?.AsMemory();
-                return postList[0]?.Items;
+                CNextPage = commentPages[0]?.NextPageToken?.AsMemory();
+                return commentPages[0]?.Items;
             }
 
             return Enumerable.Empty<CommentItem>().ToList();
@@ -821,12 +821,12 @@ public static async Task DownloadFeed(
             };
 
 
-            var postList = await FetchJsonAsync<SubCommentsRoot>(RequestUriUtil.GetUriWithQueryString("https://www.googleapis.com" + ClientLinks.VideoSubComments, dictionary)).ConfigureAwait(false);
+            var replyPages = await FetchJsonAsync<SubCommentsRoot>(RequestUriUtil.GetUriWithQueryString("https://www.googleapis.com" + ClientLinks.VideoSubComments, dictionary)).ConfigureAwait(false);
 
             // An empty response array throws on [0], and the catch returns an empty list. A
             // missing token leaves SNextPage as an empty memory, not null.
-            SNextPage = postList?[0].NextPageToken.AsMemory();
-            return postList?[0].Items;
+            SNextPage = replyPages?[0].NextPageToken.AsMemory();
+            return replyPages?[0].Items;
         }
         catch (Exception e)
         {
@@ -877,7 +877,7 @@ public static async Task DownloadFeed(
 
     public static void UpdateUi<T>(FragmentActivity context, string adapterType, List<T> postList, ShimmerFrameLayout shimmerFrameLayout, RadListView recycleview,
         LinearLayout errorMessage, int
-            spaceBetweenAds = 8, AndroidX.Fragment.App.Fragment frag = null, int isFirstLoad = 1)
+            spaceBetweenAds = 8, AndroidX.Fragment.App.Fragment frag = null, int isNextPage = 1)
     {
         MainThread.BeginInvokeOnMainThread(() =>
         {
@@ -890,7 +890,7 @@ public static async Task DownloadFeed(
                     // Only an initial load checks the website. If the site is down, an error
                     // report is e-mailed automatically and a connection error is shown without the
                     // action button.
-                    if (isFirstLoad is 0)
+                    if (isNextPage is 0)
                     {
                         // IsWebsiteOn runs inside the main-thread callback. If it makes a network
                         // call, it blocks the UI thread.
@@ -948,7 +948,7 @@ public static async Task DownloadFeed(
                 // The adapter is chosen by type code. postList is cast with 'as', so a wrong
                 // element type passes null to the adapter. "F" without frag falls to the default
                 // post adapter.
-                ListViewAdapter aAdapter = adapterType switch
+                ListViewAdapter adapter = adapterType switch
                 {
                     "P" => new RecycleAdapter(context, postList, spaceBetweenAds),
                     "X" => new RecycleAdapter(context, postList, spaceBetweenAds, false),
@@ -961,12 +961,12 @@ public static async Task DownloadFeed(
                     _ => new RecycleAdapter(context, postList, spaceBetweenAds),
                 };
 
-                recycleview?.SetAdapter(aAdapter);
+                recycleview?.SetAdapter(adapter);
                 try
                 {
                     // PreventWhenEmpty keeps the saved scroll position until the adapter has
                     // items, so a restore is not lost on an empty first layout.
-                    aAdapter.SetStateRestorationPolicy(RecyclerView.Adapter.StateRestorationPolicy.PreventWhenEmpty);
+                    adapter.SetStateRestorationPolicy(RecyclerView.Adapter.StateRestorationPolicy.PreventWhenEmpty);
                 }
                 catch (Exception e)
                 {

@@ -76,13 +76,13 @@ public static class Parser
 
                                     if (youtubeLink.Value.Contains("watch?v="))
                                     {
-                                        var one = youtubeLink.ToString();
-                                        id = one.Substring(one.IndexOf("watch?v=", StringComparison.Ordinal) + 8, 11).AsMemory();
+                                        var youtubeUrl = youtubeLink.ToString();
+                                        id = youtubeUrl.Substring(youtubeUrl.IndexOf("watch?v=", StringComparison.Ordinal) + 8, 11).AsMemory();
                                     }
                                     else if (Regex.IsMatch(youtubeLink.ToString(), "youtu(?:\\.be|be\\.com\\/embed)(.*?)(feature=oembed)", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)))
                                     {
-                                        var two = youtubeLink.ToString();
-                                        id = two.Substring(two.IndexOf("/embed/", StringComparison.Ordinal) + 7, 11).AsMemory();
+                                        var youtubeUrl = youtubeLink.ToString();
+                                        id = youtubeUrl.Substring(youtubeUrl.IndexOf("/embed/", StringComparison.Ordinal) + 7, 11).AsMemory();
                                     }
                                     else
                                     {
@@ -150,8 +150,8 @@ public static class Parser
                             }
                             catch (Exception)
                             {
-                                var two = youtubeLink.ToString();
-                                id = two.Substring(two.IndexOf("watch?v=", StringComparison.Ordinal) + 8, 11);
+                                var youtubeUrl = youtubeLink.ToString();
+                                id = youtubeUrl.Substring(youtubeUrl.IndexOf("watch?v=", StringComparison.Ordinal) + 8, 11);
                             }
 
                             str = str.ToString().Replace(match.Value, "<center><iframe width=\"960\" height=\"700\" src=\"https://www.youtube.com/embed/" + id + "\" frameborder=\"0\" allow=\"accelerometer; autoplay; encrypted-media; gyroscope; picture-in-picture\" allowfullscreen></iframe></center>").AsMemory();
@@ -188,10 +188,10 @@ public static class Parser
                     {
                         if (!match.Value.Contains("<a target='_blank' href="))
                         {
-                            foreach (Match match1 in HyperlinkRegex.Matches(match.Value).Cast<Match>())
+                            foreach (Match linkMatch in HyperlinkRegex.Matches(match.Value).Cast<Match>())
                             {
-                                var youtubeLink = YoutubeVideoRegex.Match(match1.Value);
-                                var vimeoLink = VimeoVideoRegex.Match(match1.Value);
+                                var youtubeLink = YoutubeVideoRegex.Match(linkMatch.Value);
+                                var vimeoLink = VimeoVideoRegex.Match(linkMatch.Value);
 
                                 if (youtubeLink.Success)
                                 {
@@ -203,8 +203,8 @@ public static class Parser
                                     }
                                     catch (Exception)
                                     {
-                                        var two = youtubeLink.ToString();
-                                        id = two.Substring(two.IndexOf("watch?v=", StringComparison.Ordinal) + 8, 11).AsMemory();
+                                        var youtubeUrl = youtubeLink.ToString();
+                                        id = youtubeUrl.Substring(youtubeUrl.IndexOf("watch?v=", StringComparison.Ordinal) + 8, 11).AsMemory();
                                     }
 
 
@@ -228,9 +228,9 @@ public static class Parser
                                 {
                                     try
                                     {
-                                        var href = Regex.Match(match.Value, "<a [^>]*>(.*?)</a>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).Groups[1].Value.AsMemory();
+                                        var linkText = Regex.Match(match.Value, "<a [^>]*>(.*?)</a>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20)).Groups[1].Value.AsMemory();
 
-                                        str = str.ToString().Replace(match.Value, "<center><a target='_blank' href='" + match1.Value + "'>" + href + "</a></center>").AsMemory();
+                                        str = str.ToString().Replace(match.Value, "<center><a target='_blank' href='" + linkMatch.Value + "'>" + linkText + "</a></center>").AsMemory();
                                     }
                                     catch (Exception)
                                     {
