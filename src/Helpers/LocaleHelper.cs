@@ -74,7 +74,7 @@ namespace Wordpress.Helpers
             if (configuration != null)
             {
                 configuration.Locale = locale;
-                if ((int) Build.VERSION.SdkInt >= 17)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
                 {
                     configuration.SetLayoutDirection(locale);
                 }
